@@ -1,0 +1,10 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+namespace RenviRel.Gameplay.Boosts
+{
+	public class CarBoostDatabase : ScriptableObject
+	{
+		public List<CarBoost> Boosts;
+	}
+}

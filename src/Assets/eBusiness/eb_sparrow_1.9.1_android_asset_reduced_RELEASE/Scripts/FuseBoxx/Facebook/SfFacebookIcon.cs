@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class SfFacebookIcon : MonoBehaviour
+{
+	
+	private void OnClick()
+	{
+		SfFacebookConfig.OpenFacebookPage();
+	}
+	
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace RenviRel.Shop
+{
+    public class ShopProductDatabase : ScriptableObject
+    {
+        public List<ShopProduct> Products;
+    }
+}
