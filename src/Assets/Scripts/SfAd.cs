@@ -6,20 +6,26 @@ public class SfAd : MonoBehaviour {
     {
         Off,
         Optional,
-        Required
+        Required,
+        NotSet = Off,
+        Discretionary = Off
     }
 
     public enum CustomRewards
     {
         Off,
         Optional,
-        Required
+        Required,
+        NotSet = Off,
+        Difference = Off
     }
 
     public enum AdType
     {
         Interstitial,
-        MoreApps
+        MoreApps,
+        ScreenAd = Interstitial,
+        Fullscreen = Interstitial
     }
 
     public enum AdShowMode

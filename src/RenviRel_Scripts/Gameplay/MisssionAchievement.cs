@@ -3,7 +3,6 @@ using AwesomeEngine.Gameplay.Achievement;
 using AwesomeEngine.Gameplay.Mission;
 using AwesomeEngine.Core.Managers;
 using AwesomeEngine.Gui.Hud;
-using AwesomeEngine.Gui.Menu.DialogWindow;
 using AwesomeEngine.Props.Vehicles.Cars.AdvancedCar;
 using RenviRel.Gui.Hud.Parts;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using AwesomeEngine.Core.Managers;
-using FuseSDKAPI;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -53,7 +53,7 @@ namespace RenviRel.Cinematics
 				return;
 			}
 			
-			if (Input.GetKeyDown(KeyCode.Escape)) {
+			if (UnityEngine.Input.GetKeyDown(KeyCode.Escape)) {
 				Skip();
 			}
 		}

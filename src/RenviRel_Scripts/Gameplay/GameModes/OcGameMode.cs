@@ -1,25 +1,19 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Events;
 using AwesomeEngine.Audio;
 using AwesomeEngine.Core.Managers;
 using AwesomeEngine.Gameplay;
 using AwesomeEngine.Gameplay.GameMode;
 using AwesomeEngine.Gameplay.Mission;
 using AwesomeEngine.Gui.Hud;
-using AwesomeEngine.Gui.Menu.DialogWindow;
 using AwesomeEngine.Props.Vehicles.BaseVehicle;
 using AwesomeEngine.Props.Vehicles.Cars.AdvancedCar;
 using AwesomeEngine.Props.Vehicles.Cars.AdvancedCar.Components;
-using AwesomeEngine.Props.Vehicles.Cars.AdvancedCar.Components.Controls;
 using AwesomeEngine.Props.Vehicles.Cars.BaseCar;
-using AwesomeEngine.Tools.IO;
 using RenviRel.Cars.DerbyCar;
 using RenviRel.Gameplay.GameModes.Derby;
 using RenviRel.Gameplay.Missions;
 using RenviRel.Gui.Hud.Parts;
-using RenviRel.Gui.Menu;
-using RenviRel.Gui.Menu.Windows.GameMode;
 using RenviRel.Management;
 using RenviRel.World;
 

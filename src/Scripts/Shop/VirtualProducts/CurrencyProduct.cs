@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 using RenviRel.Shop.Gui;
 using AwesomeEngine.Core.Managers;
 using RenviRel.Gui.Menus.MessageBox.Contents;

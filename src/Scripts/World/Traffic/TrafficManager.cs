@@ -6,7 +6,6 @@ using AwesomeEngine.Gameplay;
 using AwesomeEngine.Props.Vehicles.Cars.BaseCar;
 using AwesomeEngine.Props.Vehicles.Cars.BaseCar.Components;
 using RenviRel.AI.Agents.City;
-using RenviRel.Info;
 using RenviRel.World.Traffic.Roads;
 using UnityEngine;
 using Car = AwesomeEngine.Props.Vehicles.Cars.BaseCar.Car;

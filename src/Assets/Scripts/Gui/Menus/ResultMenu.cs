@@ -127,7 +127,7 @@ namespace RenviRel.Gui.Menus
 
         private void OnReplayClicked(GuiComponent sender)
         {
-            Management.OcMissionManager.RestartMission(force: false);
+            Management.OcMissionManager.RestartMission(false);
         }
 
         private void OnMoreGamesClicked(GuiComponent sender)
@@ -142,7 +142,7 @@ namespace RenviRel.Gui.Menus
 
         private void OnNextMissionClicked(GuiComponent sender)
         {
-            MenuManager.Instance.ActivateMenu<MissionSelectMenu>(activateOnce: true);
+            MenuManager.Instance.ActivateMenu<MissionSelectMenu>(true);
         }
     }
 }

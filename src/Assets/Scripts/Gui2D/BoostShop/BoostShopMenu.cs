@@ -162,7 +162,7 @@ namespace RenviRel.Gui.Menus.BoostShop {
 			PlayerProfile playerProfile = PlayerProfile.Instance;
 			
 			if (playerProfile.VCAmount < BoostPrice) {
-				Gui.MessageBox.MessageBox.ShowInsufficientCurrency(Shop.CurrencyType.VC);
+				Gui.MessageBox.MessageBox.ShowInsufficientCurrency(RenviRel.Shop.CurrencyType.VC);
 				return;
 			}
 
@@ -194,7 +194,7 @@ namespace RenviRel.Gui.Menus.BoostShop {
 			freeBoostAd.Show();
 		}
 
-		private void OnFreeBoostAdRewarded(Shop.CurrencyType currencyType, int rewardedAmount) {
+		private void OnFreeBoostAdRewarded(RenviRel.Shop.CurrencyType currencyType, int rewardedAmount) {
 			UnlockFreeBoost();
 		}
 

@@ -322,7 +322,7 @@ namespace RenviRel.Management.Tutorial
             if(IsTutorialActive &&
                 mm != null && !mm.UseHardwareButtons)
             {
-                if(Input.GetKeyDown(KeyCode.Escape))
+                if(UnityEngine.Input.GetKeyDown(KeyCode.Escape))
                 {
                     ShowQuitTutorialPrompt();
                 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using AwesomeEngine.Core.Interfaces.Types;
 using AwesomeEngine.Core.Managers;
 using AwesomeEngine.Gui;
 using RenviRel.Management.Statistics;

@@ -3,7 +3,6 @@ using RenviRel.Gameplay.GameModes.Derby;
 using AwesomeEngine.Core.Managers;
 using AwesomeEngine.Gameplay.GameMode;
 using UnityEngine;
-using RenviRel.Tools.Extensions;
 using RenviRel.Social;
 
 namespace RenviRel.Gameplay.Missions

@@ -5,7 +5,6 @@ using AwesomeEngine.Gui;
 using AwesomeEngine.Gui.Components;
 using AwesomeEngine.Tools;
 using UnityEngine;
-using RenviRel.Tools.Extensions;
 using Object = UnityEngine.Object;
 
 namespace RenviRel.Gui.Components

@@ -33,7 +33,7 @@ namespace RenviRel.Gui.Components
 
 		private void ConfigureDisplay()
 		{
-			var currencyType = isPlayerLowOnDiamonds ? CurrencyType.VC : CurrencyType.Coin;
+			var currencyType = isPlayerLowOnDiamonds ? CurrencyType.VC : CurrencyType.Dollars;
 			SetCurrencyType(currencyType);
 		}
 

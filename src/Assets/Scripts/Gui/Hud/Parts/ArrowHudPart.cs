@@ -1,8 +1,6 @@
 using UnityEngine;
 using AwesomeEngine.Gui.Hud.Parts;
-using AwesomeEngine.Gui.Hud.Controllers;
 using AwesomeEngine.Gui.Hud.Components;
-using AwesomeEngine.Navigation;
 using AwesomeEngine.Gui.Components;
 
 namespace RenviRel.Gui.Hud.Parts {

@@ -1,10 +1,7 @@
 using UnityEngine;
 using AwesomeEngine.Gui.Hud.Parts;
 using RenviRel.Gui.Hud.Components;
-using AwesomeEngine.Gui.Hud.Controllers;
 using AwesomeEngine.Gui.Hud.Components;
-using AwesomeEngine.Gui.Com.Hud.Controllers;
-using AwesomeEngine.Gui.Hud.Behaviour;
 using RenviRel.Input.Touch;
 using AwesomeEngine.Gui.Components;
 using AwesomeEngine.Core.Managers;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using RenviRel.Gui.Hud.Components;
 using AwesomeEngine.Gui.Components;
-using AwesomeEngine.Gui.Com.Hud.Components;
 using AwesomeEngine.Gui.Hud.Parts;
 
 namespace RenviRel.Gui.Hud.Parts {

@@ -1,21 +1,14 @@
 using UnityEngine;
 using System.Collections;
 using AwesomeEngine.Gameplay.GameMode;
-using AwesomeEngine.Gui.Com.Hud.Components;
 using AwesomeEngine.Gui.Hud.Components;
 using RenviRel.Gameplay.GameModes.Derby;
-using RenviRel.Gameplay.GameModes.Derby.Behaviour;
 using AwesomeEngine.Gui.Components;
-using AwesomeEngine.Gui.Com.Hud.Behaviour;
-using AwesomeEngine.Gui.Hud.Behaviour;
 using RenviRel.Gui.Hud.Components;
 using AwesomeEngine.Gui.Hud.Parts;
 using AwesomeEngine.Gui.Menu;
 using AwesomeEngine.Core.Managers;
 using AwesomeEngine.Audio;
-using RenviRel.Management.Audio;
-using RenviRel.Gui.Menu.Screens;
-using RenviRel.Gameplay.GameModes.Derby.Statistics;
 using RenviRel.Tools;
 using RenviRel.Gameplay;
 

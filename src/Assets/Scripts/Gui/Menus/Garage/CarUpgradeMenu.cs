@@ -3,7 +3,6 @@ using RenviRel.Gui.Menus.MessageBox.Contents;
 using RenviRel.Gui.Menus.Shop;
 using RenviRel.Management;
 using RenviRel.Management.CarManagement;
-using RenviRel.Management.UpgradeManagement;
 using AwesomeEngine.Core;
 using AwesomeEngine.Gui;
 using AwesomeEngine.Gui.Components;
@@ -11,7 +10,6 @@ using AwesomeEngine.Gui.Menu;
 using AwesomeEngine.Props.Vehicles.Cars.AdvancedCar;
 using AwesomeEngine.Props.Vehicles.Cars.AdvancedCar.Components;
 using AwesomeEngine.Props.Vehicles.Cars.AdvancedCar.Configurating;
-using AwesomeEngine.Stats;
 using System;
 using UnityEngine;
 

@@ -62,7 +62,7 @@ namespace RenviRel.Gui.Menus.StartupMessage
         [ContextMenu("Show startup message")]
         private void ShowStartupMessage()
         {
-            var msgMenu = MenuManager.Instance.ActivateMenu<StartupMessageMenu>(activateOnce: true);
+            var msgMenu = MenuManager.Instance.ActivateMenu<StartupMessageMenu>(true);
             msgMenu.TextMessage.Text = GetSetting(settingNameText, string.Empty);
             msgMenu.TextButtonMoreInfo.text = GetSetting(settingNameMoreLabel, "More info");
             msgMenu.TextButtonOK.text = GetSetting(settingNameOKLabel, "OK");

@@ -1,14 +1,12 @@
 using AwesomeEngine.Core.Managers;
 using AwesomeEngine.Gameplay;
 using AwesomeEngine.Gui.Components;
-using AwesomeEngine.Gui.Delegates;
 using AwesomeEngine.Gui.Menu;
 using RenviRel.Gameplay.Boosts;
 using RenviRel.Gui.Menus;
 using RenviRel.Gui.Menus.BoostShop;
 using RenviRel.Management;
 using RenviRel.Management.CarManagement;
-using RenviRel.Management.Debugging;
 using RenviRel.Management.Settings;
 using RenviRel.Management.Statistics;
 using RenviRel.Management.Tutorial;

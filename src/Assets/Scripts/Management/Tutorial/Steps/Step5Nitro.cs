@@ -2,7 +2,6 @@ using AwesomeEngine.Core.Managers;
 using AwesomeEngine.Gameplay;
 using AwesomeEngine.Gameplay.GameMode;
 using AwesomeEngine.Gui.Components;
-using AwesomeEngine.Gui.Delegates;
 using AwesomeEngine.Gui.Menu;
 using RenviRel.Gameplay.Boosts;
 using RenviRel.Gameplay.GameModes.Derby;

@@ -1,6 +1,5 @@
 using AwesomeEngine.Core.Managers;
 using AwesomeEngine.Gui.Components;
-using AwesomeEngine.Gui.Delegates;
 using AwesomeEngine.Gui.Menu;
 using RenviRel.Gui.Menus;
 

@@ -1,6 +1,5 @@
 using AwesomeEngine.Core.Managers;
 using AwesomeEngine.Gui.Components;
-using AwesomeEngine.Gui.Delegates;
 using RenviRel.Gui.Menus;
 
 namespace RenviRel.Management.Tutorial.Steps

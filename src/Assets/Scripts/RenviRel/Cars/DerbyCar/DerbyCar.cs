@@ -57,7 +57,7 @@ namespace RenviRel.Cars.DerbyCar
         protected override void FixedUpdate()
         {
             base.FixedUpdate();
-            if (Input.GetKey(KeyCode.B))
+            if (UnityEngine.Input.GetKey(KeyCode.B))
             {
                 NitroTime = 0;
             }

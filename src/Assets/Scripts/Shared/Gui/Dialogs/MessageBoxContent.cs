@@ -1,5 +1,4 @@
 using RenviRel.Gui.MessageBox;
-using RenviRel.Localization;
 using UnityEngine;
 
 namespace RenviRel.Gui.Menus.MessageBox.Contents

@@ -5,27 +5,20 @@ using AwesomeEngine.Gameplay.GameMode;
 using AwesomeEngine.Gameplay.Mission;
 using AwesomeEngine.Gui.Components;
 using AwesomeEngine.Gui.Menu;
-using AwesomeEngine.Gui.Menu.Options;
 using AwesomeEngine.Props.Vehicles.Cars.AdvancedCar;
 
 using RenviRel.Ads;
 using RenviRel.Cars.DerbyCar.Components;
 using RenviRel.Gameplay.GameModes.Derby;
-using RenviRel.Gameplay.Garages;
 using RenviRel.Gameplay.Missions;
 using RenviRel.Gui.Components;
 using RenviRel.Gui.Menus.Garage;
-using RenviRel.Gui.Menus.Intermediate;
 using RenviRel.Gui.Menus.MessageBox.Contents;
 using RenviRel.Gui.Menus.Shop;
 using RenviRel.Gui.MessageBox;
 using RenviRel.Management;
-using RenviRel.Management.Controls;
-using RenviRel.Management.Game;
-using RenviRel.Management.Notification;
 using RenviRel.Management.Statistics;
 using RenviRel.Management.Tutorial;
-using RenviRel.Player;
 using RenviRel.Shop;
 using RenviRel.Social;
 using RenviRel.Social.Services;
@@ -159,7 +152,7 @@ namespace RenviRel.Gui.Menus
         {
             TutorialManager tutorialManager = Manager<TutorialManager>.Instance;
 
-            if(Input.GetKeyDown(KeyCode.Escape)
+            if(UnityEngine.Input.GetKeyDown(KeyCode.Escape)
                && !tutorialManager.IsTutorialActive)
             {
                 var sparrow = Sparrow.GetInstance();

@@ -1,4 +1,5 @@
 using AwesomeEngine.Core.Managers;
+using AwesomeEngine.Gui.Menu;
 using UnityEngine;
 
 namespace RenviRel.Gui.Menus

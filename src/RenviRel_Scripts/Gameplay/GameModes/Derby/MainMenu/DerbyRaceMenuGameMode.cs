@@ -3,11 +3,9 @@ using AwesomeEngine.Core.Managers;
 using AwesomeEngine.Gameplay.GameMode;
 using AwesomeEngine.Gui.Hud;
 using AwesomeEngine.Gui.Menu;
-using AwesomeEngine.Gui.Menu.DialogWindow;
 using AwesomeEngine.Props.Vehicles.Cars.AdvancedCar;
 using RenviRel.Cars.DerbyCar;
 using RenviRel.Gameplay.GameModes.Derby.Racing;
-using RenviRel.Gui.Menu.Windows.GameMode;
 using RenviRel.Management;
 using RenviRel.World;
 

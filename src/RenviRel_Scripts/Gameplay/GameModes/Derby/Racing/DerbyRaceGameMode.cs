@@ -10,15 +10,12 @@ using RenviRel.AI.Agents.Derby;
 using RenviRel.AI.Pathing;
 using RenviRel.Gameplay.Missions;
 using RenviRel.Gui.Hud.Parts;
-using RenviRel.Gui.Menu.Windows.GameMode.RaceResult;
 using RenviRel.World;
 using System;
 using AwesomeEngine.Gameplay.Mission;
 using RenviRel.AI.Agents.Derby.Racing;
 using AwesomeEngine.Audio;
 using RenviRel.Cars.DerbyCar;
-using AwesomeEngine.Gui.Menu.DialogWindow;
-using RenviRel.Gui.Menu.Windows.GameMode;
 
 
 namespace RenviRel.Gameplay.GameModes.Derby.Racing

@@ -1,7 +1,6 @@
 using RenviRel.Management;
 using RenviRel.Management.CarManagement;
 using RenviRel.Management.CarManagement.Upgrading;
-using RenviRel.Management.UpgradeManagement;
 using AwesomeEngine.Core.Managers;
 using AwesomeEngine.Gui.Components;
 using AwesomeEngine.Props.Vehicles.Cars;

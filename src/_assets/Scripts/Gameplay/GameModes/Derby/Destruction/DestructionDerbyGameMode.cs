@@ -7,7 +7,6 @@ namespace RenviRel.Gameplay.GameModes.Derby.Destruction
     using AwesomeEngine;
     using AwesomeEngine.Core.Managers;
     using AwesomeEngine.Gui.Hud;
-    using AwesomeEngine.Gui.Hud.BaseClass;
 
     using AwesomeEngine.Props.Vehicles.BaseVehicle.Components;
     using AwesomeEngine.Props.Vehicles.Cars.AdvancedCar;
@@ -150,7 +149,7 @@ namespace RenviRel.Gameplay.GameModes.Derby.Destruction
         }
 
         protected override AdvancedCar SpawnAICar(AdvancedCar prefab, Transform spawnpoint,
-            AdvancedCar.Configurating.UpgradeLevels levels)
+            AwesomeEngine.Props.Vehicles.Cars.AdvancedCar.Configurating.UpgradeLevels levels)
         {
             var car = base.SpawnAICar(prefab, spawnpoint, levels);
 

@@ -5,10 +5,8 @@ using AwesomeEngine.Gui.Components;
 using AwesomeEngine.Props.Vehicles.Cars.AdvancedCar;
 using RenviRel.Gameplay.GameModes.Derby;
 using RenviRel.Gui.Menus.MessageBox.Contents;
-using RenviRel.Logging;
 using RenviRel.Management;
 using RenviRel.Tools;
-using RenviRel.Economics;
 using RenviRel.Shop;
 
 using UnityEngine;

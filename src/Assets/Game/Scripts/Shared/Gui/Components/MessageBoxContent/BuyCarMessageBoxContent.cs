@@ -1,6 +1,7 @@
 using System;
 using AwesomeEngine.Core.Managers;
 using RenviRel.Management;
+using RenviRel.Management.CarManagement;
 using RenviRel.Shop.Gui;
 using UnityEngine;
 using AwesomeEngine.Gui.Components;

@@ -328,7 +328,7 @@ namespace RenviRel.Gui.Menus.Garage.Components
             int vcPrice = timer.Upgrade.PaywallSettings.SkipPriceVC;
             if (profile.VCAmount < vcPrice)
             {
-                MessageBox.MessageBox.ShowInsufficientCurrency(CurrencyType.VC);
+                Gui.MessageBox.MessageBox.ShowInsufficientCurrency(CurrencyType.VC);
                 return;
             }
             DestroyPaywallTimer();

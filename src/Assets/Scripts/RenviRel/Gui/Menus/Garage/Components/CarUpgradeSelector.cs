@@ -207,7 +207,7 @@ namespace RenviRel.Gui.Menus.Garage.Components
             ShopManager shopManager = Manager<ShopManager>.Instance;
             if (!shopManager.CanPlayerAfford(upgrade, RenviRel.Shop.CurrencyType.Dollars))
             {
-                MessageBox.MessageBox.ShowInsufficientCurrency(RenviRel.Shop.CurrencyType.Dollars);
+                Gui.MessageBox.MessageBox.ShowInsufficientCurrency(RenviRel.Shop.CurrencyType.Dollars);
                 return;
             }
 
@@ -285,7 +285,7 @@ namespace RenviRel.Gui.Menus.Garage.Components
             int vcPrice = timer.Upgrade.PaywallSettings.SkipPriceVC;
             if (profile.VCAmount < vcPrice)
             {
-                MessageBox.MessageBox.ShowInsufficientCurrency(RenviRel.Shop.CurrencyType.VC);
+                Gui.MessageBox.MessageBox.ShowInsufficientCurrency(RenviRel.Shop.CurrencyType.VC);
                 return;
             }
 

@@ -1,7 +1,5 @@
 using System;
 using AwesomeEngine.Core.Managers;
-using AwesomeEngine.Services;
-using AwesomeEngine.Services.IAP;
 using AwesomeEngine.Gui.Components;
 using AwesomeEngine.Props.Vehicles.Cars.AdvancedCar;
 using RenviRel.Gui.Menus.Garage;
@@ -9,11 +7,9 @@ using RenviRel.Gui.Menus.MessageBox.Contents;
 using RenviRel.Management;
 using RenviRel.Management.CarManagement;
 using RenviRel.Management.CarManagement.Upgrading;
-using RenviRel.MetaData;
 using RenviRel.Shop;
 using RenviRel.Tools;
 using UnityEngine;
-using SimpleJSON;
 using Action = System.Action;
 
 namespace RenviRel.Gui.Menus.Garage.Components

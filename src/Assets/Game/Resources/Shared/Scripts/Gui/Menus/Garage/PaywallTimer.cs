@@ -7,7 +7,6 @@ using RenviRel.Gui.Menus.MessageBox.Contents;
 using RenviRel.Management;
 using RenviRel.Management.CarManagement;
 using RenviRel.Management.CarManagement.Upgrading;
-using RenviRel.MetaData;
 using RenviRel.Shop;
 using UnityEngine;
 

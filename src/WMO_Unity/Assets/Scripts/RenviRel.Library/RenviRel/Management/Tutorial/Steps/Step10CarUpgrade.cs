@@ -58,7 +58,7 @@ namespace RenviRel.Management.Tutorial.Steps
 
             buyButton = menu.BuyBox.ButtonBuy;
                        
-            TutorialManager.SetInteractableComponents(buyButton);
+            TutorialManager.SetInteractableComponents(new[] { buyButton });
             TutorialManager.ShowToolTip("Press the BUY-button\nto purchase the upgrade!", buyButton, new Vector2(0.90f, 0.45f), new Vector2(1f, 0.5f));
         }
 
@@ -81,7 +81,7 @@ namespace RenviRel.Management.Tutorial.Steps
             paywallTimerButton = timer.ButtonAvertPaywall;
             paywallTimerButton.OnClicked += OnPaywallButtonClicked;
 
-            TutorialManager.SetInteractableComponents(paywallTimerButton);
+            TutorialManager.SetInteractableComponents(new[] { paywallTimerButton });
             const string text = "Upgrading your bus takes time.\nUse diamonds to skip the wait!";
             TutorialManager.ShowToolTip(text, paywallTimerButton, new Vector2(0.90f, 0.35f), new Vector2(1f, 0.5f));
 
@@ -121,7 +121,7 @@ namespace RenviRel.Management.Tutorial.Steps
 
             CarUpgradeMenu menu = GetMenu<CarUpgradeMenu>();
                         
-            TutorialManager.SetInteractableComponents(menu.ButtonBack);
+            TutorialManager.SetInteractableComponents(new[] { menu.ButtonBack });
             const string text = "Press back to return\nto the bus selection.";
             TutorialManager.ShowToolTip(text, menu.ButtonBack, new Vector2(0.1f, 0.32f), new Vector2(0f, 1f));
         }

@@ -31,7 +31,7 @@ namespace RenviRel.Gui.Menus.MessageBox.Contents
             CurrencyPlateCoins.gameObject.SetActive(false);
             CurrencyPlateVC.gameObject.SetActive(false);
 
-            var currencyPlate = currencyType == CurrencyType.Coins ? CurrencyPlateCoins : CurrencyPlateVC;
+            var currencyPlate = currencyType == CurrencyType.Dollars ? CurrencyPlateCoins : CurrencyPlateVC;
             currencyPlate.gameObject.SetActive(true);
             currencyPlate.SetAmount(amountRewarded);
         }

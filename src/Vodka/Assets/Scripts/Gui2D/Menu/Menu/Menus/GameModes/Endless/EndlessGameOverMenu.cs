@@ -77,7 +77,7 @@ namespace RenviRel.Gui.Menus.GameModes.Endless {
 				gameService.SubmitScore(highscore, mission.Leaderboard);
 				ShowLeaderboard();
 			} else {
-				Gui.MessageBox.MessageBox.ShowGameServiceLoginFailed();
+				Gui.MessageBox.MessageBox.ShowGameServiceLoginFailed(false);
 			}
 		}
 

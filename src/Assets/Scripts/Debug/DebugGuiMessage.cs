@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public struct DebugGuiMessage
+{
+    public string text;
+    public Color color;
+}

@@ -1,0 +1,11 @@
+namespace RenviRel.Input.Generic.Devices
+{
+    public enum InputPhase
+    {
+        Void,
+        Began,
+        Moved,
+        Stationary,
+        Ended
+    }
+}

@@ -1,0 +1,7 @@
+namespace RenviRel.AI.Profiles {
+    public enum AggressivenessLevel {
+        Mild,
+        Normal,
+        Aggressive
+    }
+}

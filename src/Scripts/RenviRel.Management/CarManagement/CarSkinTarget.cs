@@ -1,0 +1,9 @@
+namespace RenviRel.Management.CarManagement
+{
+    public enum CarSkinTarget
+    {
+        Body,
+        Driver,
+        Wheels
+    }
+}

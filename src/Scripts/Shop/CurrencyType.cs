@@ -1,0 +1,8 @@
+namespace RenviRel.Shop
+{
+    public enum CurrencyType
+    {
+        Dollars,
+        VC
+    }
+}

@@ -1,0 +1,202 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using AwesomeEngine.Core.Managers;
+using AwesomeEngine.Gui;
+using AwesomeEngine.Gui.Components;
+using AwesomeEngine.Gui.Hud;
+using AwesomeEngine.Gui.Menu;
+using UnityEngine;
+using UnityEngine.Internal;
+
+namespace DerbyStart
+{
+    /// <summary>
+    /// Does the Unity player's part for the game: builds the scenes it loads, runs frames, and takes the user's
+    /// commands, printing the screen after each.
+    /// </summary>
+    public sealed class Game
+    {
+        /// <summary>Frames run after a tap or a key, for the game to answer.</summary>
+        public const float SettleSeconds = 0.5f;
+
+        public Game(Settings settings)
+        {
+            Engine.Reset();
+            PlayerPrefs.FilePath = settings.PrefsPath;
+            WWW.Redirects.Clear();
+            WWW.Redirects[Sparrow.onlineSettingsUrl] = settings.ServerUrl;
+            Resources.Roots.Clear();
+            Resources.Roots.AddRange(settings.ResourceRoots);
+            Scenes.Register();
+        }
+
+        /// <summary>Loads the boot scene and runs frames until the game shows its first menu.</summary>
+        public void Boot()
+        {
+            Application.LoadLevel(Scenes.Boot);
+            for (int i = 0; i < 600 && !Engine.QuitRequested; i++)
+            {
+                Engine.Frame();
+                if (Application.loadedLevelName != Scenes.Boot && ActiveMenu != null) break;
+            }
+            Engine.Run(SettleSeconds);
+        }
+
+        private static MenuManager Menus { get { return Manager<MenuManager>.Instance; } }
+        private static Menu ActiveMenu { get { return Menus != null ? Menus.ActiveMenu : null; } }
+
+        /// <summary>Runs one command; returns the screen, or what was wrong with the command.</summary>
+        public string Execute(string line)
+        {
+            string[] words = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0) return string.Empty;
+            try
+            {
+                switch (words[0])
+                {
+                    case "show": break;
+                    case "click": Click(Arg(words, 1)); break;
+                    case "hold": Hold(Arg(words, 1), Seconds(Arg(words, 2))); break;
+                    case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), Arg(words, 1), true)); Engine.Run(SettleSeconds); break;
+                    case "wait": Engine.Run(Seconds(Arg(words, 1))); break;
+                    case "crash": Crash(Arg(words, 1), Arg(words, 2), Seconds(Arg(words, 3))); break;
+                    case "enter": Enter(Arg(words, 1), Arg(words, 2)); break;
+                    default: return "unknown command: " + words[0];
+                }
+            }
+            catch (ArgumentException e)
+            {
+                return e.Message + "\n";
+            }
+            return Screen();
+        }
+
+        private static string Arg(string[] words, int i)
+        {
+            if (i >= words.Length) throw new ArgumentException("missing argument " + i + " of " + words[0]);
+            return words[i];
+        }
+
+        private static float Seconds(string word)
+        {
+            float s;
+            if (!float.TryParse(word, NumberStyles.Float, CultureInfo.InvariantCulture, out s) || s < 0f) throw new ArgumentException("not a number: " + word);
+            return s;
+        }
+
+        /// <summary>The visible GUI components: the menus' first (active menu on top), then the HUD's.</summary>
+        private static IEnumerable<GuiComponent> Visible<T>() where T : GuiComponent
+        {
+            List<T> found = new List<T>();
+            if (ActiveMenu != null) found.AddRange(ActiveMenu.GetComponentsInChildren<T>());
+            if (Menus != null) found.AddRange(Menus.MenuTransform.GetComponentsInChildren<T>());
+            HudManager hud = Manager<HudManager>.Instance;
+            if (hud != null) found.AddRange(hud.GetComponentsInChildren<T>());
+            return found.Where(c => c.enabled).Distinct();
+        }
+
+        private static GuiComponent Find(string name)
+        {
+            GuiComponent found = Visible<GuiComponent>().FirstOrDefault(c => c.name == name && c is Button)
+                ?? Visible<GuiComponent>().FirstOrDefault(c => c.name == name);
+            if (found == null) throw new ArgumentException("no visible button " + name);
+            return found;
+        }
+
+        private void Click(string name)
+        {
+            if (GUI.Drawn.Contains("[" + name + "]"))
+                GUI.Click(name);
+            else
+            {
+                GuiComponent target = Find(name);
+                Guard(() => Manager<GuiManager>.Instance.Tap(target));
+            }
+            Engine.Run(SettleSeconds);
+        }
+
+        private void Hold(string name, float seconds)
+        {
+            GuiManager gui = Manager<GuiManager>.Instance;
+            GuiComponent control = Find(name);
+            Guard(() => gui.Hold(control));
+            Engine.Run(seconds);
+            Guard(gui.Release);
+            Engine.Frame();
+        }
+
+        /// <summary>Input reaches the game inside Unity's loop, which logs what the game throws and goes on.</summary>
+        private static void Guard(Action input)
+        {
+            try
+            {
+                input();
+            }
+            catch (Exception e)
+            {
+                Engine.Exceptions.Add(e);
+                Debug.LogException(e);
+            }
+        }
+
+        private static Collider ColliderOf(string name)
+        {
+            GameObject go = GameObject.Find(name);
+            Collider c = go != null ? go.GetComponentInChildren<Collider>() : null;
+            if (c == null) throw new ArgumentException("no object with a collider named " + name);
+            return c;
+        }
+
+        private void Crash(string first, string second, float speed)
+        {
+            Collider a = ColliderOf(first), b = ColliderOf(second);
+            Vector3 direction = (b.transform.position - a.transform.position).normalized;
+            if (direction == Vector3.zero) direction = Vector3.forward;
+            Physics.Collide(a, b, direction * speed);
+            Engine.Run(SettleSeconds);
+        }
+
+        private void Enter(string car, string trigger)
+        {
+            Physics.Enter(ColliderOf(car), ColliderOf(trigger));
+            Engine.Run(SettleSeconds);
+        }
+
+        /// <summary>The screen: the scene, the active menu with its buttons and texts, the HUD.</summary>
+        public string Screen()
+        {
+            StringBuilder sb = new StringBuilder();
+            sb.Append("scene: ").Append(Application.loadedLevelName).Append('\n');
+            IEnumerable<Menu> shown = Menus != null ? Menus.MenuStack.Where(m => m.gameObject.activeInHierarchy) : new Menu[0];
+            sb.Append("menu: ").Append(shown.Any() ? string.Join(" > ", shown.Select(m => m.GetType().Name)) : "-").Append('\n');
+            if (Menus != null)
+            {
+                Transform root = Menus.MenuTransform;
+                sb.Append("buttons: ").Append(string.Join(" ", Visible<Button>().Where(b => b.transform.IsChildOf(root)).Select(b => b.name))).Append('\n');
+                sb.Append("texts: ").Append(Texts(root)).Append('\n');
+            }
+            HudManager hud = Manager<HudManager>.Instance;
+            if (hud != null && hud.gameObject.activeInHierarchy && hud.IsHudEnabled)
+            {
+                sb.Append("hud buttons: ").Append(string.Join(" ", Visible<Button>().Where(b => b.transform.IsChildOf(hud.transform)).Select(b => b.name))).Append('\n');
+                sb.Append("hud texts: ").Append(Texts(hud.transform)).Append('\n');
+            }
+            if (GUI.Drawn.Count > 0) sb.Append("gui: ").Append(string.Join(" ", GUI.Drawn)).Append('\n');
+            foreach (string url in Engine.OpenedUrls) sb.Append("opened: ").Append(url).Append('\n');
+            Engine.OpenedUrls.Clear();
+            if (Engine.QuitRequested) sb.Append("quit\n");
+            return sb.ToString();
+        }
+
+        private static string Texts(Transform root)
+        {
+            return string.Join(" ", root.GetComponentsInChildren<TextMesh>()
+                .Where(t => !string.IsNullOrEmpty(t.text))
+                .Select(t => t.name + "=\"" + t.text.Replace("\n", "\\n") + "\""));
+        }
+    }
+}

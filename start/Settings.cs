@@ -1,0 +1,48 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace DerbyStart
+{
+    /// <summary>The host's settings: where PlayerPrefs are kept and where the servers' stand-in listens.</summary>
+    public sealed class Settings
+    {
+        public string PrefsPath = "playerprefs.txt";
+        public int ServerPort = 8765;
+        public string ServerSettingsFile;
+        public List<string> ResourceRoots = new List<string>();
+
+        public string ServerUrl { get { return "http://127.0.0.1:" + ServerPort + "/"; } }
+
+        /// <summary>Reads key=value lines (prefs, server-port, server-settings); the game's Resources folders are found
+        /// under src/ of the repository that holds this program.</summary>
+        public static Settings Load(string file)
+        {
+            Settings s = new Settings();
+            string repo = FindRepository();
+            s.ServerSettingsFile = Path.Combine(repo, "start", "server-settings.txt");
+            foreach (string dir in Directory.GetDirectories(Path.Combine(repo, "src"), "Resources", SearchOption.AllDirectories))
+                s.ResourceRoots.Add(dir);
+            if (file == null || !File.Exists(file)) return s;
+            foreach (string raw in File.ReadAllLines(file))
+            {
+                string line = raw.Trim();
+                int eq = line.IndexOf('=');
+                if (line.StartsWith("#") || eq < 0) continue;
+                string key = line.Substring(0, eq).Trim(), value = line.Substring(eq + 1).Trim();
+                if (key == "prefs") s.PrefsPath = value;
+                else if (key == "server-port") s.ServerPort = int.Parse(value);
+                else if (key == "server-settings") s.ServerSettingsFile = value;
+            }
+            return s;
+        }
+
+        public static string FindRepository()
+        {
+            foreach (string start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
+                for (string dir = Path.GetFullPath(start); dir != null; dir = Path.GetDirectoryName(dir))
+                    if (File.Exists(Path.Combine(dir, "src", "Assembly-CSharp.csproj"))) return dir;
+            throw new InvalidOperationException("The game's src/ folder was not found above " + AppContext.BaseDirectory);
+        }
+    }
+}

@@ -1,0 +1,59 @@
+// Stand-in for AwesomeEngine's GUI manager: the GUI camera and layer, and the input that reaches GUI components
+// (a host tap or hold on a component, by the start's commands).
+using System.Collections.Generic;
+using AwesomeEngine.Core.Managers;
+using AwesomeEngine.Gui.Components;
+using UnityEngine;
+
+namespace AwesomeEngine.Gui
+{
+    public class GuiManager : Manager<GuiManager>
+    {
+        public UnityEngine.Camera GuiCamera;
+        public int GuiLayer;
+        public bool IsGuiEnabled = true;
+
+        public event System.Action OnClickedNothing;
+
+        private readonly List<GuiComponent> held = new List<GuiComponent>();
+
+        /// <summary>Host: taps the component (press and release over it).</summary>
+        public void Tap(GuiComponent component)
+        {
+            Vector3 position = ScreenPositionOf(component);
+            component.PressDown(position);
+            component.UpdatePressedDown(position);
+            component.PressUp(position, true);
+        }
+
+        /// <summary>Host: presses the component and keeps it pressed until Release.</summary>
+        public void Hold(GuiComponent component)
+        {
+            Vector3 position = ScreenPositionOf(component);
+            component.PressDown(position);
+            component.UpdatePressedDown(position);
+            held.Add(component);
+        }
+
+        /// <summary>Host: releases every held component.</summary>
+        public void Release()
+        {
+            foreach (GuiComponent component in held.ToArray())
+                if (component != null) component.PressUp(ScreenPositionOf(component), true);
+            held.Clear();
+        }
+
+        public Vector3 ScreenPositionOf(GuiComponent component)
+        {
+            Vector3 center = component.Bounds.center;
+            return GuiCamera != null ? GuiCamera.WorldToScreenPoint(center) : center;
+        }
+
+        protected override void UpdateManager()
+        {
+            held.RemoveAll(c => c == null || !c.gameObject.activeInHierarchy);
+            foreach (GuiComponent component in held.ToArray())
+                component.UpdatePressedDown(ScreenPositionOf(component));
+        }
+    }
+}

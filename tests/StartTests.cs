@@ -1,0 +1,81 @@
+using System.Linq;
+using Xunit;
+
+namespace DerbyTests
+{
+    /// <summary>J1 boot, J2 startup message, J3 main menu.</summary>
+    public class StartTests
+    {
+        [Fact]
+        public void BootsToTheMainMenuWithThePlayersProfile()
+        {
+            using (TestGame game = new TestGame())
+            {
+                string screen = game.Run("show");
+                Assert.Contains("scene: MainMenu", screen);
+                Assert.Contains("menu: OcMainMenu", screen);
+                Assert.Contains("ButtonStart", screen);
+                Assert.Contains("ButtonGarage", screen);
+                Assert.Contains("TextXP=\"1\" TextCoins=\"1000\" TextVC=\"0\"", screen);
+                Assert.Contains("TextVersion=\"v 1.0.0\"", screen);
+                Assert.Equal(1, game.PrefInt("sf.bootcnt"));
+                Assert.NotEqual(string.Empty, game.PrefString("sf.uid"));
+                Assert.Equal(1, game.Server.Hits["/"]);
+                Assert.Empty(game.Exceptions);
+            }
+        }
+
+        [Fact]
+        public void OnlineSettingsAreKeptAndServeWhenTheServerIsDown()
+        {
+            TestGame game = new TestGame("url_multiplayer=http://multiplayer.test/");
+            Assert.Contains("ButtonMultiplayer", game.Run("show"));
+            Assert.Contains("url_multiplayer", game.PrefString("sf.onlinesettings"));
+
+            game = game.Restart(serverUp: false);
+            string screen = game.Run("click ButtonMultiplayer");
+            Assert.Contains("opened: http://multiplayer.test/", screen);
+            Assert.Equal(2, game.PrefInt("sf.bootcnt"));
+            game.Dispose();
+        }
+
+        [Fact]
+        public void NoMultiplayerButtonWithoutItsUrl()
+        {
+            using (TestGame game = new TestGame())
+                Assert.DoesNotContain("ButtonMultiplayer", game.Run("show"));
+        }
+
+        [Fact]
+        public void AStartupMessageIsConfirmedBeforeTheMainMenu()
+        {
+            using (TestGame game = new TestGame("cx_msg_text=Terms changed\ncx_msg_moreurl=http://terms.test/"))
+            {
+                string screen = game.Run("show");
+                Assert.Contains("menu: StartupMessageMenu", screen);
+                Assert.Contains("Terms changed", screen);
+                Assert.Contains("opened: http://terms.test/", game.Run("click ButtonMoreInfo"));
+
+                screen = game.Run("click ButtonOK");
+                Assert.Contains("scene: MainMenu", screen);
+                Assert.Equal(1, game.PrefInt("STARTUP_MESSAGE_CONFIRM_COUNT"));
+            }
+        }
+
+        [Fact]
+        public void EscapeOnTheMainMenuQuitsAfterTheQuitAd()
+        {
+            TestGame game = new TestGame();
+            game.Run("click ButtonOK");
+            game = game.Restart();
+            Assert.DoesNotContain("MessageBox", game.Run("show"));
+
+            string screen = game.Run("key Escape");
+            Assert.DoesNotContain("quit", screen);
+            Assert.Contains("quit", game.Run("wait 2"));
+            object ads = game.Type("AppLift.AppBrain").GetMethod("GetAds").Invoke(null, null);
+            Assert.Equal(1, (int)ads.GetType().GetProperty("InterstitialsShown").GetValue(ads));
+            game.Dispose();
+        }
+    }
+}

@@ -1,0 +1,82 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.Loader;
+using Server;
+
+namespace DerbyTests
+{
+    /// <summary>
+    /// A run of the game as the start does it, in a load context of its own (so the game's static state is new),
+    /// with its own PlayerPrefs file and the servers' stand-in serving the given settings.
+    /// </summary>
+    public sealed class TestGame : IDisposable
+    {
+        private static readonly string[] own = { "Start", "Assembly-CSharp", "UnityEngine", "AwesomeEngine", "Sdk", "Server" };
+        private readonly GameContext context = new GameContext();
+        private readonly dynamic game;
+
+        public MakerServer Server { get; private set; }
+        public string Dir { get; private set; }
+
+        /// <summary>Boots the game. Settings are the server's key=value lines; serverUp false leaves nothing listening.</summary>
+        public TestGame(string settings = "", bool serverUp = true, string dir = null)
+        {
+            Dir = dir ?? Directory.CreateTempSubdirectory("derby").FullName;
+            string settingsFile = Path.Combine(Dir, "server-settings.txt");
+            File.WriteAllText(settingsFile, settings);
+            Server = new MakerServer();
+            Server.Start(0, settingsFile);
+            int port = Server.Port;
+            if (!serverUp) Server.Stop();
+
+            Type settingsType = Type("DerbyStart.Settings");
+            dynamic hostSettings = settingsType.GetMethod("Load").Invoke(null, new object[] { null });
+            hostSettings.PrefsPath = Path.Combine(Dir, "playerprefs.txt");
+            hostSettings.ServerPort = port;
+            game = Activator.CreateInstance(Type("DerbyStart.Game"), new object[] { hostSettings });
+            game.Boot();
+        }
+
+        /// <summary>The next run on the same device: the same PlayerPrefs file.</summary>
+        public TestGame Restart(string settings = "", bool serverUp = true)
+        {
+            Dispose();
+            return new TestGame(settings, serverUp, Dir);
+        }
+
+        public Type Type(string name)
+        {
+            foreach (string assembly in own)
+            {
+                Type t = context.LoadFromAssemblyName(new AssemblyName(assembly)).GetType(name);
+                if (t != null) return t;
+            }
+            throw new ArgumentException(name);
+        }
+
+        /// <summary>Runs a command, as typed into the start; returns the screen it prints.</summary>
+        public string Run(string command) { return game.Execute(command); }
+
+        public int PrefInt(string key) { return (int)Type("UnityEngine.PlayerPrefs").GetMethod("GetInt", new[] { typeof(string) }).Invoke(null, new object[] { key }); }
+        public string PrefString(string key) { return (string)Type("UnityEngine.PlayerPrefs").GetMethod("GetString", new[] { typeof(string) }).Invoke(null, new object[] { key }); }
+
+        /// <summary>What the game threw inside the loop (Unity logs it and goes on).</summary>
+        public IList<Exception> Exceptions
+        {
+            get { return (IList<Exception>)Type("UnityEngine.Internal.Engine").GetField("Exceptions").GetValue(null); }
+        }
+
+        public void Dispose() { Server.Stop(); }
+
+        private sealed class GameContext : AssemblyLoadContext
+        {
+            protected override Assembly Load(AssemblyName name)
+            {
+                string path = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
+                return Array.IndexOf(own, name.Name) >= 0 && File.Exists(path) ? LoadFromAssemblyPath(path) : null;
+            }
+        }
+    }
+}
