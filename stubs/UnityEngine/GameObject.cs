@@ -47,6 +47,7 @@ namespace UnityEngine
             }
         }
         public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
+        public Renderer renderer { get { return GetComponent<Renderer>(); } }
 
         public void SetActive(bool value)
         {
