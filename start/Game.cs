@@ -59,7 +59,7 @@ namespace DerbyStart
                 switch (words[0])
                 {
                     case "show": break;
-                    case "click": Click(Arg(words, 1)); break;
+                    case "click": Arg(words, 1); Click(string.Join(" ", words.Skip(1))); break;
                     case "hold": Hold(Arg(words, 1), Seconds(Arg(words, 2))); break;
                     case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), Arg(words, 1), true)); Engine.Run(SettleSeconds); break;
                     case "wait": Engine.Run(Seconds(Arg(words, 1))); break;
@@ -111,7 +111,7 @@ namespace DerbyStart
         {
             if (GUI.Drawn.Contains("[" + name + "]"))
                 GUI.Click(name);
-            else
+            else if (!Guard(() => EtceteraAndroid.PressAlertButton(name)))
             {
                 GuiComponent target = Find(name);
                 Guard(() => Manager<GuiManager>.Instance.Tap(target));
@@ -132,14 +132,20 @@ namespace DerbyStart
         /// <summary>Input reaches the game inside Unity's loop, which logs what the game throws and goes on.</summary>
         private static void Guard(Action input)
         {
+            Guard(() => { input(); return true; });
+        }
+
+        private static bool Guard(Func<bool> input)
+        {
             try
             {
-                input();
+                return input();
             }
             catch (Exception e)
             {
                 Engine.Exceptions.Add(e);
                 Debug.LogException(e);
+                return true;
             }
         }
 
@@ -186,6 +192,7 @@ namespace DerbyStart
                 sb.Append("hud texts: ").Append(Texts(hud.transform)).Append('\n');
             }
             if (GUI.Drawn.Count > 0) sb.Append("gui: ").Append(string.Join(" ", GUI.Drawn)).Append('\n');
+            if (EtceteraAndroid.Alert != null) sb.Append("alert: ").Append(string.Join(" | ", EtceteraAndroid.Alert)).Append('\n');
             foreach (string url in Engine.OpenedUrls) sb.Append("opened: ").Append(url).Append('\n');
             Engine.OpenedUrls.Clear();
             if (Engine.QuitRequested) sb.Append("quit\n");

@@ -15,14 +15,9 @@ namespace UnityEngine
 
         public static float time { get { return m_InFixedStep ? m_FixedTime : m_Time; } }
         public static float deltaTime { get { return m_InFixedStep ? fixedDeltaTime : m_DeltaTime; } }
-        public static float smoothDeltaTime { get { return deltaTime; } }
         public static float unscaledDeltaTime { get { return m_UnscaledDeltaTime; } }
-        public static float unscaledTime { get { return m_UnscaledTime; } }
         public static float realtimeSinceStartup { get { return m_UnscaledTime; } }
-        public static float fixedTime { get { return m_FixedTime; } }
         public static float fixedDeltaTime { get; set; } = Engine.FrameTime;
-        public static float maximumDeltaTime { get; set; } = 0.333f;
-        public static float timeSinceLevelLoad { get { return m_Time - m_LevelLoadTime; } }
         public static int frameCount { get; private set; }
         public static float timeScale { get { return m_TimeScale; } set { m_TimeScale = Mathf.Max(0f, value); } }
 
@@ -44,7 +39,6 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, WP8Player = 20, MetroPlayerX86 = 18 }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
     public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
 
@@ -54,22 +48,13 @@ namespace UnityEngine
 
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isMobilePlatform { get { return true; } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
-        public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static string loadedLevelName { get { return m_LoadedLevelName; } }
         public static int loadedLevel { get { return Engine.SceneOrder.IndexOf(m_LoadedLevelName); } }
-        public static int levelCount { get { return Engine.SceneOrder.Count; } }
-        public static string persistentDataPath { get { return Path.GetTempPath(); } }
-        public static string dataPath { get { return AppContext.BaseDirectory; } }
 
         public static void LoadLevel(string name) { Engine.LoadLevel(name, false); }
         public static void LoadLevel(int index) { Engine.LoadLevel(Engine.SceneOrder[index], false); }
-        public static void LoadLevelAdditive(string name) { Engine.LoadLevel(name, true); }
-        public static AsyncOperation LoadLevelAsync(string name) { return Engine.LoadLevel(name, false); }
         public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Engine.LoadLevel(name, true); }
 
         public static void Quit()
@@ -93,7 +78,6 @@ namespace UnityEngine
     {
         public static int width { get; set; } = 1280;
         public static int height { get; set; } = 720;
-        public static float dpi { get { return 320f; } }
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
     }
 
@@ -106,7 +90,6 @@ namespace UnityEngine
 
     public static partial class Debug
     {
-        public static bool isDebugBuild { get { return true; } }
         private static void Write(string level, object message) { if (Engine.Log != null) Engine.Log.WriteLine(level + message); }
         public static void Log(object message) { Write("", message); }
         public static void Log(object message, Object context) { Write("", message); }
@@ -115,7 +98,6 @@ namespace UnityEngine
         public static void LogError(object message) { Write("Error: ", message); }
         public static void LogError(object message, Object context) { Write("Error: ", message); }
         public static void LogException(Exception e) { Write("Exception: ", e); }
-        public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
         public static void DrawRay(Vector3 start, Vector3 dir) { }
@@ -132,9 +114,6 @@ namespace UnityEngine
         public static float value { get { return (float)random.NextDouble(); } }
         public static float Range(float min, float max) { return min + (max - min) * (float)random.NextDouble(); }
         public static int Range(int min, int max) { return max <= min ? min : random.Next(min, max); }
-        public static Vector3 insideUnitSphere { get { Vector3 v; do v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1f); return v; } }
-        public static Vector2 insideUnitCircle { get { Vector2 v; do v = new Vector2(Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1f); return v; } }
-        public static Vector3 onUnitSphere { get { Vector3 v; do v = insideUnitSphere; while (v.sqrMagnitude < 1E-4f); return v.normalized; } }
         public static Quaternion rotation { get { return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f)); } }
     }
 
@@ -168,7 +147,6 @@ namespace UnityEngine
 
         public static T Load<T>(string path) where T : Object { return Load(path) as T; }
         public static Object Load(string path, Type type) { Object o = Load(path); return type.IsInstanceOfType(o) ? o : null; }
-        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { m_IsDone = true }; }
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }

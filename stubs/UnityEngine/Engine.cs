@@ -19,7 +19,6 @@ namespace UnityEngine.Internal
         private static readonly List<KeyValuePair<Object, float>> pendingDestroys = new List<KeyValuePair<Object, float>>();
         private static readonly List<KeyValuePair<string, AsyncOperation>> pendingLoads = new List<KeyValuePair<string, AsyncOperation>>();
         private static readonly Dictionary<string, MethodInfo[]> methodCache = new Dictionary<string, MethodInfo[]>();
-        private static readonly List<Action> fixedStepActions = new List<Action>();
 
         /// <summary>Scene builders by scene name; Application.LoadLevel builds the scene of that name.</summary>
         public static readonly Dictionary<string, Action> Scenes = new Dictionary<string, Action>();
@@ -55,7 +54,6 @@ namespace UnityEngine.Internal
                 RunStarts();
                 ForEachActive("FixedUpdate");
                 Physics.Step(Time.fixedDeltaTime);
-                foreach (Action step in fixedStepActions.ToArray()) step();
                 ResumeCoroutines(typeof(WaitForFixedUpdate));
                 Time.m_InFixedStep = false;
             }
@@ -79,9 +77,6 @@ namespace UnityEngine.Internal
             int frames = Mathf.Max(1, Mathf.RoundToInt(seconds / FrameTime));
             for (int i = 0; i < frames && !QuitRequested; i++) Frame();
         }
-
-        /// <summary>Registers work the physics stand-ins do each fixed step.</summary>
-        public static void OnFixedStep(Action step) { if (!fixedStepActions.Contains(step)) fixedStepActions.Add(step); }
 
         /// <summary>Destroys every object and clears the loop, for a new run in the same process.</summary>
         public static void Reset()
@@ -388,12 +383,12 @@ namespace UnityEngine.Internal
         {
             public MonoBehaviour Owner;
             public string Method;
-            public float Time, Rate;
+            public float Time;
         }
 
-        internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float rate)
+        internal static void AddInvoke(MonoBehaviour owner, string method, float delay)
         {
-            invokes.Add(new InvokeEntry { Owner = owner, Method = method, Time = Time.time + delay, Rate = rate });
+            invokes.Add(new InvokeEntry { Owner = owner, Method = method, Time = Time.time + delay });
         }
 
         internal static void CancelInvoke(MonoBehaviour owner, string method)
@@ -412,7 +407,7 @@ namespace UnityEngine.Internal
             {
                 if (!invokes.Contains(entry) || entry.Time > Time.time + 1E-5f) continue;
                 if (entry.Owner.m_Destroyed) { invokes.Remove(entry); continue; }
-                if (entry.Rate > 0f) entry.Time += entry.Rate; else invokes.Remove(entry);
+                invokes.Remove(entry);
                 if (entry.Owner.isActiveAndEnabled) Call(entry.Owner, entry.Method, null);
             }
         }

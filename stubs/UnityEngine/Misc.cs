@@ -10,8 +10,6 @@ namespace UnityEngine
     public partial class AudioClip : Object
     {
         public float length { get; set; }
-        public int samples { get; set; }
-        public int frequency { get; set; } = 44100;
     }
 
     public partial class AudioSource : Behaviour
@@ -21,26 +19,18 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         public float time { get; set; }
         public float minDistance { get; set; } = 1f;
         public float maxDistance { get; set; } = 500f;
-        public float dopplerLevel { get; set; } = 1f;
-        public float spatialBlend { get; set; }
         public int priority { get; set; } = 128;
-        public bool ignoreListenerVolume { get; set; }
-        public bool ignoreListenerPause { get; set; }
         public bool isPlaying { get { return playing && isActiveAndEnabled; } }
         public void Play() { playing = true; }
         public void Play(ulong delay) { Play(); }
-        public void PlayDelayed(float delay) { Play(); }
         public void Stop() { playing = false; }
         public void Pause() { playing = false; }
-        public void UnPause() { playing = true; }
         public void PlayOneShot(AudioClip clip) { }
         public void PlayOneShot(AudioClip clip, float volumeScale) { }
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume = 1f) { }
     }
 
     public partial class AudioListener : Behaviour
@@ -57,7 +47,6 @@ namespace UnityEngine
         public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
     }
 
-    public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
 
     /// <summary>Hermite curve through its keys, as Unity evaluates it; clamped outside them.</summary>
     [Serializable]
@@ -68,16 +57,6 @@ namespace UnityEngine
         public AnimationCurve() : this(new Keyframe[0]) { }
         public int length { get { return keys.Length; } }
         public Keyframe this[int index] { get { return keys[index]; } }
-        public WrapMode preWrapMode { get; set; }
-        public WrapMode postWrapMode { get; set; }
-
-        public int AddKey(float time, float value)
-        {
-            List<Keyframe> list = keys.ToList();
-            list.Add(new Keyframe(time, value));
-            keys = list.OrderBy(k => k.time).ToArray();
-            return Array.FindIndex(keys, k => k.time == time);
-        }
 
         public float Evaluate(float time)
         {
@@ -93,51 +72,19 @@ namespace UnityEngine
                 + (-2f * t3 + 3f * t2) * b.value + (t3 - t2) * b.inTangent * dt;
         }
 
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-        }
     }
 
     public partial class GUIStyleState
     {
         public Color textColor { get; set; } = Color.black;
-        public Texture2D background { get; set; }
     }
 
     [Serializable]
     public partial class GUIStyle
     {
-        public GUIStyle() { }
-        public GUIStyle(GUIStyle other) { if (other != null) { fontSize = other.fontSize; fontStyle = other.fontStyle; alignment = other.alignment; wordWrap = other.wordWrap; normal = other.normal; } }
         public GUIStyleState normal { get; set; } = new GUIStyleState();
         public int fontSize { get; set; }
         public FontStyle fontStyle { get; set; }
-        public TextAnchor alignment { get; set; }
-        public bool wordWrap { get; set; }
-        public bool richText { get; set; }
-        public Font font { get; set; }
-        public float CalcHeight(GUIContent content, float width) { return 20f; }
-        public Vector2 CalcSize(GUIContent content) { return new Vector2((content.text ?? string.Empty).Length * 8f, 20f); }
-    }
-
-    public partial class GUIContent
-    {
-        public string text;
-        public GUIContent(string text) { this.text = text; }
-    }
-
-    public partial class GUISkin : Object
-    {
-        public GUIStyle box { get; set; } = new GUIStyle();
-        public GUIStyle button { get; set; } = new GUIStyle();
-        public GUIStyle label { get; set; } = new GUIStyle();
     }
 
     public static partial class GUI
@@ -146,7 +93,6 @@ namespace UnityEngine
         private static List<string> drawing = new List<string>();
         /// <summary>Host: the texts of the buttons, labels and boxes drawn in the last frame.</summary>
         public static IReadOnlyList<string> Drawn { get; private set; } = new List<string>();
-        public static GUISkin skin { get; set; } = new GUISkin();
         public static Color color { get; set; } = Color.white;
         public static Color backgroundColor { get; set; } = Color.white;
         public static bool enabled { get; set; } = true;
@@ -168,13 +114,10 @@ namespace UnityEngine
         public static void Label(Rect position, string text, GUIStyle style) { drawing.Add(text); }
         public static void Box(Rect position, string text) { drawing.Add(text); }
         public static void Box(Rect position, string text, GUIStyle style) { drawing.Add(text); }
-        public static void DrawTexture(Rect position, Texture image) { }
     }
 
     public partial class GUIElement : Behaviour
     {
-        public bool HitTest(Vector3 screenPosition) { return GetScreenRect().Contains(screenPosition); }
-        public virtual Rect GetScreenRect() { return new Rect(0f, 0f, Screen.width, Screen.height); }
     }
 
     public partial class GUITexture : GUIElement
@@ -182,12 +125,6 @@ namespace UnityEngine
         public Texture texture { get; set; }
         public Color color { get; set; } = new Color(0.5f, 0.5f, 0.5f, 0.5f);
         public Rect pixelInset { get; set; }
-        public override Rect GetScreenRect()
-        {
-            Vector3 p = transform.position;
-            Rect r = pixelInset;
-            return new Rect(p.x * Screen.width + r.x, p.y * Screen.height + r.y, r.width, r.height);
-        }
     }
 
     /// <summary>Unity's Social API (Game Center on iOS): not signed in here.</summary>
@@ -204,7 +141,6 @@ namespace UnityEngine
         private static readonly ILocalUser user = new LocalUser();
         public static ILocalUser localUser { get { return user; } }
         public static void ReportScore(long score, string board, Action<bool> callback) { if (callback != null) callback(false); }
-        public static void ReportProgress(string achievementID, double progress, Action<bool> callback) { if (callback != null) callback(false); }
         public static void ShowLeaderboardUI() { }
         public static void ShowAchievementsUI() { }
     }

@@ -16,7 +16,6 @@ namespace UnityEngine
         private string m_Name = string.Empty;
         internal bool m_Destroyed;
 
-        public HideFlags hideFlags { get; set; }
 
         public string name
         {
@@ -27,7 +26,6 @@ namespace UnityEngine
         internal virtual string GetName() { return m_Name; }
         internal virtual void SetName(string value) { m_Name = value; }
 
-        public int GetInstanceID() { return instanceId; }
 
         internal static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.m_Destroyed; }
 
@@ -202,7 +200,4 @@ namespace UnityEngine
             return copy;
         }
     }
-
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 61 }
 }

@@ -8,82 +8,25 @@ using UnityEngine.Internal;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
     public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
-    public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic }
-    [Flags] public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126 }
 
     public partial class Rigidbody : Component
     {
         public Vector3 velocity { get; set; }
         public Vector3 angularVelocity { get; set; }
         public float mass { get; set; } = 1f;
-        public float drag { get; set; }
-        public float angularDrag { get; set; } = 0.05f;
         public bool isKinematic { get; set; }
         public bool useGravity { get; set; } = true;
-        public bool detectCollisions { get; set; } = true;
-        public float maxAngularVelocity { get; set; } = 7f;
         public Vector3 centerOfMass { get; set; }
-        public Vector3 worldCenterOfMass { get { return transform.TransformPoint(centerOfMass); } }
-        public RigidbodyInterpolation interpolation { get; set; }
-        public CollisionDetectionMode collisionDetectionMode { get; set; }
-        public RigidbodyConstraints constraints { get; set; }
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
         public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-        private bool sleeping;
-
-        public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
-        public void AddForce(Vector3 force, ForceMode mode)
-        {
-            if (isKinematic) return;
-            sleeping = false;
-            switch (mode)
-            {
-                case ForceMode.Force: velocity += force / mass * Time.fixedDeltaTime; break;
-                case ForceMode.Acceleration: velocity += force * Time.fixedDeltaTime; break;
-                case ForceMode.Impulse: velocity += force / mass; break;
-                default: velocity += force; break;
-            }
-        }
-        public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z)); }
-        public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) { AddForce(transform.TransformDirection(force), mode); }
-        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force) { AddForce(force, mode); }
-        public void AddExplosionForce(float force, Vector3 position, float radius, float upwardsModifier = 0f, ForceMode mode = ForceMode.Force)
-        {
-            Vector3 d = transform.position - position;
-            if (d.magnitude <= radius) AddForce(d.normalized * force * (1f - d.magnitude / radius), mode);
-        }
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
-        {
-            if (isKinematic) return;
-            angularVelocity += mode == ForceMode.Impulse || mode == ForceMode.VelocityChange ? torque / (mode == ForceMode.Impulse ? mass : 1f) : torque / mass * Time.fixedDeltaTime;
-        }
-        public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { AddTorque(transform.TransformDirection(torque), mode); }
-        public Vector3 GetPointVelocity(Vector3 worldPoint) { return velocity + Vector3.Cross(angularVelocity, worldPoint - worldCenterOfMass); }
-        public Vector3 GetRelativePointVelocity(Vector3 relativePoint) { return GetPointVelocity(transform.TransformPoint(relativePoint)); }
-        public void MovePosition(Vector3 p) { transform.position = p; }
-        public void MoveRotation(Quaternion r) { transform.rotation = r; }
-        public void Sleep() { sleeping = true; velocity = Vector3.zero; angularVelocity = Vector3.zero; }
-        public void WakeUp() { sleeping = false; }
-        public bool IsSleeping() { return sleeping; }
 
         internal void Integrate(float dt)
         {
-            if (isKinematic || sleeping) return;
-            if (drag > 0f) velocity *= Mathf.Clamp01(1f - drag * dt);
-            if (angularDrag > 0f) angularVelocity *= Mathf.Clamp01(1f - angularDrag * dt);
+            if (isKinematic) return;
             if (velocity != Vector3.zero) transform.position += velocity * dt;
             float w = angularVelocity.magnitude;
             if (w > 1E-5f) transform.rotation = Quaternion.AngleAxis(w * Mathf.Rad2Deg * dt, angularVelocity / w) * transform.rotation;
         }
-    }
-
-    public partial class PhysicMaterial : Object
-    {
-        public float dynamicFriction { get; set; } = 0.6f;
-        public float staticFriction { get; set; } = 0.6f;
-        public float bounciness { get; set; }
     }
 
     public partial class Collider : Component
@@ -91,8 +34,6 @@ namespace UnityEngine
         private bool m_Enabled = true;
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
         public bool isTrigger { get; set; }
-        public PhysicMaterial material { get; set; }
-        public PhysicMaterial sharedMaterial { get; set; }
         public Rigidbody attachedRigidbody { get { return m_GameObject.GetComponentInParent<Rigidbody>(); } }
         public virtual Bounds bounds { get { return WorldBounds(Vector3.zero, Vector3.one); } }
 
@@ -105,12 +46,6 @@ namespace UnityEngine
                 b.Encapsulate(transform.TransformPoint(center + Vector3.Scale(corner, size)));
             }
             return b;
-        }
-
-        public Vector3 ClosestPointOnBounds(Vector3 position)
-        {
-            Bounds b = bounds;
-            return Vector3.Max(b.min, Vector3.Min(b.max, position));
         }
 
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
@@ -130,36 +65,6 @@ namespace UnityEngine
         public override Bounds bounds { get { return WorldBounds(center, size); } }
     }
 
-    public partial class SphereCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-        public override Bounds bounds { get { return WorldBounds(center, Vector3.one * radius * 2f); } }
-    }
-
-    public partial class CapsuleCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-        public float height { get; set; } = 2f;
-        public override Bounds bounds { get { return WorldBounds(center, new Vector3(radius * 2f, height, radius * 2f)); } }
-    }
-
-    public partial class MeshCollider : Collider
-    {
-        public Mesh sharedMesh { get; set; }
-        public bool convex { get; set; }
-    }
-
-    public struct WheelFrictionCurve
-    {
-        public float extremumSlip { get; set; }
-        public float extremumValue { get; set; }
-        public float asymptoteSlip { get; set; }
-        public float asymptoteValue { get; set; }
-        public float stiffness { get; set; }
-    }
-
     public struct WheelHit
     {
         public Collider collider { get; set; }
@@ -168,29 +73,12 @@ namespace UnityEngine
         public Vector3 forwardDir { get; set; }
         public Vector3 sidewaysDir { get; set; }
         public float force { get; set; }
-        public float forwardSlip { get; set; }
-        public float sidewaysSlip { get; set; }
-    }
-
-    public struct JointSpring
-    {
-        public float spring, damper, targetPosition;
     }
 
     public struct JointLimits
     {
         public float min { get; set; }
         public float max { get; set; }
-        public float bounciness { get; set; }
-        public float minBounce { get; set; }
-        public float maxBounce { get; set; }
-    }
-
-    public struct JointMotor
-    {
-        public float targetVelocity { get; set; }
-        public float force { get; set; }
-        public bool freeSpin { get; set; }
     }
 
     /// <summary>A wheel on the ground: it always touches it, and turns with the body's speed.</summary>
@@ -198,25 +86,11 @@ namespace UnityEngine
     {
         public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
-        public float suspensionDistance { get; set; } = 0.3f;
-        public JointSpring suspensionSpring { get; set; }
         public float mass { get; set; } = 1f;
         public float motorTorque { get; set; }
         public float brakeTorque { get; set; }
         public float steerAngle { get; set; }
-        public WheelFrictionCurve forwardFriction { get; set; }
-        public WheelFrictionCurve sidewaysFriction { get; set; }
         public bool isGrounded { get { return enabled && gameObject.activeInHierarchy; } }
-        public float rpm
-        {
-            get
-            {
-                Rigidbody body = attachedRigidbody;
-                if (body == null || radius <= 0f) return 0f;
-                float forwardSpeed = Vector3.Dot(body.velocity, transform.forward);
-                return forwardSpeed / (2f * Mathf.PI * radius) * 60f;
-            }
-        }
         public override Bounds bounds { get { return WorldBounds(center, Vector3.one * radius * 2f); } }
 
         public bool GetGroundHit(out WheelHit hit)
@@ -237,22 +111,14 @@ namespace UnityEngine
         public Rigidbody connectedBody { get; set; }
         public Vector3 anchor { get; set; }
         public Vector3 axis { get; set; } = Vector3.right;
-        public Vector3 connectedAnchor { get; set; }
         public float breakForce { get; set; } = float.PositiveInfinity;
         public float breakTorque { get; set; } = float.PositiveInfinity;
-        public bool enableCollision { get; set; }
     }
 
     public partial class HingeJoint : Joint
     {
         public JointLimits limits { get; set; }
         public bool useLimits { get; set; }
-        public JointSpring spring { get; set; }
-        public bool useSpring { get; set; }
-        public JointMotor motor { get; set; }
-        public bool useMotor { get; set; }
-        public float angle { get { return 0f; } }
-        public float velocity { get { return 0f; } }
     }
 
     public partial class FixedJoint : Joint { }
@@ -309,23 +175,12 @@ namespace UnityEngine
             return names.Count - 1;
         }
 
-        public static string LayerToName(int layer) { return layer >= 0 && layer < names.Count ? names[layer] : string.Empty; }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) mask |= 1 << l; }
-            return mask;
-        }
     }
 
     public static partial class Physics
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
-        public const int AllLayers = -1;
-        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
         private static readonly List<Action> pending = new List<Action>();
-        private static readonly HashSet<long> ignoredLayers = new HashSet<long>();
 
         /// <summary>Host: a collision between two colliders, delivered to both at the next fixed step.</summary>
         public static void Collide(Collider a, Collider b, Vector3 relativeVelocity)
@@ -383,13 +238,6 @@ namespace UnityEngine
 
         internal static void Reset() { pending.Clear(); }
 
-        public static void IgnoreCollision(Collider a, Collider b, bool ignore = true) { }
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-        {
-            long key = Math.Min(layer1, layer2) * 64L + Math.Max(layer1, layer2);
-            if (ignore) ignoredLayers.Add(key); else ignoredLayers.Remove(key);
-        }
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return ignoredLayers.Contains(Math.Min(layer1, layer2) * 64L + Math.Max(layer1, layer2)); }
 
         public static bool Raycast(Vector3 origin, Vector3 direction) { RaycastHit h; return Raycast(origin, direction, out h, float.PositiveInfinity, DefaultRaycastLayers); }
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) { RaycastHit h; return Raycast(origin, direction, out h, maxDistance, DefaultRaycastLayers); }
@@ -425,14 +273,5 @@ namespace UnityEngine
             return hits.OrderBy(h => h.distance).ToArray();
         }
 
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
-        {
-            Bounds sphere = new Bounds(position, Vector3.one * radius * 2f);
-            List<Collider> found = new List<Collider>();
-            foreach (GameObject go in Engine.Objects.ToArray())
-                if (go.activeInHierarchy && (layerMask & (1 << go.layer)) != 0)
-                    found.AddRange(go.GetComponents<Collider>().Where(c => c.enabled && c.bounds.Intersects(sphere)));
-            return found.ToArray();
-        }
     }
 }

@@ -11,19 +11,13 @@ namespace UnityEngine
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public FilterMode filterMode { get; set; }
-        public TextureWrapMode wrapMode { get; set; }
     }
 
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
     public partial class Texture2D : Texture
     {
         private Color[] pixels;
         public Texture2D(int width, int height) { this.width = width; this.height = height; pixels = new Color[width * height]; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
 
         /// <summary>Reads the size of a PNG or GIF image.</summary>
         public bool LoadImage(byte[] data)
@@ -44,10 +38,6 @@ namespace UnityEngine
             return true;
         }
 
-        public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
-        public Color GetPixel(int x, int y) { return x >= 0 && y >= 0 && x < width && y < height ? pixels[y * width + x] : Color.clear; }
-        public void SetPixels(Color[] colors) { pixels = (Color[])colors.Clone(); }
-        public Color[] GetPixels() { return (Color[])pixels.Clone(); }
         public void Apply() { }
     }
 
@@ -64,52 +54,22 @@ namespace UnityEngine
         public Shader shader { get; set; }
         public Color color { get; set; } = Color.white;
         public Texture mainTexture { get; set; }
-        public Vector2 mainTextureOffset { get; set; }
-        public Vector2 mainTextureScale { get; set; } = Vector2.one;
-        public int renderQueue { get; set; }
-        public void SetColor(string name, Color c) { if (name == "_Color") color = c; else properties[name] = c; }
         public Color GetColor(string name) { object v; return name == "_Color" ? color : properties.TryGetValue(name, out v) ? (Color)v : Color.clear; }
         public void SetFloat(string name, float f) { properties[name] = f; }
         public float GetFloat(string name) { object v; return properties.TryGetValue(name, out v) ? (float)v : 0f; }
-        public void SetTexture(string name, Texture t) { if (name == "_MainTex") mainTexture = t; else properties[name] = t; }
-        public Texture GetTexture(string name) { object v; return name == "_MainTex" ? mainTexture : properties.TryGetValue(name, out v) ? (Texture)v : null; }
-        public bool HasProperty(string name) { return true; }
-    }
-
-    public partial class Mesh : Object
-    {
-        public Vector3[] vertices { get; set; } = new Vector3[0];
-        public int[] triangles { get; set; } = new int[0];
-        public Bounds bounds { get; set; } = new Bounds(Vector3.zero, Vector3.one);
-        public void RecalculateBounds() { }
-    }
-
-    public partial class MeshFilter : Component
-    {
-        public Mesh mesh { get; set; }
-        public Mesh sharedMesh { get { return mesh; } set { mesh = value; } }
     }
 
     public partial class Renderer : Component
     {
-        private Material[] m_Materials = { new Material((Shader)null) };
+        private Material m_Material = new Material((Shader)null);
         public bool enabled { get; set; } = true;
-        public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
-        public Material material { get { return m_Materials.Length > 0 ? m_Materials[0] : null; } set { m_Materials = new[] { value }; } }
-        public Material sharedMaterial { get { return material; } set { material = value; } }
-        public Material[] materials { get { return m_Materials; } set { m_Materials = value ?? new Material[0]; } }
-        public Material[] sharedMaterials { get { return materials; } set { materials = value; } }
+        public Material material { get { return m_Material; } set { m_Material = value; } }
         public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
         public int lightmapIndex { get; set; } = -1;
-        public Vector4 lightmapScaleOffset { get; set; }
-        public bool castShadows { get; set; }
-        public bool receiveShadows { get; set; }
     }
 
     public partial class MeshRenderer : Renderer { }
-    public partial class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh { get; set; } }
 
     public partial class Sprite : Object
     {
@@ -131,10 +91,8 @@ namespace UnityEngine
     }
 
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum TextAlignment { Left, Center, Right }
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
 
-    public partial class Font : Object { }
 
     [RequireComponent(typeof(MeshRenderer))]
     public partial class TextMesh : Component
@@ -144,13 +102,8 @@ namespace UnityEngine
         public float characterSize { get; set; } = 1f;
         public int fontSize { get; set; }
         public FontStyle fontStyle { get; set; }
-        public Font font { get; set; }
         public TextAnchor anchor { get; set; }
-        public TextAlignment alignment { get; set; }
         public float lineSpacing { get; set; } = 1f;
-        public float offsetZ { get; set; }
-        public float tabSize { get; set; } = 4f;
-        public bool richText { get; set; } = true;
     }
 
     public partial class Light : Behaviour
@@ -160,29 +113,23 @@ namespace UnityEngine
         public float range { get; set; } = 10f;
     }
 
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     public partial class Camera : Behaviour
     {
         public float fieldOfView { get; set; } = 60f;
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
-        public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
         public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public Color backgroundColor { get; set; } = Color.black;
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
         public Rect pixelRect { get { Rect r = rect; return new Rect(r.x * Screen.width, r.y * Screen.height, r.width * Screen.width, r.height * Screen.height); } }
-        public float pixelWidth { get { return pixelRect.width; } }
-        public float pixelHeight { get { return pixelRect.height; } }
         public float aspect { get { Rect r = pixelRect; return r.height > 0f ? r.width / r.height : 1f; } }
 
         /// <summary>The first enabled camera tagged "MainCamera".</summary>
         public static Camera main { get { return allCameras.FirstOrDefault(c => c.CompareTag("MainCamera")); } }
         public static Camera[] allCameras { get { return FindObjectsOfType<Camera>().Where(c => c.enabled).OrderBy(c => c.depth).ToArray(); } }
-        public static int allCamerasCount { get { return allCameras.Length; } }
 
         private float HalfHeightAt(float distance) { return orthographic ? orthographicSize : distance * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad); }
 
@@ -202,7 +149,6 @@ namespace UnityEngine
         }
 
         public Vector3 WorldToScreenPoint(Vector3 position) { return ViewportToScreenPoint(WorldToViewportPoint(position)); }
-        public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
         public Vector3 ViewportToScreenPoint(Vector3 p) { Rect r = pixelRect; return new Vector3(r.x + p.x * r.width, r.y + p.y * r.height, p.z); }
         public Vector3 ScreenToViewportPoint(Vector3 p) { Rect r = pixelRect; return new Vector3((p.x - r.x) / r.width, (p.y - r.y) / r.height, p.z); }
 
@@ -232,14 +178,7 @@ namespace UnityEngine
         public bool playOnAwake { get; set; } = true;
         public bool loop { get; set; } = true;
         public float duration { get; set; } = 5f;
-        public float emissionRate { get; set; } = 10f;
-        public bool enableEmission { get; set; } = true;
-        public Color startColor { get; set; } = Color.white;
-        public float startSize { get; set; } = 1f;
-        public float startSpeed { get; set; } = 5f;
-        public float startLifetime { get; set; } = 5f;
         public bool isPlaying { get { return playing; } }
-        public bool isStopped { get { return !playing; } }
         public int particleCount { get; private set; }
         public void Play() { playing = true; }
         public void Play(bool withChildren) { playing = true; }
@@ -247,7 +186,6 @@ namespace UnityEngine
         public void Stop(bool withChildren) { playing = false; }
         public void Pause() { playing = false; }
         public void Clear() { particleCount = 0; }
-        public void Emit(int count) { particleCount += count; }
     }
 
     public static partial class Gizmos
@@ -257,9 +195,7 @@ namespace UnityEngine
         public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawRay(Vector3 from, Vector3 direction) { }
         public static void DrawSphere(Vector3 center, float radius) { }
-        public static void DrawWireSphere(Vector3 center, float radius) { }
         public static void DrawCube(Vector3 center, Vector3 size) { }
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
-        public static void DrawIcon(Vector3 center, string name) { }
     }
 }

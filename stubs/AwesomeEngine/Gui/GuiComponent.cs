@@ -125,8 +125,6 @@ namespace AwesomeEngine.Gui.Components
 
         protected Vector3 GetTopRight() { Bounds b = Bounds; return new Vector3(b.max.x, b.max.y, b.center.z); }
         protected Vector3 GetBottomRight() { Bounds b = Bounds; return new Vector3(b.max.x, b.min.y, b.center.z); }
-        protected Vector3 GetTopLeft() { Bounds b = Bounds; return new Vector3(b.min.x, b.max.y, b.center.z); }
-        protected Vector3 GetBottomLeft() { Bounds b = Bounds; return new Vector3(b.min.x, b.min.y, b.center.z); }
     }
 
     /// <summary>A tappable component; held down it may click repeatedly.</summary>
