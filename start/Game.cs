@@ -29,6 +29,7 @@ namespace DerbyStart
             PlayerPrefs.FilePath = settings.PrefsPath;
             WWW.Redirects.Clear();
             WWW.Redirects[Sparrow.onlineSettingsUrl] = settings.ServerUrl;
+            WWW.Redirects["http://adserver.example/"] = settings.ServerUrl;
             Resources.Roots.Clear();
             Resources.Roots.AddRange(settings.ResourceRoots);
             Scenes.Register();
