@@ -18,6 +18,7 @@ namespace DerbyTests
                 Assert.Contains("ButtonGarage", screen);
                 Assert.Contains("TextXP=\"1\" TextCoins=\"1000\" TextVC=\"0\"", screen);
                 Assert.Contains("TextVersion=\"v 1.0.0\"", screen);
+                Assert.DoesNotContain("ButtonMultiplayer", screen);
                 Assert.Equal(1, game.PrefInt("sf.bootcnt"));
                 Assert.NotEqual(string.Empty, game.PrefString("sf.uid"));
                 Assert.Equal(1, game.Server.Hits["/"]);
@@ -37,13 +38,6 @@ namespace DerbyTests
             Assert.Contains("opened: http://multiplayer.test/", screen);
             Assert.Equal(2, game.PrefInt("sf.bootcnt"));
             game.Dispose();
-        }
-
-        [Fact]
-        public void NoMultiplayerButtonWithoutItsUrl()
-        {
-            using (TestGame game = new TestGame())
-                Assert.DoesNotContain("ButtonMultiplayer", game.Run("show"));
         }
 
         [Fact]
