@@ -111,8 +111,7 @@ namespace DerbyStart
         {
             Gui();
             MenuManager menus = Root("Menus").AddComponent<MenuManager>();
-            StartupMessageMenu menu = Child<StartupMessageMenu>(menus.transform, "StartupMessageMenu");
-            menu.gameObject.SetActive(false);
+            Menu<StartupMessageMenu>(menus);
             Root("StartupMessageManager").AddComponent<StartupMessageManager>();
             Activate();
         }
@@ -133,30 +132,29 @@ namespace DerbyStart
         private static void BuildMainMenu()
         {
             Content.Load();
-            Func<string, GameObject> root = Root;
 
-            root("AwesomeCore").AddComponent<AwesomeCore>();
-            GameObject mainCamera = root("MainCamera");
+            Root("AwesomeCore").AddComponent<AwesomeCore>();
+            GameObject mainCamera = Root("MainCamera");
             mainCamera.tag = "MainCamera";
             mainCamera.AddComponent<Camera>();
             Gui();
-            root("AudioManager").AddComponent<AudioManager>();
-            root("InputManager").AddComponent<OcInputManager>();
+            Root("AudioManager").AddComponent<AudioManager>();
+            Root("InputManager").AddComponent<OcInputManager>();
 
-            ShopManager shop = root("ShopManager").AddComponent<ShopManager>();
+            ShopManager shop = Root("ShopManager").AddComponent<ShopManager>();
             shop.ProductDatabase = Content.CarProducts;
             shop.VirtualProductDatabase = Content.CurrencyPacks;
             Placeholders.Fill(shop, 1);
 
-            AdManager ads = root("AdManager").AddComponent<AdManager>();
+            AdManager ads = Root("AdManager").AddComponent<AdManager>();
             ads.AdMainMenu = Ad("AdMainMenu", "main", SfAd.AdType.Interstitial);
             ads.AdGameOver = Ad("AdGameOver", "gameover", SfAd.AdType.Interstitial);
             ads.AdMoreGames = Ad("AdMoreGames", "moregames", SfAd.AdType.MoreApps);
 
-            PlayerProfileManager profiles = root("PlayerProfileManager").AddComponent<PlayerProfileManager>();
+            PlayerProfileManager profiles = Root("PlayerProfileManager").AddComponent<PlayerProfileManager>();
             profiles.XPConfiguration = Content.XP();
 
-            GarageManager garage = root("GarageManager").AddComponent<GarageManager>();
+            GarageManager garage = Root("GarageManager").AddComponent<GarageManager>();
             garage.CarDatabase = Content.Cars;
             garage.CarUpgradeDatabase = Content.Upgrades;
             garage.CarBoostDatabase = Content.Boosts;
@@ -164,29 +162,29 @@ namespace DerbyStart
             Placeholders.Fill(garage, 2, "BuyCarMessageBoxContent", "TestCarPrefab");
             garage.TestCarPrefab = null;
 
-            root("MissionManager").AddComponent<OcMissionManager>();
+            Root("MissionManager").AddComponent<OcMissionManager>();
 
-            GameServiceManager services = root("GameServiceManager").AddComponent<GameServiceManager>();
+            GameServiceManager services = Root("GameServiceManager").AddComponent<GameServiceManager>();
             services.GameServices = new List<GameService> { Placeholders.Prefab<GooglePlayGameService>("GooglePlay") };
             Leaderboard endless = Child<Leaderboard>(services.transform, "ENDLESS_LEVEL_1");
             endless.LocalID = endless.GooglePlayRemoteID = "ENDLESS_LEVEL_1";
             services.Leaderboards = new[] { endless };
             services.GameServices[0].ScreenName = "Google Play Games";
 
-            SettingsManager settings = root("SettingsManager").AddComponent<SettingsManager>();
+            SettingsManager settings = Root("SettingsManager").AddComponent<SettingsManager>();
             Placeholders.Fill(settings, 1);
 
-            TutorialManager tutorial = root("TutorialManager").AddComponent<TutorialManager>();
+            TutorialManager tutorial = Root("TutorialManager").AddComponent<TutorialManager>();
             tutorial.PersistAcrossScenes = true;
             Placeholders.Fill(tutorial, 2, "ToolTipPrefab", "WelcomeMessageBox", "FinishedMessageBox", "ArrowPrefab");
             tutorial.WelcomeMessageBox.TextMessage.text = "Welcome to Demolition Derby!\n\nLet's start with the tutorial.";
             tutorial.FinishedMessageBox.TextMessage.text = "You have finished the tutorial.";
 
-            root("GameModeManager").AddComponent<GameModeManager>();
-            HudManager hud = root("HudManager").AddComponent<HudManager>();
+            Root("GameModeManager").AddComponent<GameModeManager>();
+            HudManager hud = Root("HudManager").AddComponent<HudManager>();
             hud.HudRoot = Placeholders.NewObject("Hud", hud.transform, false).transform;
 
-            OcMenuManager menus = root("Menus").AddComponent<OcMenuManager>();
+            OcMenuManager menus = Root("Menus").AddComponent<OcMenuManager>();
             Placeholders.Fill(menus, 2, "UpgradeInstallerNotifier");
             PlayerProfileBar bar = Child<PlayerProfileBar>(menus.transform, "PlayerProfileBar");
             OcMainMenu main = Menu<OcMainMenu>(menus, m => m.PlayerProfileBar = bar, "EndlessMission");
