@@ -59,9 +59,7 @@ namespace DerbyTests
         [Fact]
         public void EscapeOnTheMainMenuQuitsAfterTheQuitAd()
         {
-            TestGame game = new TestGame();
-            game.Run("click ButtonOK");
-            game = game.Restart();
+            TestGame game = TestGame.Returning();
             Assert.DoesNotContain("MessageBox", game.Run("show"));
 
             string screen = game.Run("key Escape");

@@ -39,6 +39,14 @@ namespace DerbyTests
             game.Boot();
         }
 
+        /// <summary>A player who has started the tutorial before, so it stays off (TUTORIAL_STARTED in the prefs file).</summary>
+        public static TestGame Returning(string settings = "")
+        {
+            string dir = Directory.CreateTempSubdirectory("derby").FullName;
+            File.WriteAllText(Path.Combine(dir, "playerprefs.txt"), "i\tTUTORIAL_STARTED\t1\n");
+            return new TestGame(settings, true, dir);
+        }
+
         /// <summary>The next run on the same device: the same PlayerPrefs file.</summary>
         public TestGame Restart(string settings = "", bool serverUp = true)
         {
