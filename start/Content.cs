@@ -18,7 +18,7 @@ namespace DerbyStart
     /// The game's content, as its asset files would hold it: cars, upgrades and skins, boosts, shop products and the
     /// XP curve. Made once per process; the assets outlive level loads.
     /// </summary>
-    public static class Content
+    public static partial class Content
     {
         public static CarDatabase Cars;
         public static CarUpgradeDatabase Upgrades;

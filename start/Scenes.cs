@@ -29,7 +29,7 @@ using MessageBox = RenviRel.Gui.MessageBox.MessageBox;
 namespace DerbyStart
 {
     /// <summary>The scenes the game loads, built as their scene files would hold them (art left blank).</summary>
-    public static class Scenes
+    public static partial class Scenes
     {
         public const string Boot = "Boot";
         public const string StartupMessage = "StartupMessage";
