@@ -30,6 +30,8 @@ namespace DerbyStart
             WWW.Redirects.Clear();
             WWW.Redirects[Sparrow.onlineSettingsUrl] = settings.ServerUrl;
             WWW.Redirects["http://adserver.example/"] = settings.ServerUrl;
+            FuseSDK.GameConfiguration.Clear();
+            foreach (KeyValuePair<string, string> p in Server.MakerServer.ReadSettings(settings.ServerSettingsFile)) FuseSDK.GameConfiguration[p.Key] = p.Value;
             Resources.Roots.Clear();
             Resources.Roots.AddRange(settings.ResourceRoots);
             Scenes.Register();
@@ -89,7 +91,7 @@ namespace DerbyStart
             return s;
         }
 
-        /// <summary>The visible GUI components: the menus' first (active menu on top), then the HUD's.</summary>
+        /// <summary>The visible GUI components that take taps (no disabled collider): the menus' first (active menu on top), then the HUD's.</summary>
         private static IEnumerable<GuiComponent> Visible<T>() where T : GuiComponent
         {
             List<T> found = new List<T>();
@@ -97,7 +99,7 @@ namespace DerbyStart
             if (Menus != null) found.AddRange(Menus.MenuTransform.GetComponentsInChildren<T>());
             HudManager hud = Manager<HudManager>.Instance;
             if (hud != null) found.AddRange(hud.GetComponentsInChildren<T>());
-            return found.Where(c => c.enabled).Distinct();
+            return found.Where(c => c.enabled && (c.collider == null || c.collider.enabled)).Distinct();
         }
 
         private static GuiComponent Find(string name)
@@ -185,6 +187,8 @@ namespace DerbyStart
                 Transform root = Menus.MenuTransform;
                 sb.Append("buttons: ").Append(string.Join(" ", Visible<Button>().Where(b => b.transform.IsChildOf(root)).Select(b => b.name))).Append('\n');
                 sb.Append("texts: ").Append(Texts(root)).Append('\n');
+                string sprites = string.Join(" ", root.GetComponentsInChildren<SpriteRenderer>().Where(r => r.enabled && r.sprite != null && r.transform.lossyScale != Vector3.zero).Select(r => r.name));
+                if (sprites.Length > 0) sb.Append("sprites: ").Append(sprites).Append('\n');
             }
             HudManager hud = Manager<HudManager>.Instance;
             if (hud != null && hud.gameObject.activeInHierarchy && hud.IsHudEnabled)

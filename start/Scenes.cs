@@ -186,7 +186,7 @@ namespace DerbyStart
 
             OcMenuManager menus = Root("Menus").AddComponent<OcMenuManager>();
             Placeholders.Fill(menus, 2, "UpgradeInstallerNotifier");
-            PlayerProfileBar bar = Child<PlayerProfileBar>(menus.transform, "PlayerProfileBar");
+            PlayerProfileBar bar = Child<PlayerProfileBar>(menus.MenuTransform, "PlayerProfileBar");
             OcMainMenu main = Menu<OcMainMenu>(menus, m => m.PlayerProfileBar = bar, "EndlessMission");
             Child<PlayerProfileBarSmall>(main.SmallPlayerProfileBarRoot, "PlayerProfileBarSmall");
             menus.StartMenu = main;
@@ -197,6 +197,7 @@ namespace DerbyStart
             Menu<BoostShopMenu>(menus);
             Menu<ShopMenu>(menus);
             Menu<QuickGameMenu>(menus);
+            MainMenuParts(main, settings);
 
             Activate();
         }

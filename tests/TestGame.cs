@@ -35,6 +35,7 @@ namespace DerbyTests
             dynamic hostSettings = settingsType.GetMethod("Load").Invoke(null, new object[] { null });
             hostSettings.PrefsPath = Path.Combine(Dir, "playerprefs.txt");
             hostSettings.ServerPort = port;
+            hostSettings.ServerSettingsFile = settingsFile;
             game = Activator.CreateInstance(Type("DerbyStart.Game"), new object[] { hostSettings });
             game.Boot();
         }

@@ -77,15 +77,23 @@ namespace Server
             }
         }
 
-        private XElement Settings()
+        /// <summary>The settings served: the key=value lines of the file.</summary>
+        public static Dictionary<string, string> ReadSettings(string file)
         {
-            Dictionary<string, string> props = new Dictionary<string, string> { { "sf-lsadserver", Url + "luna/sparrow/?" } };
-            if (settingsFile != null)
-                foreach (string line in File.ReadAllLines(settingsFile))
+            Dictionary<string, string> props = new Dictionary<string, string>();
+            if (file != null && File.Exists(file))
+                foreach (string line in File.ReadAllLines(file))
                 {
                     int eq = line.IndexOf('=');
                     if (eq > 0 && !line.StartsWith("#")) props[line.Substring(0, eq).Trim()] = line.Substring(eq + 1).Trim();
                 }
+            return props;
+        }
+
+        private XElement Settings()
+        {
+            Dictionary<string, string> props = new Dictionary<string, string> { { "sf-lsadserver", Url + "luna/sparrow/?" } };
+            foreach (KeyValuePair<string, string> p in ReadSettings(settingsFile)) props[p.Key] = p.Value;
             return new XElement("settings", new XElement("properties",
                 props.Select(p => new XElement("prop", new XAttribute("name", p.Key), new XAttribute("value", p.Value)))));
         }

@@ -103,10 +103,12 @@ namespace UnityEngine.Internal
             }
         }
 
+        /// <summary>A pass over the behaviours enabled when it begins: one enabled during the pass waits for the next
+        /// (as Unity's behaviour lists take in new members only between passes); one disabled during it is skipped.</summary>
         private static void ForEachActive(string method)
         {
-            foreach (MonoBehaviour b in Behaviours.ToArray())
-                if (b.m_Started && b.isActiveAndEnabled) Call(b, method, null);
+            foreach (MonoBehaviour b in Behaviours.Where(b => b.m_Started && b.isActiveAndEnabled).ToArray())
+                if (b.isActiveAndEnabled) Call(b, method, null);
         }
 
         internal static void Reconcile(GameObject root)
