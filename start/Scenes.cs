@@ -42,6 +42,7 @@ namespace DerbyStart
             Add(Boot, BuildBoot);
             Add(StartupMessage, BuildStartupMessage);
             Add(MainMenu, BuildMainMenu);
+            AddArenas();
         }
 
         private static void Add(string name, Action build)
@@ -128,8 +129,16 @@ namespace DerbyStart
             manager.GuiCamera = camera;
         }
 
-        /// <summary>The main menu: the core managers and every menu, the player's profile bar.</summary>
+        /// <summary>The main menu: the core managers and every menu, the player's profile bar, the race behind it.</summary>
         private static void BuildMainMenu()
+        {
+            Core();
+            MainMenuRace();
+            Activate();
+        }
+
+        /// <summary>The core managers and every menu, as the main menu and each arena hold them.</summary>
+        private static OcMenuManager Core()
         {
             Content.Load();
 
@@ -182,7 +191,7 @@ namespace DerbyStart
 
             Root("GameModeManager").AddComponent<GameModeManager>();
             HudManager hud = Root("HudManager").AddComponent<HudManager>();
-            hud.HudRoot = Placeholders.NewObject("Hud", hud.transform, false).transform;
+            hud.HudRoot = Hud(hud.transform);
 
             OcMenuManager menus = Root("Menus").AddComponent<OcMenuManager>();
             Placeholders.Fill(menus, 2, "UpgradeInstallerNotifier");
@@ -197,8 +206,7 @@ namespace DerbyStart
             Menu<BoostShopMenu>(menus);
             Menu<ShopMenu>(menus);
             Menu<QuickGameMenu>(menus);
-
-            Activate();
+            return menus;
         }
 
         private static T Menu<T>(MenuManager menus, params string[] prefabFields) where T : Menu
