@@ -50,9 +50,12 @@ namespace DerbyStart
             };
 
             Cars = ScriptableObject.CreateInstance<CarDatabase>();
-            Cars.Cars = new List<AdvancedCar> { Car("CAR_RUSTY", "Rusty", 1500f, 140f, 100f), Car("CAR_TANK", "Tank", 1800f, 120f, 160f) };
+            Cars.Cars = new List<AdvancedCar> { Car("CAR_RUSTY", "Rusty", 1500f, 140f, 100f), Car("CAR_TANK", "Tank", 1800f, 120f, 160f), Car("CAR_HORNET", "Hornet", 1600f, 160f, 90f) };
+            Cars.Cars[0].GetComponent<CarConfigurator>().UpgradeLevels = new UpgradeLevels { Engine = 3, Handling = 3, Brakes = 2, Armor = 3 };
+            Cars.Cars[1].GetComponent<CarConfigurator>().UpgradeLevels = new UpgradeLevels { Engine = 3, Handling = 2, Brakes = 3, Armor = 6 };
+            Cars.Cars[2].GetComponent<CarConfigurator>().UpgradeLevels = new UpgradeLevels { Engine = 5, Handling = 4, Brakes = 3, Armor = 2 };
             CarProducts = ScriptableObject.CreateInstance<ShopProductDatabase>();
-            CarProducts.Products = new List<ShopProduct> { Product<ShopProduct>("CAR_RUSTY", "Rusty", 0, 0), Product<ShopProduct>("CAR_TANK", "Tank", 15000, 250) };
+            CarProducts.Products = new List<ShopProduct> { Product<ShopProduct>("CAR_RUSTY", "Rusty", 0, 0), Product<ShopProduct>("CAR_TANK", "Tank", 15000, 250), Product<ShopProduct>("CAR_HORNET", "Hornet", 900, 0) };
 
             Boosts = ScriptableObject.CreateInstance<CarBoostDatabase>();
             Boosts.Boosts = new List<CarBoost>
@@ -101,6 +104,7 @@ namespace DerbyStart
         private static CarUpgrade Upgrade(string id, string name, int priceDollars, int installMinutes, UpgradeLevels levels)
         {
             CarUpgrade upgrade = Product<CarUpgrade>(id, name, priceDollars, 0);
+            upgrade.Skin = null;
             upgrade.Levels = levels;
             upgrade.HasPaywall = true;
             upgrade.PaywallSettings = new ShopProduct.PaywallConfiguration

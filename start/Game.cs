@@ -47,6 +47,12 @@ namespace DerbyStart
             Engine.Run(SettleSeconds);
         }
 
+        /// <summary>Closes the game as a user closes the app: OnApplicationQuit, then the PlayerPrefs are written.</summary>
+        public void Quit()
+        {
+            Application.Quit();
+        }
+
         private static MenuManager Menus { get { return Manager<MenuManager>.Instance; } }
         private static Menu ActiveMenu { get { return Menus != null ? Menus.ActiveMenu : null; } }
 
@@ -97,7 +103,7 @@ namespace DerbyStart
             if (Menus != null) found.AddRange(Menus.MenuTransform.GetComponentsInChildren<T>());
             HudManager hud = Manager<HudManager>.Instance;
             if (hud != null) found.AddRange(hud.GetComponentsInChildren<T>());
-            return found.Where(c => c.enabled).Distinct();
+            return found.Where(c => c.enabled && (c.collider == null || c.collider.enabled)).Distinct();
         }
 
         private static GuiComponent Find(string name)
@@ -173,7 +179,7 @@ namespace DerbyStart
             Engine.Run(SettleSeconds);
         }
 
-        /// <summary>The screen: the scene, the active menu with its buttons and texts, the HUD.</summary>
+        /// <summary>The screen: the scene, the active menu with its buttons, texts and bars, the HUD.</summary>
         public string Screen()
         {
             StringBuilder sb = new StringBuilder();
@@ -185,6 +191,8 @@ namespace DerbyStart
                 Transform root = Menus.MenuTransform;
                 sb.Append("buttons: ").Append(string.Join(" ", Visible<Button>().Where(b => b.transform.IsChildOf(root)).Select(b => b.name))).Append('\n');
                 sb.Append("texts: ").Append(Texts(root)).Append('\n');
+                string bars = Bars(root);
+                if (bars.Length > 0) sb.Append("bars: ").Append(bars).Append('\n');
             }
             HudManager hud = Manager<HudManager>.Instance;
             if (hud != null && hud.gameObject.activeInHierarchy && hud.IsHudEnabled)
@@ -203,8 +211,24 @@ namespace DerbyStart
         private static string Texts(Transform root)
         {
             return string.Join(" ", root.GetComponentsInChildren<TextMesh>()
-                .Where(t => !string.IsNullOrEmpty(t.text))
+                .Where(t => !string.IsNullOrEmpty(t.text) && OnScreen(t))
                 .Select(t => t.name + "=\"" + t.text.Replace("\n", "\\n") + "\""));
+        }
+
+        /// <summary>Whether the GUI camera sees the object's position (a text moved off the screen isn't shown).</summary>
+        private static bool OnScreen(Component c)
+        {
+            Camera camera = Manager<GuiManager>.Instance != null ? Manager<GuiManager>.Instance.GuiCamera : null;
+            if (camera == null) return true;
+            Vector3 p = camera.WorldToViewportPoint(c.transform.position);
+            return p.x >= 0f && p.x <= 1f && p.y >= 0f && p.y <= 1f;
+        }
+
+        /// <summary>Segmented bars: their lit segments, counted by sprite (an upgrade's preview lights other sprites).</summary>
+        private static string Bars(Transform root)
+        {
+            return string.Join(" ", root.GetComponentsInChildren<SegmentedBar>().Select(b => b.name + "=\"" + string.Join(", ",
+                b.Slots.Take(b.Segments).GroupBy(s => s.sprite != null ? s.sprite.name : "-").Select(g => g.Count() + " " + g.Key)) + "\""));
         }
     }
 }

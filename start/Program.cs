@@ -25,6 +25,7 @@ namespace DerbyStart
                     if (line.Trim() == "quit") break;
                     Console.Write(game.Execute(line));
                 }
+                game.Quit();
             }
             finally
             {

@@ -192,8 +192,7 @@ namespace DerbyStart
             menus.StartMenu = main;
             Menu<MessageBox>(menus, "DefaultContent", "BuyConfirmationContent", "RewardReceivedContent");
             Menu<MissionSelectMenu>(menus);
-            Menu<CarSelectionMenu>(menus);
-            Menu<CarUpgradeMenu>(menus);
+            GarageMenus(menus);
             Menu<BoostShopMenu>(menus);
             Menu<ShopMenu>(menus);
             Menu<QuickGameMenu>(menus);

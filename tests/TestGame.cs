@@ -47,9 +47,10 @@ namespace DerbyTests
             return new TestGame(settings, true, dir);
         }
 
-        /// <summary>The next run on the same device: the same PlayerPrefs file.</summary>
+        /// <summary>The next run on the same device, after this one is closed: the same PlayerPrefs file.</summary>
         public TestGame Restart(string settings = "", bool serverUp = true)
         {
+            game.Quit();
             Dispose();
             return new TestGame(settings, serverUp, Dir);
         }
