@@ -9,6 +9,7 @@ using AwesomeEngine.Gui;
 using AwesomeEngine.Gui.Components;
 using AwesomeEngine.Gui.Hud;
 using AwesomeEngine.Gui.Menu;
+using RenviRel.Gui.Components.TouchInputModeSelector;
 using UnityEngine;
 using UnityEngine.Internal;
 
@@ -47,6 +48,12 @@ namespace DerbyStart
                 if (Application.loadedLevelName != Scenes.Boot && ActiveMenu != null) break;
             }
             Engine.Run(SettleSeconds);
+        }
+
+        /// <summary>Closes the game as a user closes the app: OnApplicationQuit, then the PlayerPrefs are written.</summary>
+        public void Quit()
+        {
+            Application.Quit();
         }
 
         private static MenuManager Menus { get { return Manager<MenuManager>.Instance; } }
@@ -175,7 +182,7 @@ namespace DerbyStart
             Engine.Run(SettleSeconds);
         }
 
-        /// <summary>The screen: the scene, the active menu with its buttons and texts, the HUD.</summary>
+        /// <summary>The screen: the scene, the active menu with its buttons, texts and bars, the HUD.</summary>
         public string Screen()
         {
             StringBuilder sb = new StringBuilder();
@@ -187,8 +194,11 @@ namespace DerbyStart
                 Transform root = Menus.MenuTransform;
                 sb.Append("buttons: ").Append(string.Join(" ", Visible<Button>().Where(b => b.transform.IsChildOf(root)).Select(b => b.name))).Append('\n');
                 sb.Append("texts: ").Append(Texts(root)).Append('\n');
-                string sprites = string.Join(" ", root.GetComponentsInChildren<SpriteRenderer>().Where(r => r.enabled && r.sprite != null && r.transform.lossyScale != Vector3.zero).Select(r => r.name));
-                if (sprites.Length > 0) sb.Append("sprites: ").Append(sprites).Append('\n');
+                string chosen = string.Join(" ", root.GetComponentsInChildren<TouchInputModeOption>()
+                    .Where(o => o.SpriteRendererStatus.gameObject.activeSelf && o.transform.lossyScale != Vector3.zero).Select(o => o.InputMode));
+                if (chosen.Length > 0) sb.Append("touch input: ").Append(chosen).Append('\n');
+                string bars = Bars(root);
+                if (bars.Length > 0) sb.Append("bars: ").Append(bars).Append('\n');
             }
             HudManager hud = Manager<HudManager>.Instance;
             if (hud != null && hud.gameObject.activeInHierarchy && hud.IsHudEnabled)
@@ -207,8 +217,24 @@ namespace DerbyStart
         private static string Texts(Transform root)
         {
             return string.Join(" ", root.GetComponentsInChildren<TextMesh>()
-                .Where(t => !string.IsNullOrEmpty(t.text))
+                .Where(t => !string.IsNullOrEmpty(t.text) && OnScreen(t))
                 .Select(t => t.name + "=\"" + t.text.Replace("\n", "\\n") + "\""));
+        }
+
+        /// <summary>Whether the GUI camera sees the object's position (a text moved off the screen isn't shown).</summary>
+        private static bool OnScreen(Component c)
+        {
+            Camera camera = Manager<GuiManager>.Instance != null ? Manager<GuiManager>.Instance.GuiCamera : null;
+            if (camera == null) return true;
+            Vector3 p = camera.WorldToViewportPoint(c.transform.position);
+            return p.x >= 0f && p.x <= 1f && p.y >= 0f && p.y <= 1f;
+        }
+
+        /// <summary>Segmented bars: their lit segments, counted by sprite (an upgrade's preview lights other sprites).</summary>
+        private static string Bars(Transform root)
+        {
+            return string.Join(" ", root.GetComponentsInChildren<SegmentedBar>().Select(b => b.name + "=\"" + string.Join(", ",
+                b.Slots.Take(b.Segments).GroupBy(s => s.sprite != null ? s.sprite.name : "-").Select(g => g.Count() + " " + g.Key)) + "\""));
         }
     }
 }

@@ -11,7 +11,7 @@ namespace DerbyStart
     public static partial class Scenes
     {
         /// <summary>The main menu's own parts: an option per touch-input mode behind Settings (folded away, its button
-        /// named after the mode, its status mark shown on the chosen one), the remove-ads button, the settings' defaults.</summary>
+        /// named after the mode), the remove-ads button, the settings' defaults.</summary>
         private static void MainMenuParts(OcMainMenu main, SettingsManager settings)
         {
             main.TouchInputModeSelector.OptionsRoot.localScale = main.TouchInputModeSelector.SlideStartScale;
@@ -21,8 +21,6 @@ namespace DerbyStart
                 option.InputMode = mode;
                 option.Button.name = mode.ToString();
                 option.Button.gameObject.AddComponent<BoxCollider>();
-                option.SpriteRendererStatus.name = mode + "Chosen";
-                option.SpriteRendererStatus.sprite = new Sprite { name = "Tick" };
             }
 
             RemoveAdsButton removeAds = Placeholders.Create<RemoveAdsButton>("RemoveAdsButton", main.transform,

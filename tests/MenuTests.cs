@@ -63,13 +63,13 @@ namespace DerbyTests
             Assert.DoesNotContain("SteeringWheelSlider", game.Run("show"));
             string screen = game.Run("click ButtonSettings");
             Assert.Contains("ArrowPedals SteeringWheelSlider AccelerometerSliders", screen);
-            Assert.Contains("sprites: ArrowPedalsChosen\n", screen);
+            Assert.Contains("touch input: ArrowPedals\n", screen);
             game.Run("click SteeringWheelSlider");
             Assert.Equal("SteeringWheelSlider", game.PrefString("PROFILE_TOUCHINPUTMODE"));
             Assert.DoesNotContain("SteeringWheelSlider", game.Run("wait 1"));
 
             game = game.Restart();
-            Assert.Contains("sprites: SteeringWheelSliderChosen\n", game.Run("click ButtonSettings"));
+            Assert.Contains("touch input: SteeringWheelSlider\n", game.Run("click ButtonSettings"));
             game.Dispose();
         }
 
