@@ -73,7 +73,9 @@ namespace DerbyStart
                 product.DollarAmount = (int)pack[1];
                 product.VCAmount = (int)pack[2];
                 product.RemovesAds = (bool)pack[4];
-                if (product.RemovesAds) RemoveAds = product; else CurrencyPacks.Products.Add(product);
+                if (product.VCAmount == 0) { Object.DestroyImmediate(product.CurrencyPlate.gameObject); product.CurrencyPlate = null; }
+                if (product.RemovesAds) RemoveAds = product;
+                CurrencyPacks.Products.Add(product);
             }
         }
 

@@ -110,14 +110,23 @@ namespace DerbyStart
 
         private void Click(string name)
         {
+            GUITexture overlay = Overlays().FirstOrDefault(t => t.name == name);
             if (GUI.Drawn.Contains("[" + name + "]"))
                 GUI.Click(name);
+            else if (overlay != null)
+                Guard(() => { overlay.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver); overlay.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver); });
             else if (!Guard(() => EtceteraAndroid.PressAlertButton(name)))
             {
                 GuiComponent target = Find(name);
                 Guard(() => Manager<GuiManager>.Instance.Tap(target));
             }
             Engine.Run(SettleSeconds);
+        }
+
+        /// <summary>The GUI textures shown over the game (a house ad); a click reaches them as Unity's mouse events.</summary>
+        private static IEnumerable<GUITexture> Overlays()
+        {
+            return UnityEngine.Object.FindObjectsOfType<GUITexture>().Where(t => t.enabled);
         }
 
         private void Hold(string name, float seconds)
@@ -192,6 +201,7 @@ namespace DerbyStart
                 sb.Append("hud buttons: ").Append(string.Join(" ", Visible<Button>().Where(b => b.transform.IsChildOf(hud.transform)).Select(b => b.name))).Append('\n');
                 sb.Append("hud texts: ").Append(Texts(hud.transform)).Append('\n');
             }
+            if (Overlays().Any()) sb.Append("overlay: ").Append(string.Join(" ", Overlays().Select(t => t.name))).Append('\n');
             if (GUI.Drawn.Count > 0) sb.Append("gui: ").Append(string.Join(" ", GUI.Drawn)).Append('\n');
             if (EtceteraAndroid.Alert != null) sb.Append("alert: ").Append(string.Join(" | ", EtceteraAndroid.Alert)).Append('\n');
             foreach (string url in Engine.OpenedUrls) sb.Append("opened: ").Append(url).Append('\n');

@@ -91,6 +91,8 @@ namespace DerbyStart
                 SfPurchase purchase = Child<SfPurchase>(root.transform, (string)pack[0]);
                 purchase._id = (string)pack[0];
                 purchase._consumable = !(bool)pack[4];
+                purchase._isCurrency = (int)pack[2] > 0;
+                purchase._amount = (int)pack[2];
                 purchase.trackingPrice = (double)pack[3];
             }
 
@@ -102,6 +104,7 @@ namespace DerbyStart
             Child<LsAdHandler>(houseAds.adRoot.transform, "AdClose").isCloseButton = true;
             Child<SfLunaGMGConfig>(root.transform, "GMG");
             Child<SfLunaPromoConfig>(root.transform, "Luna Promo");
+            BuildAds(root);
 
             Activate();
         }
@@ -186,7 +189,7 @@ namespace DerbyStart
 
             OcMenuManager menus = Root("Menus").AddComponent<OcMenuManager>();
             Placeholders.Fill(menus, 2, "UpgradeInstallerNotifier");
-            PlayerProfileBar bar = Child<PlayerProfileBar>(menus.transform, "PlayerProfileBar");
+            PlayerProfileBar bar = Child<PlayerProfileBar>(menus.MenuTransform, "PlayerProfileBar");
             OcMainMenu main = Menu<OcMainMenu>(menus, m => m.PlayerProfileBar = bar, "EndlessMission");
             Child<PlayerProfileBarSmall>(main.SmallPlayerProfileBarRoot, "PlayerProfileBarSmall");
             menus.StartMenu = main;
@@ -195,7 +198,7 @@ namespace DerbyStart
             Menu<CarSelectionMenu>(menus);
             Menu<CarUpgradeMenu>(menus);
             Menu<BoostShopMenu>(menus);
-            Menu<ShopMenu>(menus);
+            ShopBoxes(Menu<ShopMenu>(menus));
             Menu<QuickGameMenu>(menus);
 
             Activate();

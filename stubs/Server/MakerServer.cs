@@ -1,6 +1,6 @@
 // Stand-in for the maker's servers, on loopback: Sparrow's online-settings server (settings XML built from a key=value
-// file, with sf-lsadserver pointing at this server) and the house-ad server of SfTeldanexAdsConfig (ad XML, its image,
-// the beacons and the click link). Run it (arguments: port, settings file) or host it with Start/Stop.
+// file, with sf-lsadserver pointing at this server) and the house-ad server of SfTeldanexAdsConfig (its two ads in turn:
+// ad XML, the image, the beacons and the click link). Run it (arguments: port, settings file) or host it with Start/Stop.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -16,13 +16,20 @@ namespace Server
 {
     public sealed class MakerServer
     {
-        private static readonly byte[] adImage = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAIAAAACCAIAAAD91JpzAAAAEElEQVR42mP438AARAwQCgAt7gX9Yz7BCwAAAABJRU5ErkJggg==");
+        /// <summary>The house ads, served in turn: the image's path and bytes (a PNG, an animated GIF) and its size.</summary>
+        private static readonly (string Image, byte[] Bytes, int Width, int Height)[] houseAds =
+        {
+            ("luna/ad1.png", Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAIAAAACCAIAAAD91JpzAAAAEElEQVR42mP438AARAwQCgAt7gX9Yz7BCwAAAABJRU5ErkJggg=="), 320, 240),
+            ("luna/ad2.gif", Convert.FromBase64String("R0lGODlhAQABAIAAAP///wAAACH5BAEAAAAALAAAAAABAAEAAAICRAEAOw=="), 480, 320),
+        };
+        private int adsServed;
         private HttpListener listener;
         private string settingsFile;
 
         public int Port { get; private set; }
         public string Url { get { return "http://127.0.0.1:" + Port + "/"; } }
-        /// <summary>Requests served, by path: settings "/", ads "/luna/sparrow/", "/luna/ad.png", "/luna/beacon1", "/luna/beacon2", "/luna/click".</summary>
+        /// <summary>Requests served, by path: settings "/", ads "/luna/sparrow/", "/luna/ad1.png", "/luna/ad2.gif", "/luna/beacon1",
+        /// "/luna/beacon2", "/luna/click" (the beacons and the click carry the ad's number, ?ad=N).</summary>
         public ConcurrentDictionary<string, int> Hits { get; } = new ConcurrentDictionary<string, int>();
 
         /// <summary>Listens on 127.0.0.1:port (port 0: a free one); the settings file is read at each request.</summary>
@@ -62,7 +69,8 @@ namespace Server
                     {
                         case "/": body = Encoding.UTF8.GetBytes(Settings().ToString()); break;
                         case "/luna/sparrow/": body = Encoding.UTF8.GetBytes(Ad().ToString()); break;
-                        case "/luna/ad.png": body = adImage; break;
+                        case "/luna/ad1.png": body = houseAds[0].Bytes; break;
+                        case "/luna/ad2.gif": body = houseAds[1].Bytes; break;
                         case "/luna/beacon1": case "/luna/beacon2": case "/luna/click": break;
                         default: context.Response.StatusCode = 404; break;
                     }
@@ -92,10 +100,13 @@ namespace Server
 
         private XElement Ad()
         {
+            int n = Interlocked.Increment(ref adsServed) - 1;
+            var ad = houseAds[n % houseAds.Length];
+            string query = "?ad=" + (n % houseAds.Length + 1);
             return new XElement("lsad", new XElement("ad",
-                new XElement("image", Url + "luna/ad.png"), new XElement("url", Url + "luna/click"),
-                new XElement("width", 320), new XElement("height", 240),
-                new XElement("beacon1", Url + "luna/beacon1"), new XElement("beacon2", Url + "luna/beacon2")));
+                new XElement("image", Url + ad.Image), new XElement("url", Url + "luna/click" + query),
+                new XElement("width", ad.Width), new XElement("height", ad.Height),
+                new XElement("beacon1", Url + "luna/beacon1" + query), new XElement("beacon2", Url + "luna/beacon2" + query)));
         }
     }
 
