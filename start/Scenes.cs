@@ -92,6 +92,8 @@ namespace DerbyStart
                 SfPurchase purchase = Child<SfPurchase>(root.transform, (string)pack[0]);
                 purchase._id = (string)pack[0];
                 purchase._consumable = !(bool)pack[4];
+                purchase._isCurrency = (int)pack[2] > 0;
+                purchase._amount = (int)pack[2];
                 purchase.trackingPrice = (double)pack[3];
             }
 
@@ -103,6 +105,7 @@ namespace DerbyStart
             Child<LsAdHandler>(houseAds.adRoot.transform, "AdClose").isCloseButton = true;
             Child<SfLunaGMGConfig>(root.transform, "GMG");
             Child<SfLunaPromoConfig>(root.transform, "Luna Promo");
+            BuildAds(root);
 
             Activate();
         }
@@ -203,7 +206,7 @@ namespace DerbyStart
             Menu<MissionSelectMenu>(menus);
             GarageMenus(menus);
             Menu<BoostShopMenu>(menus);
-            Menu<ShopMenu>(menus);
+            ShopBoxes(Menu<ShopMenu>(menus));
             Menu<QuickGameMenu>(menus);
             MainMenuParts(main, settings);
             return menus;
