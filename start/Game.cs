@@ -24,8 +24,11 @@ namespace DerbyStart
         /// <summary>Frames run after a tap or a key, for the game to answer.</summary>
         public const float SettleSeconds = 0.5f;
 
+        private readonly string firstScene;
+
         public Game(Settings settings)
         {
+            firstScene = settings.FirstScene;
             Engine.Reset();
             PlayerPrefs.FilePath = settings.PrefsPath;
             WWW.Redirects.Clear();
@@ -38,10 +41,10 @@ namespace DerbyStart
             Scenes.Register();
         }
 
-        /// <summary>Loads the boot scene and runs frames until the game shows its first menu.</summary>
+        /// <summary>Loads the first scene (the boot scene unless set) and runs frames until the game shows its first menu.</summary>
         public void Boot()
         {
-            Application.LoadLevel(Scenes.Boot);
+            Application.LoadLevel(firstScene);
             for (int i = 0; i < 600 && !Engine.QuitRequested; i++)
             {
                 Engine.Frame();
@@ -216,6 +219,7 @@ namespace DerbyStart
                 sb.Append("hud texts: ").Append(Texts(hud.transform)).Append('\n');
             }
             if (Overlays().Any()) sb.Append("overlay: ").Append(string.Join(" ", Overlays().Select(t => t.name))).Append('\n');
+            sb.Append(Scenes.CityStatus());
             if (GUI.Drawn.Count > 0) sb.Append("gui: ").Append(string.Join(" ", GUI.Drawn)).Append('\n');
             if (EtceteraAndroid.Alert != null) sb.Append("alert: ").Append(string.Join(" | ", EtceteraAndroid.Alert)).Append('\n');
             foreach (string url in Engine.OpenedUrls) sb.Append("opened: ").Append(url).Append('\n');

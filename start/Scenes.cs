@@ -43,6 +43,7 @@ namespace DerbyStart
             Add(StartupMessage, BuildStartupMessage);
             Add(MainMenu, BuildMainMenu);
             AddArenas();
+            AddCity();
         }
 
         private static void Add(string name, Action build)

@@ -10,11 +10,13 @@ namespace DerbyStart
         public string PrefsPath = "playerprefs.txt";
         public int ServerPort = 8765;
         public string ServerSettingsFile;
+        /// <summary>The scene loaded first, as a Unity build takes the first scene of its list.</summary>
+        public string FirstScene = Scenes.Boot;
         public List<string> ResourceRoots = new List<string>();
 
         public string ServerUrl { get { return "http://127.0.0.1:" + ServerPort + "/"; } }
 
-        /// <summary>Reads key=value lines (prefs, server-port, server-settings); the game's Resources folders are found
+        /// <summary>Reads key=value lines (prefs, server-port, server-settings, first-scene); the game's Resources folders are found
         /// under src/ of the repository that holds this program.</summary>
         public static Settings Load(string file)
         {
@@ -33,6 +35,7 @@ namespace DerbyStart
                 if (key == "prefs") s.PrefsPath = value;
                 else if (key == "server-port") s.ServerPort = int.Parse(value);
                 else if (key == "server-settings") s.ServerSettingsFile = value;
+                else if (key == "first-scene") s.FirstScene = value;
             }
             return s;
         }

@@ -1,0 +1,91 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace DerbyTests
+{
+    /// <summary>J25 the quick game in the streamed city; then the chunks seen from a position and heading, the
+    /// distance past which chunks are unloaded, and the distance from the player at which traffic comes.</summary>
+    public class CityTests
+    {
+        /// <summary>A returning player's run that starts on the quick game's scene.</summary>
+        private static TestGame QuickGame()
+        {
+            string dir = Directory.CreateTempSubdirectory("derby").FullName;
+            File.WriteAllText(Path.Combine(dir, "playerprefs.txt"), "i\tTUTORIAL_STARTED\t1\n");
+            return new TestGame("", true, dir, "QuickGame");
+        }
+
+        /// <summary>Puts the player's car at (x, z) of the city, heading as given (degrees from north).</summary>
+        private static void Teleport(TestGame game, float x, float z, float heading)
+        {
+            dynamic world = game.Type("AwesomeEngine.Core.Managers.WorldManager").GetProperty("Instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy).GetValue(null);
+            dynamic car = world.MainPlayer.Controllable.transform;
+            car.position = (dynamic)Activator.CreateInstance(game.Type("UnityEngine.Vector3"), x, 0f, z);
+            car.rotation = (dynamic)game.Type("UnityEngine.Quaternion").GetMethod("Euler", new[] { typeof(float), typeof(float), typeof(float) }).Invoke(null, new object[] { 0f, heading, 0f });
+        }
+
+        [Fact]
+        public void TheQuickGameDrivesThroughTheStreamedCityWithTraffic()
+        {
+            using (TestGame game = QuickGame())
+            {
+                Assert.Contains("menu: QuickGameMenu", game.Run("show"));
+                string screen = game.Run("click ButtonBankRobberClassic");
+                Assert.Contains("scene: TheCity", screen);
+                Assert.DoesNotContain("hud buttons", screen);
+                Assert.DoesNotContain("car at", screen);
+
+                screen = game.Run("wait 3");
+                Assert.Contains("hud buttons: ButtonSwitchCamera ButtonPause ButtonPedalAccel", screen);
+                Assert.Contains("city: chunk 0:0, car at (3, 0) heading 0\nchunks: 0:0 1:0 0:1 0:2\ntraffic: ", screen);
+                Assert.DoesNotContain("traffic: -", screen);
+
+                screen = game.Run("hold ButtonPedalAccel 10");
+                Assert.Contains("city: chunk 0:2", screen);
+                Assert.Contains("chunks: 0:1 0:2 1:2 0:3 0:4 asleep: 0:0 1:1\n", game.Run("wait 2"));
+                Assert.Empty(game.Exceptions);
+            }
+        }
+
+        [Fact]
+        public void TheChunksSeenFollowPositionAndHeadingAndThoseFarBehindAreUnloaded()
+        {
+            using (TestGame game = QuickGame())
+            {
+                game.Run("click ButtonBankRobberClassic");
+                game.Run("wait 3");
+
+                // At the junction, facing east: two chunks ahead, one to each side; those left behind sleep, and
+                // go once more than two chunks away (1:0 at 2.2)
+                Teleport(game, 0f, 200f, 90f);
+                Assert.Contains("chunks: 0:1 0:2 1:2 2:2 0:3 asleep: 0:0\n", game.Run("wait 3"));
+
+                // At the north end, facing north: nothing ahead; only 0:2, two chunks back, still sleeps
+                Teleport(game, 0f, 400f, 0f);
+                Assert.Contains("chunks: 0:3 0:4 1:4 asleep: 0:2\n", game.Run("wait 3"));
+                Assert.Empty(game.Exceptions);
+            }
+        }
+
+        [Fact]
+        public void TheEasyMissionSpawnsTheCarAtOnceAndTrafficComesOnlyFarFromIt()
+        {
+            using (TestGame game = QuickGame())
+            {
+                string screen = game.Run("click ButtonBankRobberEasy");
+                Assert.Contains("city: chunk 0:0, car at (3, 0) heading 0\nchunks: \ntraffic: -", screen);
+
+                screen = game.Run("wait 3");
+                Assert.Contains("chunks: 0:0 1:0 0:1 0:2\n", screen);
+                MatchCollection cars = Regex.Matches(screen.Substring(screen.IndexOf("traffic: ")), @"at \((-?\d+), (-?\d+)\)");
+                Assert.NotEmpty(cars);
+                foreach (Match car in cars)
+                    Assert.True(Math.Abs(int.Parse(car.Groups[2].Value)) >= 75, car.Value);
+                Assert.Empty(game.Exceptions);
+            }
+        }
+    }
+}
