@@ -5,8 +5,10 @@ using RenviRel.AI;
 using RenviRel.Gameplay;
 using RenviRel.Gameplay.Missions;
 using RenviRel.Gui.Hud.Parts;
+using RenviRel.Gui.Menus;
 using RenviRel.Management;
 using UnityEngine;
+using UnityEngine.Internal;
 
 namespace DerbyStart
 {
@@ -71,18 +73,66 @@ namespace DerbyStart
             Placeholders.Fill(manager, 0);
         }
 
+        /// <summary>The career's mission slots on MissionSelectMenu, a group of slots for each group of missions.</summary>
+        private static void Career(OcMenuManager menus)
+        {
+            Content.LoadMissions();
+            MissionSelectMenu select = menus.GetMenu<MissionSelectMenu>();
+            GameObject stars = Placeholders.NewObject("Stars", null, false);
+            Engine.MarkAsAsset(stars);
+            for (int i = 1; i <= 3; i++)
+                Placeholders.NewObject("Star" + i, stars.transform, true).AddComponent<SpriteRenderer>().sprite = Sprite("Star");
+            stars.SetActive(true);
+            MissionSlotGroup previous = null;
+            for (int g = 0; g < Content.Career.Length; g++)
+            {
+                MissionSlotGroup group = Placeholders.NewObject("Group" + (g + 1), select.MissionSlotsRoot, true).AddComponent<MissionSlotGroup>();
+                group.PrecedingGroup = previous;
+                previous = group;
+                foreach (DerbyMission mission in Content.Career[g])
+                {
+                    Placeholders.Create<MissionSlot>("Mission" + mission.Number, group.transform, s => { s.Mission = mission; s.StarsPrefab = stars; });
+                }
+            }
+        }
+
+        private static Sprite Sprite(string name)
+        {
+            Sprite sprite = UnityEngine.Sprite.Create(new Texture2D(64, 64), new Rect(0f, 0f, 64f, 64f), new Vector2(0.5f, 0.5f));
+            sprite.name = name;
+            return sprite;
+        }
+
         /// <summary>One arena per mission, under the mission's level name.</summary>
         private static void AddArenas()
         {
+            Content.LoadMissions();
+            foreach (DerbyMission[] group in Content.Career)
+                foreach (DerbyMission mission in group)
+                    Add(mission.LevelName, BuildArena);
         }
 
         /// <summary>
-        /// A mission's arena: the core and the world; the GameModeManager takes the mission's game mode, which
-        /// spawns the cars at its spawn points. The HUD shows once the game mode turns it on.
+        /// An arena: the core with the game-over menus, and the world. The GameModeManager takes the selected
+        /// mission's game mode, which spawns the player and the opponents at its spawn points and turns the HUD on.
         /// </summary>
-        private static void BuildArena(DerbyMission mission)
+        private static void BuildArena()
         {
-            Core().StartMenu = null;
+            OcMenuManager menus = Core();
+            menus.StartMenu = null;
+            Career(menus);
+            Menu<GameOverCauseMenu>(menus);
+            EndPositionMenu end = Menu<EndPositionMenu>(menus);
+            end.EndPositionSprites = new[] { Sprite("1st"), Sprite("2nd"), Sprite("3rd"), Sprite("4th"), Sprite("5th"), Sprite("6th") };
+            end.StarsBar.Slots = new SpriteRenderer[3];
+            for (int i = 0; i < 3; i++)
+            {
+                end.StarsBar.Slots[i] = Placeholders.NewObject("Star" + (i + 1), end.StarsBar.transform, true).AddComponent<SpriteRenderer>();
+                end.StarsBar.Slots[i].sprite = Sprite("Star");
+            }
+            Nest(end.StarsRoot, end.StarsBar);
+            GeneralGameOverMenu over = Menu<GeneralGameOverMenu>(menus, "PlayerProfileBar", "XPRewardMessageBoxContent", "RankingsEntryTemplate");
+            over.RewardedAdButtonPrefab = null;
             World();
             Activate();
         }

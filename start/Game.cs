@@ -5,10 +5,12 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using AwesomeEngine.Core.Managers;
+using AwesomeEngine.Gameplay.GameMode;
 using AwesomeEngine.Gui;
 using AwesomeEngine.Gui.Components;
 using AwesomeEngine.Gui.Hud;
 using AwesomeEngine.Gui.Menu;
+using RenviRel.Gameplay.GameModes.Derby;
 using UnityEngine;
 using UnityEngine.Internal;
 
@@ -97,7 +99,7 @@ namespace DerbyStart
             if (Menus != null) found.AddRange(Menus.MenuTransform.GetComponentsInChildren<T>());
             HudManager hud = Manager<HudManager>.Instance;
             if (hud != null) found.AddRange(hud.GetComponentsInChildren<T>());
-            return found.Where(c => c.enabled).Distinct();
+            return found.Where(c => c.enabled && (c.collider == null || c.collider.enabled)).Distinct();
         }
 
         private static GuiComponent Find(string name)
@@ -150,9 +152,10 @@ namespace DerbyStart
             }
         }
 
+        /// <summary>A body (a car) of that name first, else any object of that name or path (e.g. "Player/WheelRL").</summary>
         private static Collider ColliderOf(string name)
         {
-            GameObject go = GameObject.Find(name);
+            GameObject go = UnityEngine.Object.FindObjectsOfType<Rigidbody>().Select(r => r.gameObject).FirstOrDefault(g => g.name == name) ?? GameObject.Find(name);
             Collider c = go != null ? go.GetComponentInChildren<Collider>() : null;
             if (c == null) throw new ArgumentException("no object with a collider named " + name);
             return c;
@@ -183,7 +186,7 @@ namespace DerbyStart
             if (Menus != null)
             {
                 Transform root = Menus.MenuTransform;
-                sb.Append("buttons: ").Append(string.Join(" ", Visible<Button>().Where(b => b.transform.IsChildOf(root)).Select(b => b.name))).Append('\n');
+                sb.Append("buttons: ").Append(string.Join(" ", Visible<GuiComponent>().Where(b => (b is Button || b.collider != null) && b.transform.IsChildOf(root)).Select(b => b.name))).Append('\n');
                 sb.Append("texts: ").Append(Texts(root)).Append('\n');
             }
             HudManager hud = Manager<HudManager>.Instance;
@@ -191,6 +194,9 @@ namespace DerbyStart
             {
                 sb.Append("hud buttons: ").Append(string.Join(" ", Visible<Button>().Where(b => b.transform.IsChildOf(hud.transform)).Select(b => b.name))).Append('\n');
                 sb.Append("hud texts: ").Append(Texts(hud.transform)).Append('\n');
+                DerbyGameMode derby = GameModeManager.Instance != null ? GameModeManager.Instance.GameMode as DerbyGameMode : null;
+                if (derby != null && derby.SpawnedCars != null)
+                    sb.Append("cars: ").Append(string.Join(" ", derby.SpawnedCars.Select(c => c.name + "=" + Mathf.CeilToInt(c.VehicleDamage.Health)))).Append('\n');
             }
             if (GUI.Drawn.Count > 0) sb.Append("gui: ").Append(string.Join(" ", GUI.Drawn)).Append('\n');
             if (EtceteraAndroid.Alert != null) sb.Append("alert: ").Append(string.Join(" | ", EtceteraAndroid.Alert)).Append('\n');

@@ -4,6 +4,7 @@ using AwesomeEngine.Props.Vehicles.Cars.AdvancedCar.Configurating;
 using RenviRel.AI.Agents.Derby.Racing;
 using RenviRel.AI.Profiles;
 using RenviRel.Gameplay.GameModes.Derby;
+using RenviRel.Gameplay.GameModes.Derby.Destruction;
 using RenviRel.Gameplay.GameModes.Derby.MainMenu;
 using RenviRel.Gameplay.GameModes.Derby.Racing;
 using RenviRel.Gameplay.Missions;
@@ -21,6 +22,8 @@ namespace DerbyStart
         public static RaceCarAISettingsDatabase RaceSettings;
         /// <summary>The race behind the main menu.</summary>
         public static DerbyMission MenuMission;
+        /// <summary>The career's groups of missions, in the order they unlock.</summary>
+        public static DerbyMission[][] Career;
 
         public static void LoadMissions()
         {
@@ -43,6 +46,22 @@ namespace DerbyStart
             MenuMission = Mission<DerbyRaceMenuGameMode>("MENU_RACE", "Main menu race", Scenes.MainMenu, 4, 0.5f);
             MenuMission.Laps = 3;
             Track((DerbyRaceMenuGameMode)MenuMission.GameMode, 60f);
+
+            Career = new[]
+            {
+                new[] { Derby(1, "Dust Bowl", "DustBowl", 3, 100, 0.2f), Derby(2, "Scrapyard", "Scrapyard", 4, 250, 0.35f) },
+                new[] { Derby(3, "Night Pit", "NightPit", 4, 500, 0.5f), Derby(4, "Crusher Ring", "CrusherRing", 5, 800, 0.7f) },
+            };
+            Career[1][0].Conditions = DerbyMission.DayTime.Night;
+        }
+
+        /// <summary>A destruction derby of the career.</summary>
+        private static DerbyMission Derby(int number, string name, string levelName, int opponents, int entryFee, float difficulty)
+        {
+            DerbyMission mission = Mission<DestructionDerbyGameMode>("DERBY_" + number, name, levelName, opponents, difficulty);
+            mission.Number = number;
+            mission.EntryFee = entryFee;
+            return mission;
         }
 
         private static DriverProfile Driver(string name, int car, AggressivenessLevel aggressiveness, UpgradeLevels levels)

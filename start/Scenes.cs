@@ -132,7 +132,7 @@ namespace DerbyStart
         /// <summary>The main menu: the core managers and every menu, the player's profile bar, the race behind it.</summary>
         private static void BuildMainMenu()
         {
-            Core();
+            Career(Core());
             MainMenuRace();
             Activate();
         }
@@ -203,7 +203,8 @@ namespace DerbyStart
             Menu<MissionSelectMenu>(menus);
             Menu<CarSelectionMenu>(menus);
             Menu<CarUpgradeMenu>(menus);
-            Menu<BoostShopMenu>(menus);
+            Menu<BoostShopMenu>(menus, m => m.BoostDisplaySlotTitles = new[] { Sprite("Slot1"), Sprite("Slot2"), Sprite("Slot3") },
+                "BoostSlotDisplayPrefab", "BoostDisplayPrefab", "RewardedMessageBoxContent");
             Menu<ShopMenu>(menus);
             Menu<QuickGameMenu>(menus);
             return menus;

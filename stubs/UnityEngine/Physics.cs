@@ -182,15 +182,16 @@ namespace UnityEngine
         public const int DefaultRaycastLayers = ~(1 << 2);
         private static readonly List<Action> pending = new List<Action>();
 
-        /// <summary>Host: a collision between two colliders, delivered to both at the next fixed step.</summary>
+        /// <summary>Host: a collision between two colliders, delivered to both at the next fixed step; each is hit at
+        /// the point of its bounds nearest the other.</summary>
         public static void Collide(Collider a, Collider b, Vector3 relativeVelocity)
         {
             pending.Add(() =>
             {
-                Vector3 point = (a.bounds.center + b.bounds.center) * 0.5f;
-                Vector3 normal = (a.bounds.center - b.bounds.center).normalized;
-                Deliver(a, b, relativeVelocity, point, normal);
-                Deliver(b, a, relativeVelocity, point, -normal);
+                Bounds ab = a.bounds, bb = b.bounds;
+                Vector3 normal = (ab.center - bb.center).normalized;
+                Deliver(a, b, relativeVelocity, Vector3.Max(ab.min, Vector3.Min(ab.max, bb.center)), normal);
+                Deliver(b, a, relativeVelocity, Vector3.Max(bb.min, Vector3.Min(bb.max, ab.center)), -normal);
             });
         }
 

@@ -29,7 +29,7 @@ namespace AwesomeEngine.Props.Vehicles.Cars.AdvancedCar.Components
 {
     public class AdvancedCarDamage : VehicleDamage
     {
-        public float WheelHealth = 50f;
+        public float WheelHealth = 25f;
         public bool AreWheelsInvulnerable;
 
         public event Action<WheelPart, AdvancedCar> OnWheelBroken;

@@ -69,8 +69,10 @@ namespace RenviRel.AI.Agents.Derby.Base {
             StateMachine.Update();
         }
 
+        /// <summary>The car takes its driver's name (the rankings show the cars' names).</summary>
         public void SetDriverProfile(DriverProfile profile) {
             DriverProfile = profile;
+            name = profile.Name;
 
             var visuals = advancedCar.VehicleVisuals;
             if (profile.SkinBody != null) {
