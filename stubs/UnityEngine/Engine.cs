@@ -149,28 +149,34 @@ namespace UnityEngine.Internal
             pendingDestroys.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
         }
 
+        /// <summary>Destroys the objects together, as a level load does its scene: every OnDisable, then every
+        /// OnDestroy, while the others still live.</summary>
+        private static void DestroyNow(GameObject[] roots)
+        {
+            GameObject[] all = roots.SelectMany(r => r.SelfAndDescendants()).ToArray();
+            foreach (GameObject g in all)
+                foreach (Component c in g.m_Components.ToArray())
+                    if (c.m_EnableCalled) { c.m_EnableCalled = false; if (c is MonoBehaviour) Call(c, "OnDisable", null); }
+            foreach (GameObject g in all)
+                foreach (Component c in g.m_Components.ToArray())
+                    if (c.m_Awoken && c is MonoBehaviour && !c.m_Destroyed) { c.m_Awoken = false; Call(c, "OnDestroy", null); }
+            foreach (GameObject go in roots)
+                if (go.transform.parent != null) go.transform.AttachTo(null);
+            foreach (GameObject g in all)
+            {
+                foreach (Component c in g.m_Components) Forget(c);
+                g.m_Destroyed = true;
+                Objects.Remove(g);
+            }
+        }
+
         internal static void DestroyNow(Object obj)
         {
             if (Object.IsNull(obj)) return;
             GameObject go = obj as GameObject;
             Component component = obj as Component;
             if (go != null)
-            {
-                GameObject[] all = go.SelfAndDescendants().ToArray();
-                foreach (GameObject g in all)
-                    foreach (Component c in g.m_Components.ToArray())
-                        if (c.m_EnableCalled) { c.m_EnableCalled = false; if (c is MonoBehaviour) Call(c, "OnDisable", null); }
-                foreach (GameObject g in all)
-                    foreach (Component c in g.m_Components.ToArray())
-                        if (c.m_Awoken && c is MonoBehaviour && !c.m_Destroyed) { c.m_Awoken = false; Call(c, "OnDestroy", null); }
-                if (go.transform.parent != null) go.transform.AttachTo(null);
-                foreach (GameObject g in all)
-                {
-                    foreach (Component c in g.m_Components) Forget(c);
-                    g.m_Destroyed = true;
-                    Objects.Remove(g);
-                }
-            }
+                DestroyNow(new[] { go });
             else if (component != null)
             {
                 if (component is Transform) { Debug.LogError("Can't destroy Transform component."); return; }
@@ -225,8 +231,7 @@ namespace UnityEngine.Internal
                 bool single = load.Value.priority == -1;
                 if (single)
                 {
-                    foreach (GameObject go in Objects.ToArray())
-                        if (!go.m_Destroyed && go.transform.parent == null && !go.m_DontDestroyOnLoad && !go.m_IsAsset) DestroyNow(go);
+                    DestroyNow(Objects.Where(go => !go.m_Destroyed && go.transform.parent == null && !go.m_DontDestroyOnLoad && !go.m_IsAsset).ToArray());
                     pendingDestroys.Clear();
                     Application.m_LoadedLevelName = load.Key;
                     Time.m_LevelLoadTime = Time.time;
