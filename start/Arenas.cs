@@ -131,7 +131,7 @@ namespace DerbyStart
                 end.StarsBar.Slots[i].sprite = Sprite("Star");
             }
             Nest(end.StarsRoot, end.StarsBar);
-            GeneralGameOverMenu over = Menu<GeneralGameOverMenu>(menus, "PlayerProfileBar", "XPRewardMessageBoxContent", "RankingsEntryTemplate");
+            GeneralGameOverMenu over = Menu<GeneralGameOverMenu>(menus, "PlayerProfileBar", "XPRewardMessageBoxContent", "RankingsEntryTemplate", "RewardedAdButtonPrefab");
             over.RewardedAdButtonPrefab = null;
             World();
             Activate();

@@ -204,7 +204,7 @@ namespace DerbyStart
                 sb.Append("hud texts: ").Append(Texts(hud.transform)).Append('\n');
                 DerbyGameMode derby = GameModeManager.Instance != null ? GameModeManager.Instance.GameMode as DerbyGameMode : null;
                 if (derby != null && derby.SpawnedCars != null)
-                    sb.Append("cars: ").Append(string.Join(" ", derby.SpawnedCars.Select(c => c.name + "=" + Mathf.CeilToInt(c.VehicleDamage.Health)))).Append('\n');
+                    sb.Append("cars: ").Append(string.Join(" ", derby.SpawnedCars.Select(c => c.name + "=" + Mathf.RoundToInt(c.VehicleDamage.Health)))).Append('\n');
             }
             if (GUI.Drawn.Count > 0) sb.Append("gui: ").Append(string.Join(" ", GUI.Drawn)).Append('\n');
             if (EtceteraAndroid.Alert != null) sb.Append("alert: ").Append(string.Join(" | ", EtceteraAndroid.Alert)).Append('\n');

@@ -102,7 +102,7 @@ namespace AwesomeEngine.Props.Vehicles.BaseVehicle.Components
     }
 
     /// <summary>Health, parts and wreck of a vehicle. A hit costs its impact speed (m/s) times the other vehicle's
-    /// AttackDamageMultiplier; the part nearest the hit takes it too.</summary>
+    /// AttackDamageMultiplier; the part hit (a wheel, say) takes it too.</summary>
     public class VehicleDamage : VehicleComponent
     {
         public float MaxHealth = 100f;
@@ -185,8 +185,9 @@ namespace AwesomeEngine.Props.Vehicles.BaseVehicle.Components
             if (IsInvincible || info.Damage <= 0f)
                 return;
 
-            VehiclePart part = Nearest(parts.FindAll(p => p != null && !p.IsBroken).ToArray(), point);
-            if (part != null && (part.Health -= info.Damage) <= 0f)
+            Collider hit = collision.contacts != null && collision.contacts.Length > 0 ? collision.contacts[0].thisCollider : null;
+            VehiclePart part = hit != null ? hit.GetComponentInParent<VehiclePart>() : null;
+            if (part != null && !part.IsBroken && parts.Contains(part) && (part.Health -= info.Damage) <= 0f)
                 BreakPart(part);
 
             currentDamage = info;
