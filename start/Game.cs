@@ -11,6 +11,7 @@ using AwesomeEngine.Gui.Components;
 using AwesomeEngine.Gui.Hud;
 using AwesomeEngine.Gui.Menu;
 using RenviRel.Gameplay.GameModes.Derby;
+using RenviRel.Gui.Components.TouchInputModeSelector;
 using UnityEngine;
 using UnityEngine.Internal;
 
@@ -32,6 +33,8 @@ namespace DerbyStart
             WWW.Redirects.Clear();
             WWW.Redirects[Sparrow.onlineSettingsUrl] = settings.ServerUrl;
             WWW.Redirects["http://adserver.example/"] = settings.ServerUrl;
+            FuseSDK.GameConfiguration.Clear();
+            foreach (KeyValuePair<string, string> p in Server.MakerServer.ReadSettings(settings.ServerSettingsFile)) FuseSDK.GameConfiguration[p.Key] = p.Value;
             Resources.Roots.Clear();
             Resources.Roots.AddRange(settings.ResourceRoots);
             Scenes.Register();
@@ -97,7 +100,7 @@ namespace DerbyStart
             return s;
         }
 
-        /// <summary>The visible GUI components: the menus' first (active menu on top), then the HUD's.</summary>
+        /// <summary>The visible GUI components that take taps (no disabled collider): the menus' first (active menu on top), then the HUD's.</summary>
         private static IEnumerable<GuiComponent> Visible<T>() where T : GuiComponent
         {
             List<T> found = new List<T>();
@@ -118,14 +121,23 @@ namespace DerbyStart
 
         private void Click(string name)
         {
+            GUITexture overlay = Overlays().FirstOrDefault(t => t.name == name);
             if (GUI.Drawn.Contains("[" + name + "]"))
                 GUI.Click(name);
+            else if (overlay != null)
+                Guard(() => { overlay.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver); overlay.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver); });
             else if (!Guard(() => EtceteraAndroid.PressAlertButton(name)))
             {
                 GuiComponent target = Find(name);
                 Guard(() => Manager<GuiManager>.Instance.Tap(target));
             }
             Engine.Run(SettleSeconds);
+        }
+
+        /// <summary>The GUI textures shown over the game (a house ad); a click reaches them as Unity's mouse events.</summary>
+        private static IEnumerable<GUITexture> Overlays()
+        {
+            return UnityEngine.Object.FindObjectsOfType<GUITexture>().Where(t => t.enabled);
         }
 
         private void Hold(string name, float seconds)
@@ -194,6 +206,9 @@ namespace DerbyStart
                 Transform root = Menus.MenuTransform;
                 sb.Append("buttons: ").Append(string.Join(" ", Visible<GuiComponent>().Where(b => (b is Button || b.collider != null) && b.transform.IsChildOf(root)).Select(b => b.name))).Append('\n');
                 sb.Append("texts: ").Append(Texts(root)).Append('\n');
+                string chosen = string.Join(" ", root.GetComponentsInChildren<TouchInputModeOption>()
+                    .Where(o => o.SpriteRendererStatus.gameObject.activeSelf && o.transform.lossyScale != Vector3.zero).Select(o => o.InputMode));
+                if (chosen.Length > 0) sb.Append("touch input: ").Append(chosen).Append('\n');
                 string bars = Bars(root);
                 if (bars.Length > 0) sb.Append("bars: ").Append(bars).Append('\n');
             }
@@ -206,6 +221,7 @@ namespace DerbyStart
                 if (derby != null && derby.SpawnedCars != null)
                     sb.Append("cars: ").Append(string.Join(" ", derby.SpawnedCars.Select(c => c.name + "=" + Mathf.RoundToInt(c.VehicleDamage.Health)))).Append('\n');
             }
+            if (Overlays().Any()) sb.Append("overlay: ").Append(string.Join(" ", Overlays().Select(t => t.name))).Append('\n');
             if (GUI.Drawn.Count > 0) sb.Append("gui: ").Append(string.Join(" ", GUI.Drawn)).Append('\n');
             if (EtceteraAndroid.Alert != null) sb.Append("alert: ").Append(string.Join(" | ", EtceteraAndroid.Alert)).Append('\n');
             foreach (string url in Engine.OpenedUrls) sb.Append("opened: ").Append(url).Append('\n');
