@@ -1,10 +1,11 @@
+using System;
 using System.IO;
 using System.Reflection;
 using Xunit;
 
 namespace DerbyTests
 {
-    /// <summary>J19 the race behind the main menu; J15 career missions.</summary>
+    /// <summary>J19 the race behind the main menu; J15 career missions; J16 the destruction derby.</summary>
     public class DerbyTests
     {
         private static dynamic Manager(TestGame game, string type)
@@ -95,6 +96,107 @@ namespace DerbyTests
                 string screen = game.Run("click ButtonStart");
                 Assert.Contains("TextMissionName=\"" + (unlocked ? "Night Pit" : "Scrapyard") + "\"", screen);
                 Assert.Equal(unlocked, screen.Contains("Mission3 Mission4"));
+            }
+        }
+    
+        /// <summary>Starts the first mission (Dust Bowl: Viper, Hammer and Rookie, 40 health each) and waits out the countdown.</summary>
+        private static dynamic StartDustBowl(TestGame game)
+        {
+            game.Run("click ButtonStart");
+            game.Run("click Mission1");
+            game.Run("click ButtonStart");
+            game.Run("click ButtonNext");
+            Assert.Contains("scene: DustBowl", game.Run("click ButtonStart"));
+            dynamic mode = GameMode(game);
+            Assert.False((bool)mode.IsCountdownFinished);
+            Assert.False((bool)mode.AICars[0].enabled);
+            game.Run("wait 3");
+            Assert.True((bool)mode.IsCountdownFinished);
+            return mode;
+        }
+
+        [Fact]
+        public void ADestructionDerbyIsWonByTheLastCarAndPaysByPlace()
+        {
+            using (TestGame game = TestGame.Returning())
+            {
+                dynamic mode = StartDustBowl(game);
+                dynamic viper = mode.AICars[0];
+                Assert.Equal("AttackState", viper.StateMachine.CurrentState.GetType().Name);
+                string screen = game.Run("crash Player Viper 30");
+                Assert.Contains("TextMessage=\"Head-on\" TextRewardMoney=\"30\"", screen);
+                Assert.Contains("cars: Viper=10 Hammer=40 Rookie=40", screen);
+                Assert.Contains("TextDestructionPosition=\"3\"", game.Run("crash Player Viper/Rear 10"));
+                game.Run("crash Hammer Rookie 40");
+
+                screen = game.Run("click ButtonNext");
+                Assert.Contains("menu: GeneralGameOverMenu", screen);
+                Assert.Contains("TextPosition=\"1\" TextRankMoney=\"800\" TextCrashMoney=\"130\" TextXPGained=\"500\"", screen);
+                Assert.Contains("=\"Player\" RankingsEntryTemplate(Clone)=\"Rookie\" RankingsEntryTemplate(Clone)=\"Hammer\" RankingsEntryTemplate(Clone)=\"Viper\"", screen);
+                Assert.Equal(1830, game.PrefInt("PROFILE_DOLLARS"));
+                Assert.Equal(500, game.PrefInt("PROFILE_XP"));
+                Assert.Equal(1, game.PrefInt("MISSION_RANKING_HIGHESTPLACE_DERBY_1"));
+
+                Assert.Contains("menu: MissionSelectMenu", game.Run("click ButtonNext"));
+                Assert.Contains("menu: GeneralGameOverMenu", game.Run("click ButtonBack"));
+                screen = game.Run("click ButtonRestart");
+                Assert.Contains("scene: DustBowl", screen);
+                Assert.Contains("cars: Viper=40 Hammer=40 Rookie=40", screen);
+                Assert.Equal(1830, game.PrefInt("PROFILE_DOLLARS"));
+            }
+        }
+
+        [Theory]
+        [InlineData("", 4, 0, 0, "Rookie Hammer Viper Player")]
+        [InlineData("crash Viper Hammer 20;crash Viper Rookie 20", 3, 300, 150, "Rookie Hammer Player Viper")]
+        [InlineData("crash Viper Hammer 40", 2, 500, 300, "Rookie Player Hammer Viper")]
+        public void AWreckedPlayerRanksBehindTheCarsStillRunning(string wrecks, int place, int coins, int xp, string ranking)
+        {
+            using (TestGame game = TestGame.Returning())
+            {
+                StartDustBowl(game);
+                foreach (string wreck in wrecks.Split(';', System.StringSplitOptions.RemoveEmptyEntries)) game.Run(wreck);
+                game.Run("crash Player Ground 500");
+                string screen = game.Run("click ButtonNext");
+                Assert.Contains("TextPosition=\"" + place + "\"", screen);
+                Assert.Contains("RankingsEntryTemplate(Clone)=\"" + ranking.Replace(" ", "\" RankingsEntryTemplate(Clone)=\"") + "\"", screen);
+                Assert.Equal(900 + coins, game.PrefInt("PROFILE_DOLLARS"));
+                Assert.Equal(xp, game.PrefInt("PROFILE_XP"));
+                Assert.Equal(place, game.PrefInt("MISSION_RANKING_HIGHESTPLACE_DERBY_1"));
+            }
+        }
+
+        [Fact]
+        public void LosingBothRearWheelsPutsThePlayerOutAndKeepsTheBestPlace()
+        {
+            using (TestGame game = Player("i\tMISSION_RANKING_HIGHESTPLACE_DERBY_1\t1"))
+            {
+                StartDustBowl(game);
+                game.Run("crash Player/WheelRL Viper 30");
+                Assert.Contains("menu: -", game.Run("show"));
+                Assert.Contains("menu: GameOverCauseMenu", game.Run("crash Player/WheelRR Hammer 30"));
+                Assert.Contains("menu: EndPositionMenu", game.Run("wait 3"));
+                Assert.Contains("TextPosition=\"4\"", game.Run("click ButtonNext"));
+                Assert.Equal(1, game.PrefInt("MISSION_RANKING_HIGHESTPLACE_DERBY_1"));
+                Assert.Contains("scene: MainMenu", game.Run("click ButtonHome"));
+            }
+        }
+    
+        [Fact]
+        public void ArmorTakesTheDamageFirstAndAnAttackBoostMultipliesTheDamageDealt()
+        {
+            using (TestGame game = Player("i\tGARAGE_CARBOOSTSTORAGE\t1", "s\tGARAGE_CARBOOSTSTORAGE_BOOST_0\tBOOST_ARMOR", "s\tGARAGE_CARBOOSTSTORAGE_BOOST_1\tBOOST_ATTACK"))
+            {
+                dynamic damage = StartDustBowl(game).PlayerCar.VehicleDamage;
+                float health = damage.Health, armor = damage.Armor;
+                Assert.Equal(0.2f * (float)damage.MaxHealth, armor, 3);
+
+                Assert.Contains("cars: Viper=16", game.Run("crash Player Viper 20"));
+                Assert.Equal(health, (float)damage.Health);
+                Assert.Equal(armor - 20f, (float)damage.Armor, 3);
+                string screen = game.Run("crash Player Hammer 20");
+                Assert.Equal(0f, (float)damage.Armor);
+                Assert.Contains("HealthText=\"" + Math.Round(health - 40f + armor) + "\"", screen);
             }
         }
     }
