@@ -136,7 +136,7 @@ namespace DerbyStart
         /// <summary>The main menu: the core managers and every menu, the player's profile bar, the race behind it.</summary>
         private static void BuildMainMenu()
         {
-            Core();
+            Career(Core());
             MainMenuRace();
             Activate();
         }
@@ -206,7 +206,8 @@ namespace DerbyStart
             Menu<MessageBox>(menus, "DefaultContent", "BuyConfirmationContent", "RewardReceivedContent");
             Menu<MissionSelectMenu>(menus);
             GarageMenus(menus);
-            Menu<BoostShopMenu>(menus);
+            Menu<BoostShopMenu>(menus, m => m.BoostDisplaySlotTitles = new[] { Sprite("Slot1"), Sprite("Slot2"), Sprite("Slot3") },
+                "BoostSlotDisplayPrefab", "BoostDisplayPrefab", "RewardedMessageBoxContent");
             ShopBoxes(Menu<ShopMenu>(menus));
             Menu<QuickGameMenu>(menus);
             MainMenuParts(main, settings);
