@@ -5,7 +5,7 @@ using Xunit;
 
 namespace DerbyTests
 {
-    /// <summary>J19 the race behind the main menu; J15 career missions; J16 the destruction derby.</summary>
+    /// <summary>J19 the race behind the main menu; J15 career missions; J16 the destruction derby; J22 progression.</summary>
     public class DerbyTests
     {
         private static dynamic Manager(TestGame game, string type)
@@ -130,7 +130,7 @@ namespace DerbyTests
                 game.Run("crash Hammer Rookie 40");
 
                 screen = game.Run("click ButtonNext");
-                Assert.Contains("menu: GeneralGameOverMenu", screen);
+                Assert.Contains("menu: GeneralGameOverMenu\n", screen);
                 Assert.Contains("TextPosition=\"1\" TextRankMoney=\"800\" TextCrashMoney=\"130\" TextXPGained=\"500\"", screen);
                 Assert.Contains("=\"Player\" RankingsEntryTemplate(Clone)=\"Rookie\" RankingsEntryTemplate(Clone)=\"Hammer\" RankingsEntryTemplate(Clone)=\"Viper\"", screen);
                 Assert.Equal(1830, game.PrefInt("PROFILE_DOLLARS"));
@@ -197,6 +197,36 @@ namespace DerbyTests
                 string screen = game.Run("crash Player Hammer 20");
                 Assert.Equal(0f, (float)damage.Armor);
                 Assert.Contains("HealthText=\"" + Math.Round(health - 40f + armor) + "\"", screen);
+            }
+        }
+    
+        [Fact]
+        public void EveryFifthLevelPaysDiamondsWithItsBoxAndTheProfileIsThereOnTheNextStart()
+        {
+            TestGame game = Player("i\tPROFILE_XP\t4900");
+            Assert.Contains("TextXP=\"4\"", game.Run("show"));
+            StartDustBowl(game);
+            game.Run("crash Player Viper 40");
+            game.Run("crash Hammer Rookie 40");
+            string screen = game.Run("click ButtonNext");
+            Assert.Contains("menu: GeneralGameOverMenu > MessageBox", screen);
+            Assert.Contains("TextCurrentLevel=\"level 5\" TextNextLevel=\"level 10\" TextAmount=\"20\"", screen);
+            Assert.Contains("menu: GeneralGameOverMenu\n", game.Run("click ButtonNext"));
+
+            game = game.Restart();
+            Assert.Contains("TextXP=\"5\" TextCoins=\"1800\" TextVC=\"20\"", game.Run("show"));
+            game.Dispose();
+        }
+
+        [Theory]
+        [InlineData(499, 1)]
+        [InlineData(500, 2)]
+        [InlineData(300000, 30)]
+        public void TheLevelFollowsTheXPCurveUpToItsLastLevel(int xp, int level)
+        {
+            using (TestGame game = Player("i\tPROFILE_XP\t" + xp))
+            {
+                Assert.Contains("TextXP=\"" + level + "\"", game.Run("show"));
             }
         }
     }
