@@ -132,7 +132,8 @@ namespace DerbyStart
             }
             Nest(end.StarsRoot, end.StarsBar);
             GeneralGameOverMenu over = Menu<GeneralGameOverMenu>(menus, "PlayerProfileBar", "XPRewardMessageBoxContent", "RankingsEntryTemplate", "RewardedAdButtonPrefab");
-            over.RewardedAdButtonPrefab = null;
+            over.RewardedAdButtonPrefab.name = "RewardedAdButton";
+            over.RewardedAdButtonPrefab.gameObject.AddComponent<BoxCollider>();
             World();
             Activate();
         }

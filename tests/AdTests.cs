@@ -43,6 +43,29 @@ namespace DerbyTests
         }
 
         [Fact]
+        public void TheGameOverMenuShowsItsAdAndOffersCoinsForAVideoToAPlayerWithDiamonds()
+        {
+            using (TestGame game = TestGame.Returning("sf-vc-start-amount=20\nsf_ad_1=gameover:fuse"))
+            {
+                foreach (string command in new[] { "click ButtonStart", "click Mission1", "click ButtonStart", "click ButtonNext", "click ButtonStart", "wait 3" })
+                    game.Run(command);
+                game.Run("crash Player Viper 30");
+                game.Run("crash Player Viper/Rear 10");
+                game.Run("crash Hammer Rookie 40");
+                Assert.Contains("RewardedAdButton(Clone)", game.Run("click ButtonNext"));
+                Assert.Equal(new List<string> { "", "" }, FuseShownAds(game));
+
+                string screen = game.Run("click RewardedAdButton(Clone)");
+                Assert.Contains("earn_coins", FuseShownAds(game));
+                Assert.Contains("TextAmount=\"250\"", screen);
+                screen = game.Run("click ButtonOK");
+                Assert.Contains("TextMoney=\"2080\" TextGears=\"20\"", screen);
+                Assert.DoesNotContain("RewardedAdButton(Clone)", screen);
+                Assert.Empty(game.Exceptions);
+            }
+        }
+
+        [Fact]
         public void ThePlacementRotatesPastMissingAndSpentProviders()
         {
             using (TestGame game = TestGame.Returning("sf_gmg_link=http://gmg.test/\nsf_ad_2=moregames:admob;lunapromo,#1;gmg,#1;fuse"))

@@ -35,6 +35,30 @@ namespace DerbyTests
         }
 
         [Fact]
+        public void AdsAreRemovedThroughTheRemoveAdsProduct()
+        {
+            TestGame game = TestGame.Returning();
+            Assert.Contains("TextDeal=\"Remove all ads for $2.99\\nand get 2000 coins!\"", game.Run("click ButtonRemoveAds"));
+            Assert.Contains("Purchase failed.", game.Run("click ButtonYes"));
+            Assert.Contains("ButtonRemoveAds", game.Run("click ButtonOK"));
+            Assert.Equal(0, game.PrefInt("ADS_REMOVED"));
+
+            StorePays(game);
+            game.Run("click ButtonRemoveAds");
+            Assert.Contains("+Removed ads!", game.Run("click ButtonYes"));
+            string screen = game.Run("click ButtonOK");
+            Assert.DoesNotContain("ButtonRemoveAds", screen);
+            Assert.Contains("TextCoins=\"3000\"", screen);
+            Assert.Equal(1, game.PrefInt("ADS_REMOVED"));
+
+            game = game.Restart();
+            Assert.Empty((System.Collections.IList)game.Type("FuseSDK").GetField("ShownAds").GetValue(null));
+            Assert.DoesNotContain("ButtonRemoveAds", game.Run("show"));
+            Assert.Contains("quit", game.Run("key Escape"));
+            game.Dispose();
+        }
+
+        [Fact]
         public void ACoinPackIsCreditedByTheProductNotTheStore()
         {
             using (TestGame game = TestGame.Returning())
