@@ -23,26 +23,31 @@ namespace DerbyStart
         /// <summary>Frames run after a tap or a key, for the game to answer.</summary>
         public const float SettleSeconds = 0.5f;
 
+        private readonly string firstScene;
+
         public Game(Settings settings)
         {
+            firstScene = settings.FirstScene;
             Engine.Reset();
             PlayerPrefs.FilePath = settings.PrefsPath;
             WWW.Redirects.Clear();
             WWW.Redirects[Sparrow.onlineSettingsUrl] = settings.ServerUrl;
             WWW.Redirects["http://adserver.example/"] = settings.ServerUrl;
+            Prime31.PlayGameServices.RefusesSignIn = settings.SignInRefused;
             Resources.Roots.Clear();
             Resources.Roots.AddRange(settings.ResourceRoots);
             Scenes.Register();
         }
 
-        /// <summary>Loads the boot scene and runs frames until the game shows its first menu.</summary>
+        /// <summary>Loads the first scene (the boot scene unless set) and runs frames until the game shows its first menu
+        /// (or GUI).</summary>
         public void Boot()
         {
-            Application.LoadLevel(Scenes.Boot);
+            Application.LoadLevel(firstScene);
             for (int i = 0; i < 600 && !Engine.QuitRequested; i++)
             {
                 Engine.Frame();
-                if (Application.loadedLevelName != Scenes.Boot && ActiveMenu != null) break;
+                if (Application.loadedLevelName != Scenes.Boot && (ActiveMenu != null || GUI.Drawn.Count > 0)) break;
             }
             Engine.Run(SettleSeconds);
         }
@@ -117,13 +122,23 @@ namespace DerbyStart
         private void Click(string name)
         {
             if (GUI.Drawn.Contains("[" + name + "]"))
-                GUI.Click(name);
+                Touch(new Vector2(GUI.Buttons[name].center.x, UnityEngine.Screen.height - GUI.Buttons[name].center.y), () => GUI.Click(name));
             else if (!Guard(() => EtceteraAndroid.PressAlertButton(name)))
             {
                 GuiComponent target = Find(name);
-                Guard(() => Manager<GuiManager>.Instance.Tap(target));
+                Touch(Manager<GuiManager>.Instance.ScreenPositionOf(target), () => Guard(() => Manager<GuiManager>.Instance.Tap(target)));
             }
             Engine.Run(SettleSeconds);
+        }
+
+        /// <summary>A tap as the device reports it as well: a touch (and the mouse's button) down at the position for a
+        /// frame, then up.</summary>
+        private static void Touch(Vector2 at, Action tap)
+        {
+            Input.Press(at, true);
+            tap();
+            Engine.Frame();
+            Input.Press(at, false);
         }
 
         private void Hold(string name, float seconds)
@@ -131,8 +146,10 @@ namespace DerbyStart
             GuiManager gui = Manager<GuiManager>.Instance;
             GuiComponent control = Find(name);
             Guard(() => gui.Hold(control));
+            Input.Press(gui.ScreenPositionOf(control), true);
             Engine.Run(seconds);
             Guard(gui.Release);
+            Input.Press(gui.ScreenPositionOf(control), false);
             Engine.Frame();
         }
 
@@ -200,9 +217,11 @@ namespace DerbyStart
                 sb.Append("hud buttons: ").Append(string.Join(" ", Visible<Button>().Where(b => b.transform.IsChildOf(hud.transform)).Select(b => b.name))).Append('\n');
                 sb.Append("hud texts: ").Append(Texts(hud.transform)).Append('\n');
             }
-            if (GUI.Drawn.Count > 0) sb.Append("gui: ").Append(string.Join(" ", GUI.Drawn)).Append('\n');
+            if (GUI.Drawn.Count > 0) sb.Append("gui: ").Append(string.Join(" | ", GUI.Drawn)).Append('\n');
             if (EtceteraAndroid.Alert != null) sb.Append("alert: ").Append(string.Join(" | ", EtceteraAndroid.Alert)).Append('\n');
             foreach (string url in Engine.OpenedUrls) sb.Append("opened: ").Append(url).Append('\n');
+            if (Prime31.PlayGameServices.Shown != null) sb.Append("play games: ").Append(Prime31.PlayGameServices.Shown).Append('\n');
+            Prime31.PlayGameServices.Shown = null;
             Engine.OpenedUrls.Clear();
             if (Engine.QuitRequested) sb.Append("quit\n");
             return sb.ToString();

@@ -43,6 +43,7 @@ namespace DerbyStart
             Add(StartupMessage, BuildStartupMessage);
             Add(MainMenu, BuildMainMenu);
             AddArenas();
+            Add(Example, BuildExample);
         }
 
         private static void Add(string name, Action build)
@@ -103,6 +104,7 @@ namespace DerbyStart
             Child<LsAdHandler>(houseAds.adRoot.transform, "AdClose").isCloseButton = true;
             Child<SfLunaGMGConfig>(root.transform, "GMG");
             Child<SfLunaPromoConfig>(root.transform, "Luna Promo");
+            SparrowParts(root);
 
             Activate();
         }
@@ -173,12 +175,7 @@ namespace DerbyStart
 
             Root("MissionManager").AddComponent<OcMissionManager>();
 
-            GameServiceManager services = Root("GameServiceManager").AddComponent<GameServiceManager>();
-            services.GameServices = new List<GameService> { Placeholders.Prefab<GooglePlayGameService>("GooglePlay") };
-            Leaderboard endless = Child<Leaderboard>(services.transform, "ENDLESS_LEVEL_1");
-            endless.LocalID = endless.GooglePlayRemoteID = "ENDLESS_LEVEL_1";
-            services.Leaderboards = new[] { endless };
-            services.GameServices[0].ScreenName = "Google Play Games";
+            GameServices(Root("GameServiceManager").AddComponent<GameServiceManager>());
 
             SettingsManager settings = Root("SettingsManager").AddComponent<SettingsManager>();
             Placeholders.Fill(settings, 1);
@@ -205,6 +202,7 @@ namespace DerbyStart
             Menu<BoostShopMenu>(menus);
             Menu<ShopMenu>(menus);
             Menu<QuickGameMenu>(menus);
+            ServiceParts(main);
             return menus;
         }
 

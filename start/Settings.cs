@@ -11,10 +11,14 @@ namespace DerbyStart
         public int ServerPort = 8765;
         public string ServerSettingsFile;
         public List<string> ResourceRoots = new List<string>();
+        /// <summary>Google Play Games refuses to sign the player in (sign-in=refused).</summary>
+        public bool SignInRefused;
+        /// <summary>The scene loaded first, as a build's scene list has it (first-scene).</summary>
+        public string FirstScene = Scenes.Boot;
 
         public string ServerUrl { get { return "http://127.0.0.1:" + ServerPort + "/"; } }
 
-        /// <summary>Reads key=value lines (prefs, server-port, server-settings); the game's Resources folders are found
+        /// <summary>Reads key=value lines (prefs, server-port, server-settings, sign-in, first-scene); the game's Resources folders are found
         /// under src/ of the repository that holds this program.</summary>
         public static Settings Load(string file)
         {
@@ -33,6 +37,8 @@ namespace DerbyStart
                 if (key == "prefs") s.PrefsPath = value;
                 else if (key == "server-port") s.ServerPort = int.Parse(value);
                 else if (key == "server-settings") s.ServerSettingsFile = value;
+                else if (key == "sign-in") s.SignInRefused = value == "refused";
+                else if (key == "first-scene") s.FirstScene = value;
             }
             return s;
         }

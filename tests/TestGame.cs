@@ -20,8 +20,9 @@ namespace DerbyTests
         public MakerServer Server { get; private set; }
         public string Dir { get; private set; }
 
-        /// <summary>Boots the game. Settings are the server's key=value lines; serverUp false leaves nothing listening.</summary>
-        public TestGame(string settings = "", bool serverUp = true, string dir = null)
+        /// <summary>Boots the game. Settings are the server's key=value lines; serverUp false leaves nothing listening;
+        /// firstScene is the host's first-scene setting.</summary>
+        public TestGame(string settings = "", bool serverUp = true, string dir = null, string firstScene = null)
         {
             Dir = dir ?? Directory.CreateTempSubdirectory("derby").FullName;
             string settingsFile = Path.Combine(Dir, "server-settings.txt");
@@ -35,6 +36,7 @@ namespace DerbyTests
             dynamic hostSettings = settingsType.GetMethod("Load").Invoke(null, new object[] { null });
             hostSettings.PrefsPath = Path.Combine(Dir, "playerprefs.txt");
             hostSettings.ServerPort = port;
+            if (firstScene != null) hostSettings.FirstScene = firstScene;
             game = Activator.CreateInstance(Type("DerbyStart.Game"), new object[] { hostSettings });
             game.Boot();
         }

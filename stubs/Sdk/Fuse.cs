@@ -15,9 +15,10 @@ public class FuseSDK : MonoBehaviour
     public static readonly Dictionary<string, string> GameConfiguration = new Dictionary<string, string>();
     /// <summary>Host: the reward of each rewarded zone (set on Fuse's servers in the real game).</summary>
     public static readonly Dictionary<string, RewardedInfo> ZoneRewards = new Dictionary<string, RewardedInfo>();
-    /// <summary>Host: the zones whose ads were shown, and the events registered.</summary>
+    /// <summary>Host: the zones whose ads were shown, and the events and levels registered.</summary>
     public static readonly List<string> ShownAds = new List<string>();
     public static readonly List<string> Events = new List<string>();
+    public static readonly List<int> Levels = new List<int>();
 
     public static event Action SessionStartReceived;
     public static event Action<FuseError> SessionLoginError;
@@ -64,7 +65,7 @@ public class FuseSDK : MonoBehaviour
 
     public static void RegisterEvent(string name, Dictionary<string, string> parameters) { Events.Add(name); }
     public static void RegisterEvent(string name, string paramName, string paramValue, string variableName, double variableValue) { Events.Add(name); }
-    public static void RegisterLevel(int level) { }
+    public static void RegisterLevel(int level) { Levels.Add(level); }
     public static void RegisterCurrency(int currencyType, int balance) { }
     public static void RegisterAndroidInAppPurchase(IAPState state, string purchaseToken, string productId, string orderId, DateTime purchaseTime, string developerPayload, double price, string currency) { }
 }

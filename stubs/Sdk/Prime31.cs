@@ -1,5 +1,6 @@
-// Stand-in for Prime31's Google Play Game Services and Etcetera plugins: sign-in succeeds, scores are recorded, and an
-// alert is kept for the host until it presses one of its buttons.
+// Stand-in for Prime31's Google Play Game Services and Etcetera plugins: sign-in succeeds (unless the host refuses it),
+// the signed-in player's best scores are kept, a leaderboard shown is printed, and an alert is kept for the host until
+// it presses one of its buttons.
 using System;
 using System.Collections.Generic;
 
@@ -9,14 +10,18 @@ namespace Prime31
     {
         private static bool signedIn;
 
-        /// <summary>Host: the best score submitted to each leaderboard, and the last Play Games screen opened.</summary>
+        /// <summary>Host: the best score submitted to each leaderboard, and what the last Play Games screen opened
+        /// shows (the host takes it when it prints the screen).</summary>
         public static readonly Dictionary<string, long> Scores = new Dictionary<string, long>();
         public static string Shown;
+        /// <summary>Host: Play Games refuses to sign the player in (a test's call or the host's setting).</summary>
+        public static bool RefusesSignIn;
 
         public static void authenticate()
         {
-            signedIn = true;
-            GPGManager.OnAuthenticated("player");
+            signedIn = !RefusesSignIn;
+            if (signedIn) GPGManager.OnAuthenticated("player");
+            else GPGManager.OnAuthenticationFailed("sign-in refused");
         }
 
         public static bool isSignedIn() { return signedIn; }
@@ -27,7 +32,12 @@ namespace Prime31
             if (signedIn && (!Scores.TryGetValue(leaderboardId, out best) || score > best)) Scores[leaderboardId] = score;
         }
 
-        public static void showLeaderboard(string leaderboardId) { Shown = leaderboardId; }
+        public static void showLeaderboard(string leaderboardId)
+        {
+            long best;
+            Shown = "leaderboard " + leaderboardId + ": " + (Scores.TryGetValue(leaderboardId, out best) ? "player " + best : "no scores");
+        }
+
         public static void showLeaderboards() { Shown = "leaderboards"; }
         public static void showAchievements() { Shown = "achievements"; }
     }
@@ -40,6 +50,7 @@ namespace Prime31
         public static event Action<string, string> unlockAchievementFailedEvent;
 
         internal static void OnAuthenticated(string playerId) { if (authenticationSucceededEvent != null) authenticationSucceededEvent(playerId); }
+        internal static void OnAuthenticationFailed(string error) { if (authenticationFailedEvent != null) authenticationFailedEvent(error); }
     }
 }
 

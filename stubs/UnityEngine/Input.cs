@@ -1,5 +1,5 @@
 // Stand-in for Unity's Input: keys, mouse and touches are set by the host between frames
-// (Engine's PressKey/HoldKey/Touch); a key pressed is "down" for one frame.
+// (PressKey/HoldKey/Press); a key pressed is "down" for one frame.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -60,7 +60,17 @@ namespace UnityEngine
             else if (held.Remove(key)) up.Add(key);
         }
 
-        /// <summary>Host: the touches of the next frame.</summary>
+        /// <summary>Host: a finger, and the mouse's left button, goes down at the screen position from the next frame on
+        /// (or moves there, if it is down), or comes up there.</summary>
+        public static void Press(Vector2 position, bool pressed)
+        {
+            bool wasPressed = touchList.Count > 0;
+            mousePosition = position;
+            HoldKey(KeyCode.Mouse0, pressed);
+            if (!pressed && !wasPressed) return;
+            touchList.Clear();
+            touchList.Add(new Touch { position = position, phase = !pressed ? TouchPhase.Ended : wasPressed ? TouchPhase.Moved : TouchPhase.Began });
+        }
 
         internal static void BeginFrame()
         {
@@ -68,7 +78,13 @@ namespace UnityEngine
             queuedPresses.Clear();
         }
 
-        internal static void EndFrame() { down.Clear(); up.Clear(); }
+        /// <summary>A touch that began or moved is stationary from the next frame on; one that ended is gone.</summary>
+        internal static void EndFrame()
+        {
+            down.Clear(); up.Clear();
+            touchList.RemoveAll(t => t.phase == TouchPhase.Ended);
+            for (int i = 0; i < touchList.Count; i++) touchList[i] = new Touch { position = touchList[i].position, phase = TouchPhase.Stationary };
+        }
 
         internal static void Reset() { held.Clear(); down.Clear(); up.Clear(); queuedPresses.Clear(); touchList.Clear(); }
     }

@@ -91,8 +91,11 @@ namespace UnityEngine
     {
         private static readonly List<string> clicks = new List<string>();
         private static List<string> drawing = new List<string>();
+        private static Dictionary<string, Rect> drawingButtons = new Dictionary<string, Rect>();
         /// <summary>Host: the texts of the buttons, labels and boxes drawn in the last frame.</summary>
         public static IReadOnlyList<string> Drawn { get; private set; } = new List<string>();
+        /// <summary>Host: where the buttons drawn in the last frame are, by text (GUI coordinates: from the top left).</summary>
+        public static IReadOnlyDictionary<string, Rect> Buttons { get; private set; } = new Dictionary<string, Rect>();
         public static Color color { get; set; } = Color.white;
         public static Color backgroundColor { get; set; } = Color.white;
         public static bool enabled { get; set; } = true;
@@ -101,12 +104,13 @@ namespace UnityEngine
         /// <summary>Host: a tap on the GUI button of that text in the next frame.</summary>
         public static void Click(string text) { clicks.Add(text); }
 
-        internal static void BeginFrame() { drawing = new List<string>(); }
-        internal static void EndFrame() { Drawn = drawing; clicks.Clear(); }
+        internal static void BeginFrame() { drawing = new List<string>(); drawingButtons = new Dictionary<string, Rect>(); }
+        internal static void EndFrame() { Drawn = drawing; Buttons = drawingButtons; clicks.Clear(); }
 
         public static bool Button(Rect position, string text)
         {
             drawing.Add("[" + text + "]");
+            drawingButtons[text] = position;
             return enabled && clicks.Remove(text);
         }
         public static bool Button(Rect position, string text, GUIStyle style) { return Button(position, text); }

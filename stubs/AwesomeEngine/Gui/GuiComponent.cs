@@ -1,5 +1,5 @@
 // Stand-in for AwesomeEngine's GUI components (sprites and text meshes seen by an orthographic GUI camera):
-// press/release handling, click events, bounds on screen, and placement by screen position.
+// press/release handling, click events (and the OnClick message), bounds on screen, and placement by screen position.
 using AwesomeEngine.Core.Managers;
 using UnityEngine;
 
@@ -76,13 +76,15 @@ namespace AwesomeEngine.Gui.Components
 
         public virtual void UpdatePressedDown(Vector3 position) { }
 
-        /// <summary>Releases the press; released over the component, it is a click.</summary>
+        /// <summary>Releases the press; released over the component, it is a click, which the object's scripts also
+        /// get as the OnClick message (as Unity's GUI packages send it).</summary>
         public virtual void PressUp(Vector3 position, bool inside)
         {
             if (!IsDown) return;
             IsDown = false;
             if (OnPressedUp != null) OnPressedUp(this);
             if (inside && OnClicked != null) OnClicked(this);
+            if (inside) SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
         }
 
         protected virtual void UpdateBoundsAutomatic() { cachedBounds = GetBounds(gameObject); }

@@ -1,0 +1,56 @@
+using System.Collections.Generic;
+using Xunit;
+
+namespace DerbyTests
+{
+    /// <summary>J24 game services: sign-in, leaderboards, the login-failed paths.</summary>
+    public class ServicesTests
+    {
+        private const string LoginFailed = "TextMessage=\"There was a problem\\nsigning in to Google Play Games.\\n\\n";
+
+        [Fact]
+        public void TheGameServiceButtonSignsInAndShowsTheEndlessLeaderboard()
+        {
+            using (TestGame game = TestGame.Returning())
+            {
+                Assert.Contains("play games: leaderboard ENDLESS_LEVEL_1: no scores", game.Run("click ButtonGameService"));
+                Assert.Contains("sf.showLeaderboards", (List<string>)game.Type("FuseSDK").GetField("Events").GetValue(null));
+
+                // The endless game over's submission, to the mission the main menu's endless button picks.
+                Assert.Contains("menu: CarSelectionMenu", game.Run("click ButtonEndless"));
+                dynamic mission = game.Type("AwesomeEngine.Gameplay.Mission.MissionManager").GetProperty("Mission").GetValue(null);
+                dynamic services = game.Type("RenviRel.Social.GameServiceManager").BaseType.GetProperty("Instance").GetValue(null);
+                services.GameService.SubmitScore(1200, mission.Leaderboard);
+                game.Run("click ButtonBack");
+                Assert.Contains("play games: leaderboard ENDLESS_LEVEL_1: player 1200", game.Run("click ButtonGameService"));
+                Assert.Empty(game.Exceptions);
+            }
+        }
+
+        [Fact]
+        public void ARefusedSignInShowsTheLoginFailedBoxAndTheGameGoesOnOffline()
+        {
+            using (TestGame game = TestGame.Returning())
+            {
+                game.Type("Prime31.PlayGameServices").GetField("RefusesSignIn").SetValue(null, true);
+                string screen = game.Run("click ButtonGameService");
+                Assert.Contains(LoginFailed + "Please try again later.\"", screen);
+                Assert.DoesNotContain("play games:", screen);
+                Assert.Contains("menu: OcMainMenu\n", game.Run("click ButtonOK"));
+
+                Assert.Contains("to Google Play Games to upload", game.Run("click ButtonEndless"));
+                Assert.Contains(LoginFailed + "Continue offline?\"", game.Run("click ButtonYes"));
+                Assert.Contains("menu: CarSelectionMenu", game.Run("click ButtonYes"));
+
+                game.Type("Prime31.PlayGameServices").GetField("RefusesSignIn").SetValue(null, false);
+                game.Run("click ButtonBack");
+                game.Run("click ButtonEndless");
+                Assert.Contains("Successfully signed in!", game.Run("click ButtonYes"));
+                Assert.Contains("menu: CarSelectionMenu", game.Run("click ButtonOK"));
+                game.Run("click ButtonBack");
+                Assert.Contains("menu: CarSelectionMenu", game.Run("click ButtonEndless"));
+                Assert.Empty(game.Exceptions);
+            }
+        }
+    }
+}
