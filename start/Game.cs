@@ -5,10 +5,13 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using AwesomeEngine.Core.Managers;
+using AwesomeEngine.Gameplay.GameMode;
 using AwesomeEngine.Gui;
 using AwesomeEngine.Gui.Components;
 using AwesomeEngine.Gui.Hud;
 using AwesomeEngine.Gui.Menu;
+using RenviRel.Gameplay.GameModes.Derby;
+using RenviRel.Gui.Components.TouchInputModeSelector;
 using UnityEngine;
 using UnityEngine.Internal;
 
@@ -34,6 +37,8 @@ namespace DerbyStart
             WWW.Redirects[Sparrow.onlineSettingsUrl] = settings.ServerUrl;
             WWW.Redirects["http://adserver.example/"] = settings.ServerUrl;
             Prime31.PlayGameServices.RefusesSignIn = settings.SignInRefused;
+            FuseSDK.GameConfiguration.Clear();
+            foreach (KeyValuePair<string, string> p in Server.MakerServer.ReadSettings(settings.ServerSettingsFile)) FuseSDK.GameConfiguration[p.Key] = p.Value;
             Resources.Roots.Clear();
             Resources.Roots.AddRange(settings.ResourceRoots);
             Scenes.Register();
@@ -100,7 +105,7 @@ namespace DerbyStart
             return s;
         }
 
-        /// <summary>The visible GUI components: the menus' first (active menu on top), then the HUD's.</summary>
+        /// <summary>The visible GUI components that take taps (no disabled collider): the menus' first (active menu on top), then the HUD's.</summary>
         private static IEnumerable<GuiComponent> Visible<T>() where T : GuiComponent
         {
             List<T> found = new List<T>();
@@ -121,8 +126,11 @@ namespace DerbyStart
 
         private void Click(string name)
         {
+            GUITexture overlay = Overlays().FirstOrDefault(t => t.name == name);
             if (GUI.Drawn.Contains("[" + name + "]"))
                 Touch(new Vector2(GUI.Buttons[name].center.x, UnityEngine.Screen.height - GUI.Buttons[name].center.y), () => GUI.Click(name));
+            else if (overlay != null)
+                Guard(() => { overlay.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver); overlay.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver); });
             else if (!Guard(() => EtceteraAndroid.PressAlertButton(name)))
             {
                 GuiComponent target = Find(name);
@@ -139,6 +147,12 @@ namespace DerbyStart
             tap();
             Engine.Frame();
             Input.Press(at, false);
+        }
+
+        /// <summary>The GUI textures shown over the game (a house ad); a click reaches them as Unity's mouse events.</summary>
+        private static IEnumerable<GUITexture> Overlays()
+        {
+            return UnityEngine.Object.FindObjectsOfType<GUITexture>().Where(t => t.enabled);
         }
 
         private void Hold(string name, float seconds)
@@ -173,9 +187,10 @@ namespace DerbyStart
             }
         }
 
+        /// <summary>A body (a car) of that name first, else any object of that name or path (e.g. "Player/WheelRL").</summary>
         private static Collider ColliderOf(string name)
         {
-            GameObject go = GameObject.Find(name);
+            GameObject go = UnityEngine.Object.FindObjectsOfType<Rigidbody>().Select(r => r.gameObject).FirstOrDefault(g => g.name == name) ?? GameObject.Find(name);
             Collider c = go != null ? go.GetComponentInChildren<Collider>() : null;
             if (c == null) throw new ArgumentException("no object with a collider named " + name);
             return c;
@@ -206,8 +221,11 @@ namespace DerbyStart
             if (Menus != null)
             {
                 Transform root = Menus.MenuTransform;
-                sb.Append("buttons: ").Append(string.Join(" ", Visible<Button>().Where(b => b.transform.IsChildOf(root)).Select(b => b.name))).Append('\n');
+                sb.Append("buttons: ").Append(string.Join(" ", Visible<GuiComponent>().Where(b => (b is Button || b.collider != null) && b.transform.IsChildOf(root)).Select(b => b.name))).Append('\n');
                 sb.Append("texts: ").Append(Texts(root)).Append('\n');
+                string chosen = string.Join(" ", root.GetComponentsInChildren<TouchInputModeOption>()
+                    .Where(o => o.SpriteRendererStatus.gameObject.activeSelf && o.transform.lossyScale != Vector3.zero).Select(o => o.InputMode));
+                if (chosen.Length > 0) sb.Append("touch input: ").Append(chosen).Append('\n');
                 string bars = Bars(root);
                 if (bars.Length > 0) sb.Append("bars: ").Append(bars).Append('\n');
             }
@@ -216,7 +234,11 @@ namespace DerbyStart
             {
                 sb.Append("hud buttons: ").Append(string.Join(" ", Visible<Button>().Where(b => b.transform.IsChildOf(hud.transform)).Select(b => b.name))).Append('\n');
                 sb.Append("hud texts: ").Append(Texts(hud.transform)).Append('\n');
+                DerbyGameMode derby = GameModeManager.Instance != null ? GameModeManager.Instance.GameMode as DerbyGameMode : null;
+                if (derby != null && derby.SpawnedCars != null)
+                    sb.Append("cars: ").Append(string.Join(" ", derby.SpawnedCars.Select(c => c.name + "=" + Mathf.RoundToInt(c.VehicleDamage.Health)))).Append('\n');
             }
+            if (Overlays().Any()) sb.Append("overlay: ").Append(string.Join(" ", Overlays().Select(t => t.name))).Append('\n');
             if (GUI.Drawn.Count > 0) sb.Append("gui: ").Append(string.Join(" | ", GUI.Drawn)).Append('\n');
             if (EtceteraAndroid.Alert != null) sb.Append("alert: ").Append(string.Join(" | ", EtceteraAndroid.Alert)).Append('\n');
             foreach (string url in Engine.OpenedUrls) sb.Append("opened: ").Append(url).Append('\n');

@@ -93,6 +93,8 @@ namespace DerbyStart
                 SfPurchase purchase = Child<SfPurchase>(root.transform, (string)pack[0]);
                 purchase._id = (string)pack[0];
                 purchase._consumable = !(bool)pack[4];
+                purchase._isCurrency = (int)pack[2] > 0;
+                purchase._amount = (int)pack[2];
                 purchase.trackingPrice = (double)pack[3];
             }
 
@@ -104,6 +106,7 @@ namespace DerbyStart
             Child<LsAdHandler>(houseAds.adRoot.transform, "AdClose").isCloseButton = true;
             Child<SfLunaGMGConfig>(root.transform, "GMG");
             Child<SfLunaPromoConfig>(root.transform, "Luna Promo");
+            BuildAds(root);
             SparrowParts(root);
 
             Activate();
@@ -134,7 +137,7 @@ namespace DerbyStart
         /// <summary>The main menu: the core managers and every menu, the player's profile bar, the race behind it.</summary>
         private static void BuildMainMenu()
         {
-            Core();
+            Career(Core());
             MainMenuRace();
             Activate();
         }
@@ -192,16 +195,18 @@ namespace DerbyStart
 
             OcMenuManager menus = Root("Menus").AddComponent<OcMenuManager>();
             Placeholders.Fill(menus, 2, "UpgradeInstallerNotifier");
-            PlayerProfileBar bar = Child<PlayerProfileBar>(menus.transform, "PlayerProfileBar");
+            PlayerProfileBar bar = Child<PlayerProfileBar>(menus.MenuTransform, "PlayerProfileBar");
             OcMainMenu main = Menu<OcMainMenu>(menus, m => m.PlayerProfileBar = bar, "EndlessMission");
             Child<PlayerProfileBarSmall>(main.SmallPlayerProfileBarRoot, "PlayerProfileBarSmall");
             menus.StartMenu = main;
             Menu<MessageBox>(menus, "DefaultContent", "BuyConfirmationContent", "RewardReceivedContent");
             Menu<MissionSelectMenu>(menus);
             GarageMenus(menus);
-            Menu<BoostShopMenu>(menus);
-            Menu<ShopMenu>(menus);
+            Menu<BoostShopMenu>(menus, m => m.BoostDisplaySlotTitles = new[] { Sprite("Slot1"), Sprite("Slot2"), Sprite("Slot3") },
+                "BoostSlotDisplayPrefab", "BoostDisplayPrefab", "RewardedMessageBoxContent");
+            ShopBoxes(Menu<ShopMenu>(menus));
             Menu<QuickGameMenu>(menus);
+            MainMenuParts(main, settings);
             ServiceParts(main);
             return menus;
         }

@@ -36,6 +36,7 @@ namespace DerbyTests
             dynamic hostSettings = settingsType.GetMethod("Load").Invoke(null, new object[] { null });
             hostSettings.PrefsPath = Path.Combine(Dir, "playerprefs.txt");
             hostSettings.ServerPort = port;
+            hostSettings.ServerSettingsFile = settingsFile;
             if (firstScene != null) hostSettings.FirstScene = firstScene;
             game = Activator.CreateInstance(Type("DerbyStart.Game"), new object[] { hostSettings });
             game.Boot();
