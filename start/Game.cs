@@ -12,6 +12,7 @@ using AwesomeEngine.Gui.Hud;
 using AwesomeEngine.Gui.Menu;
 using RenviRel.Gameplay.GameModes.Derby;
 using RenviRel.Gui.Components.TouchInputModeSelector;
+using RenviRel.Gui.Menus;
 using UnityEngine;
 using UnityEngine.Internal;
 
@@ -226,6 +227,8 @@ namespace DerbyStart
                 string chosen = string.Join(" ", root.GetComponentsInChildren<TouchInputModeOption>()
                     .Where(o => o.SpriteRendererStatus.gameObject.activeSelf && o.transform.lossyScale != Vector3.zero).Select(o => o.InputMode));
                 if (chosen.Length > 0) sb.Append("touch input: ").Append(chosen).Append('\n');
+                string unlocks = string.Join(" ", root.GetComponentsInChildren<CarUnlockIndicator>().Select(i => i.name + "=" + (i.SpriteUnlock.enabled ? "locked" : "unlocked")));
+                if (unlocks.Length > 0) sb.Append("unlocks: ").Append(unlocks).Append('\n');
                 string bars = Bars(root);
                 if (bars.Length > 0) sb.Append("bars: ").Append(bars).Append('\n');
             }

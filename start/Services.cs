@@ -1,7 +1,11 @@
 using System.Collections.Generic;
+using System.Linq;
 using AwesomeEngine.Gameplay.Achievement;
+using AwesomeEngine.Gameplay.Mission;
 using AwesomeEngine.Gui.Components;
+using RenviRel.Gameplay;
 using RenviRel.Gui.Menus;
+using RenviRel.Gui.Menus.Garage;
 using RenviRel.Social;
 using RenviRel.Social.Services;
 using UnityEngine;
@@ -11,6 +15,7 @@ namespace DerbyStart
     public static partial class Content
     {
         private static Leaderboard endlessLeaderboard;
+        private static MissionAchievement careerAchievement;
 
         /// <summary>The endless mode's leaderboard, a prefab that the game-service manager and the endless mission share.</summary>
         public static Leaderboard EndlessLeaderboard
@@ -23,6 +28,22 @@ namespace DerbyStart
                     endlessLeaderboard.LocalID = endlessLeaderboard.GooglePlayRemoteID = "ENDLESS_LEVEL_1";
                 }
                 return endlessLeaderboard;
+            }
+        }
+
+        /// <summary>The achievement of having finished every mission of the career.</summary>
+        public static MissionAchievement CareerAchievement
+        {
+            get
+            {
+                if (careerAchievement == null)
+                {
+                    LoadMissions();
+                    careerAchievement = ScriptableObject.CreateInstance<MissionAchievement>();
+                    careerAchievement.name = "CAREER";
+                    careerAchievement.Missions = Career.SelectMany(g => g).ToList<Mission>();
+                }
+                return careerAchievement;
             }
         }
     }
@@ -52,7 +73,8 @@ namespace DerbyStart
         }
 
         /// <summary>The main menu's Sparrow parts: the competition shim on the leaderboard button, the Facebook icon;
-        /// the endless mission's leaderboard; the achievements; a tracked event for each scene with the core.</summary>
+        /// the endless mission's leaderboard; the achievements, with the car selection's indicator of the career's
+        /// achievement; a tracked event for each scene with the core.</summary>
         private static void ServiceParts(OcMainMenu main)
         {
             main.EndlessMission.Leaderboard = Content.EndlessLeaderboard;
@@ -61,6 +83,8 @@ namespace DerbyStart
             competition.actionMode = SfCompetition.ActionMode.ShowLeaderboards;
             Child<Button>(main.transform, "ButtonFacebook").gameObject.AddComponent<SfFacebookIcon>();
             Root("AchievementManager").AddComponent<AchievementManager>();
+            CarUnlockIndicator indicator = Child<CarUnlockIndicator>(main.transform.parent.GetComponentInChildren<CarSelectionMenu>(true).transform, "CarUnlockIndicator");
+            indicator.CarAchievement = Content.CareerAchievement;
             Root("SceneEvent").AddComponent<SfTrackEvent>().eventName = Application.loadedLevelName;
         }
     }

@@ -16,8 +16,7 @@ namespace DerbyTests
                 Assert.Contains("TextDeal=\"Remove all ads for $2.99\\nand get 2000 coins!\"", screen);
                 Assert.Contains("menu: OcMainMenu\n", game.Run("click ButtonNo"));
 
-                game.Run("click ButtonGameService");
-                Assert.Equal("ENDLESS_LEVEL_1", game.Type("Prime31.PlayGameServices").GetField("Shown").GetValue(null));
+                Assert.Contains("play games: leaderboard ENDLESS_LEVEL_1", game.Run("click ButtonGameService"));
                 Assert.Empty(game.Exceptions);
 
                 screen = game.Run("click ButtonGarage");

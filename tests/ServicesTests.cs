@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using Xunit;
 
 namespace DerbyTests
@@ -51,6 +52,28 @@ namespace DerbyTests
                 Assert.Contains("menu: CarSelectionMenu", game.Run("click ButtonEndless"));
                 Assert.Empty(game.Exceptions);
             }
+        }
+
+        [Fact]
+        public void TheCarSelectionShowsTheCareerAchievementUnlockedOnceEveryMissionIsFinished()
+        {
+            using (TestGame game = CareerPlayer(3))
+                Assert.Contains("unlocks: CarUnlockIndicator=locked", game.Run("click ButtonGarage"));
+            using (TestGame game = CareerPlayer(4))
+            {
+                Assert.Contains("unlocks: CarUnlockIndicator=unlocked", game.Run("click ButtonGarage"));
+                Assert.Equal(1, game.PrefInt("ACHIEVEMENT_CAREER"));
+            }
+        }
+
+        /// <summary>A returning player who has finished the first missions of the career.</summary>
+        private static TestGame CareerPlayer(int missionsFinished)
+        {
+            string dir = Directory.CreateTempSubdirectory("derby").FullName;
+            string prefs = "i\tTUTORIAL_STARTED\t1\n";
+            for (int i = 1; i <= missionsFinished; i++) prefs += "i\tMISSION_COMPLETIONS_DERBY_" + i + "\t1\n";
+            File.WriteAllText(Path.Combine(dir, "playerprefs.txt"), prefs);
+            return new TestGame("", true, dir);
         }
     }
 }
