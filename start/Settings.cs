@@ -18,8 +18,8 @@ namespace DerbyStart
 
         public string ServerUrl { get { return "http://127.0.0.1:" + ServerPort + "/"; } }
 
-        /// <summary>Reads key=value lines (prefs, server-port, server-settings, sign-in, first-scene); the game's Resources folders are found
-        /// under src/ of the repository that holds this program.</summary>
+        /// <summary>Reads key=value lines (prefs, server-port, server-settings, sign-in, first-scene); the game's Resources
+        /// folders are found under src/ of the repository that holds this program.</summary>
         public static Settings Load(string file)
         {
             Settings s = new Settings();
