@@ -242,6 +242,7 @@ namespace DerbyStart
                     sb.Append("cars: ").Append(string.Join(" ", derby.SpawnedCars.Select(c => c.name + "=" + Mathf.RoundToInt(c.VehicleDamage.Health)))).Append('\n');
             }
             if (Overlays().Any()) sb.Append("overlay: ").Append(string.Join(" ", Overlays().Select(t => t.name))).Append('\n');
+            sb.Append(Scenes.CityStatus());
             if (GUI.Drawn.Count > 0) sb.Append("gui: ").Append(string.Join(" | ", GUI.Drawn)).Append('\n');
             if (EtceteraAndroid.Alert != null) sb.Append("alert: ").Append(string.Join(" | ", EtceteraAndroid.Alert)).Append('\n');
             foreach (string url in Engine.OpenedUrls) sb.Append("opened: ").Append(url).Append('\n');

@@ -10,11 +10,11 @@ namespace DerbyStart
         public string PrefsPath = "playerprefs.txt";
         public int ServerPort = 8765;
         public string ServerSettingsFile;
+        /// <summary>The scene loaded first, as a Unity build takes the first scene of its list.</summary>
+        public string FirstScene = Scenes.Boot;
         public List<string> ResourceRoots = new List<string>();
         /// <summary>Google Play Games refuses to sign the player in (sign-in=refused).</summary>
         public bool SignInRefused;
-        /// <summary>The scene loaded first, as a build's scene list has it (first-scene).</summary>
-        public string FirstScene = Scenes.Boot;
 
         public string ServerUrl { get { return "http://127.0.0.1:" + ServerPort + "/"; } }
 
