@@ -1,6 +1,5 @@
 using AwesomeEngine.Camera;
 using AwesomeEngine.Core.Managers;
-using AwesomeEngine.Gui.Components;
 using RenviRel.AI;
 using RenviRel.Gameplay;
 using RenviRel.Gameplay.Missions;
@@ -73,7 +72,8 @@ namespace DerbyStart
             Placeholders.Fill(manager, 0);
         }
 
-        /// <summary>The career's mission slots on MissionSelectMenu, a group of slots for each group of missions.</summary>
+        /// <summary>The career's mission slots on MissionSelectMenu, a group of slots for each group of missions; a slot
+        /// shows the stars of the best place reached.</summary>
         private static void Career(OcMenuManager menus)
         {
             Content.LoadMissions();
@@ -90,12 +90,11 @@ namespace DerbyStart
                 group.PrecedingGroup = previous;
                 previous = group;
                 foreach (DerbyMission mission in Content.Career[g])
-                {
                     Placeholders.Create<MissionSlot>("Mission" + mission.Number, group.transform, s => { s.Mission = mission; s.StarsPrefab = stars; });
-                }
             }
         }
 
+        /// <summary>A blank sprite of that name (the art is left out).</summary>
         private static Sprite Sprite(string name)
         {
             Sprite sprite = UnityEngine.Sprite.Create(new Texture2D(64, 64), new Rect(0f, 0f, 64f, 64f), new Vector2(0.5f, 0.5f));
@@ -103,20 +102,26 @@ namespace DerbyStart
             return sprite;
         }
 
-        /// <summary>One arena per mission, under the mission's level name.</summary>
+        /// <summary>One arena per mission that has one, under the mission's level name.</summary>
         private static void AddArenas()
         {
             Content.LoadMissions();
-            foreach (DerbyMission[] group in Content.Career)
-                foreach (DerbyMission mission in group)
-                    Add(mission.LevelName, BuildArena);
+            foreach (DerbyMission mission in Content.Arenas)
+                Add(mission.LevelName, BuildArena);
+        }
+
+        private static void BuildArena()
+        {
+            Arena();
+            Activate();
         }
 
         /// <summary>
         /// An arena: the core with the game-over menus, and the world. The GameModeManager takes the selected
         /// mission's game mode, which spawns the player and the opponents at its spawn points and turns the HUD on.
+        /// A mode that needs more in its arena builds this, then its own pieces, then activates the scene.
         /// </summary>
-        private static void BuildArena()
+        private static OcMenuManager Arena()
         {
             OcMenuManager menus = Core();
             menus.StartMenu = null;
@@ -134,7 +139,7 @@ namespace DerbyStart
             GeneralGameOverMenu over = Menu<GeneralGameOverMenu>(menus, "PlayerProfileBar", "XPRewardMessageBoxContent", "RankingsEntryTemplate", "RewardedAdButtonPrefab");
             over.RewardedAdButtonPrefab = null;
             World();
-            Activate();
+            return menus;
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using AwesomeEngine.Gameplay.GameMode;
 using AwesomeEngine.Props.Vehicles.Cars.AdvancedCar.Configurating;
 using RenviRel.AI.Agents.Derby.Racing;
@@ -24,6 +25,8 @@ namespace DerbyStart
         public static DerbyMission MenuMission;
         /// <summary>The career's groups of missions, in the order they unlock.</summary>
         public static DerbyMission[][] Career;
+        /// <summary>Every mission played in an arena of its own (one scene per level name).</summary>
+        public static List<DerbyMission> Arenas;
 
         public static void LoadMissions()
         {
@@ -53,6 +56,7 @@ namespace DerbyStart
                 new[] { Derby(3, "Night Pit", "NightPit", 4, 500, 0.5f), Derby(4, "Crusher Ring", "CrusherRing", 5, 800, 0.7f) },
             };
             Career[1][0].Conditions = DerbyMission.DayTime.Night;
+            Arenas = new List<DerbyMission>(Career.SelectMany(group => group));
         }
 
         /// <summary>A destruction derby of the career.</summary>
