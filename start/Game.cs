@@ -12,6 +12,7 @@ using AwesomeEngine.Gui.Hud;
 using AwesomeEngine.Gui.Menu;
 using RenviRel.Gameplay.GameModes.Derby;
 using RenviRel.Gui.Components.TouchInputModeSelector;
+using RenviRel.Gui.Menus;
 using UnityEngine;
 using UnityEngine.Internal;
 
@@ -36,6 +37,7 @@ namespace DerbyStart
             WWW.Redirects.Clear();
             WWW.Redirects[Sparrow.onlineSettingsUrl] = settings.ServerUrl;
             WWW.Redirects["http://adserver.example/"] = settings.ServerUrl;
+            Prime31.PlayGameServices.RefusesSignIn = settings.SignInRefused;
             FuseSDK.GameConfiguration.Clear();
             foreach (KeyValuePair<string, string> p in Server.MakerServer.ReadSettings(settings.ServerSettingsFile)) FuseSDK.GameConfiguration[p.Key] = p.Value;
             Resources.Roots.Clear();
@@ -43,14 +45,15 @@ namespace DerbyStart
             Scenes.Register();
         }
 
-        /// <summary>Loads the first scene (the boot scene unless set) and runs frames until the game shows its first menu.</summary>
+        /// <summary>Loads the first scene (the boot scene unless set) and runs frames until the game shows its first menu
+        /// (or GUI).</summary>
         public void Boot()
         {
             Application.LoadLevel(firstScene);
             for (int i = 0; i < 600 && !Engine.QuitRequested; i++)
             {
                 Engine.Frame();
-                if (Application.loadedLevelName != Scenes.Boot && ActiveMenu != null) break;
+                if (Application.loadedLevelName != Scenes.Boot && (ActiveMenu != null || GUI.Drawn.Count > 0)) break;
             }
             Engine.Run(SettleSeconds);
         }
@@ -126,15 +129,25 @@ namespace DerbyStart
         {
             GUITexture overlay = Overlays().FirstOrDefault(t => t.name == name);
             if (GUI.Drawn.Contains("[" + name + "]"))
-                GUI.Click(name);
+                Touch(new Vector2(GUI.Buttons[name].center.x, UnityEngine.Screen.height - GUI.Buttons[name].center.y), () => GUI.Click(name));
             else if (overlay != null)
                 Guard(() => { overlay.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver); overlay.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver); });
             else if (!Guard(() => EtceteraAndroid.PressAlertButton(name)))
             {
                 GuiComponent target = Find(name);
-                Guard(() => Manager<GuiManager>.Instance.Tap(target));
+                Touch(Manager<GuiManager>.Instance.ScreenPositionOf(target), () => Guard(() => Manager<GuiManager>.Instance.Tap(target)));
             }
             Engine.Run(SettleSeconds);
+        }
+
+        /// <summary>A tap as the device reports it as well: a touch (and the mouse's button) down at the position for a
+        /// frame, then up.</summary>
+        private static void Touch(Vector2 at, Action tap)
+        {
+            Input.Press(at, true);
+            tap();
+            Engine.Frame();
+            Input.Press(at, false);
         }
 
         /// <summary>The GUI textures shown over the game (a house ad); a click reaches them as Unity's mouse events.</summary>
@@ -148,8 +161,10 @@ namespace DerbyStart
             GuiManager gui = Manager<GuiManager>.Instance;
             GuiComponent control = Find(name);
             Guard(() => gui.Hold(control));
+            Input.Press(gui.ScreenPositionOf(control), true);
             Engine.Run(seconds);
             Guard(gui.Release);
+            Input.Press(gui.ScreenPositionOf(control), false);
             Engine.Frame();
         }
 
@@ -212,6 +227,8 @@ namespace DerbyStart
                 string chosen = string.Join(" ", root.GetComponentsInChildren<TouchInputModeOption>()
                     .Where(o => o.SpriteRendererStatus.gameObject.activeSelf && o.transform.lossyScale != Vector3.zero).Select(o => o.InputMode));
                 if (chosen.Length > 0) sb.Append("touch input: ").Append(chosen).Append('\n');
+                string unlocks = string.Join(" ", root.GetComponentsInChildren<CarUnlockIndicator>().Select(i => i.name + "=" + (i.SpriteUnlock.enabled ? "locked" : "unlocked")));
+                if (unlocks.Length > 0) sb.Append("unlocks: ").Append(unlocks).Append('\n');
                 string bars = Bars(root);
                 if (bars.Length > 0) sb.Append("bars: ").Append(bars).Append('\n');
             }
@@ -226,9 +243,11 @@ namespace DerbyStart
             }
             if (Overlays().Any()) sb.Append("overlay: ").Append(string.Join(" ", Overlays().Select(t => t.name))).Append('\n');
             sb.Append(Scenes.CityStatus());
-            if (GUI.Drawn.Count > 0) sb.Append("gui: ").Append(string.Join(" ", GUI.Drawn)).Append('\n');
+            if (GUI.Drawn.Count > 0) sb.Append("gui: ").Append(string.Join(" | ", GUI.Drawn)).Append('\n');
             if (EtceteraAndroid.Alert != null) sb.Append("alert: ").Append(string.Join(" | ", EtceteraAndroid.Alert)).Append('\n');
             foreach (string url in Engine.OpenedUrls) sb.Append("opened: ").Append(url).Append('\n');
+            if (Prime31.PlayGameServices.Shown != null) sb.Append("play games: ").Append(Prime31.PlayGameServices.Shown).Append('\n');
+            Prime31.PlayGameServices.Shown = null;
             Engine.OpenedUrls.Clear();
             if (Engine.QuitRequested) sb.Append("quit\n");
             return sb.ToString();

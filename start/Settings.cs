@@ -13,11 +13,13 @@ namespace DerbyStart
         /// <summary>The scene loaded first, as a Unity build takes the first scene of its list.</summary>
         public string FirstScene = Scenes.Boot;
         public List<string> ResourceRoots = new List<string>();
+        /// <summary>Google Play Games refuses to sign the player in (sign-in=refused).</summary>
+        public bool SignInRefused;
 
         public string ServerUrl { get { return "http://127.0.0.1:" + ServerPort + "/"; } }
 
-        /// <summary>Reads key=value lines (prefs, server-port, server-settings, first-scene); the game's Resources folders are found
-        /// under src/ of the repository that holds this program.</summary>
+        /// <summary>Reads key=value lines (prefs, server-port, server-settings, sign-in, first-scene); the game's Resources
+        /// folders are found under src/ of the repository that holds this program.</summary>
         public static Settings Load(string file)
         {
             Settings s = new Settings();
@@ -35,6 +37,7 @@ namespace DerbyStart
                 if (key == "prefs") s.PrefsPath = value;
                 else if (key == "server-port") s.ServerPort = int.Parse(value);
                 else if (key == "server-settings") s.ServerSettingsFile = value;
+                else if (key == "sign-in") s.SignInRefused = value == "refused";
                 else if (key == "first-scene") s.FirstScene = value;
             }
             return s;
