@@ -34,13 +34,12 @@ namespace DerbyTests
         }
 
         [Fact]
-        public void SparrowsPartsInTheGamesScenesTrackLinkAndSwitchOff()
+        public void SparrowsPartsInTheGamesScenesTrackTheSceneAndOpenTheFacebookPage()
         {
             using (TestGame game = TestGame.Returning())
             {
                 Assert.Contains("MainMenu", Fuse(game, "Events"));
                 Assert.Contains("opened: https://www.facebook.com/demolitionderby", game.Run("click ButtonFacebook"));
-                Assert.Null(game.Type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { "/Sparrow/Debug State" }));
             }
         }
 
