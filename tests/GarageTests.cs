@@ -94,6 +94,34 @@ namespace DerbyTests
         }
 
         [Fact]
+        public void OnlyAnUnlockedCarGoesIntoAMissionAndItGoesWithItsInstalledUpgrade()
+        {
+            TestGame game = TestGame.Returning("sf-vc-start-amount=5");
+            game.Run("click ButtonGarage");
+            game.Run("click ButtonUpgrade");
+            game.Run("click ARMOR_1");
+            game.Run("click ButtonBuy");
+            game.Run("click ButtonAvertPaywall");
+            game.Run("click ButtonBack");
+            game.Run("click ButtonBack");
+
+            game.Run("click ButtonStart");
+            game.Run("click Mission1");
+            Assert.Contains("ButtonNext ", game.Run("click ButtonStart"));
+            string screen = game.Run("click ButtonNextCar");
+            Assert.Contains("TextCarName=\"Tank\"", screen);
+            Assert.DoesNotContain("ButtonNext ", screen);
+            game.Run("click ButtonPreviousCar");
+            game.Run("click ButtonNext");
+            screen = game.Run("click ButtonStart");
+            Assert.Contains("scene: DustBowl", screen);
+            // Rusty's 100 health with its own armor level 3 and Armor I: 100 * (1 + 0.1 * 4).
+            Assert.Contains("Player=140", screen);
+            Assert.Empty(game.Exceptions);
+            game.Dispose();
+        }
+
+        [Fact]
         public void ChoosingAnOwnedSkinEquipsAndSavesIt()
         {
             TestGame game = TestGame.Returning();
