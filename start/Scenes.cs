@@ -44,6 +44,7 @@ namespace DerbyStart
             Add(MainMenu, BuildMainMenu);
             AddArenas();
             AddCity();
+            Add(Example, BuildExample);
         }
 
         private static void Add(string name, Action build)
@@ -107,6 +108,7 @@ namespace DerbyStart
             Child<SfLunaGMGConfig>(root.transform, "GMG");
             Child<SfLunaPromoConfig>(root.transform, "Luna Promo");
             BuildAds(root);
+            SparrowParts(root);
 
             Activate();
         }
@@ -177,12 +179,7 @@ namespace DerbyStart
 
             Root("MissionManager").AddComponent<OcMissionManager>();
 
-            GameServiceManager services = Root("GameServiceManager").AddComponent<GameServiceManager>();
-            services.GameServices = new List<GameService> { Placeholders.Prefab<GooglePlayGameService>("GooglePlay") };
-            Leaderboard endless = Child<Leaderboard>(services.transform, "ENDLESS_LEVEL_1");
-            endless.LocalID = endless.GooglePlayRemoteID = "ENDLESS_LEVEL_1";
-            services.Leaderboards = new[] { endless };
-            services.GameServices[0].ScreenName = "Google Play Games";
+            GameServices(Root("GameServiceManager").AddComponent<GameServiceManager>());
 
             SettingsManager settings = Root("SettingsManager").AddComponent<SettingsManager>();
             Placeholders.Fill(settings, 1);
@@ -211,6 +208,7 @@ namespace DerbyStart
             ShopBoxes(Menu<ShopMenu>(menus));
             Menu<QuickGameMenu>(menus);
             MainMenuParts(main, settings);
+            ServiceParts(main);
             return menus;
         }
 
