@@ -61,11 +61,12 @@ namespace DerbyStart
             Boosts.Boosts = new List<CarBoost>
             {
                 Product<ArmorBoost>("BOOST_ARMOR", "Armor", 0, 10), Product<AttackBoost>("BOOST_ATTACK", "Attack", 0, 10),
-                Product<NitroBoost>("BOOST_NITRO", "Nitro", 0, 10), Product<WheelsBoost>("BOOST_WHEELS", "Wheels", 0, 10),
+                Product<NitroBoost>("NITRO_001", "Nitro", 0, 10), Product<WheelsBoost>("BOOST_WHEELS", "Wheels", 0, 10),
             };
             StatsBoost stats = Product<StatsBoost>("BOOST_STATS", "Stats", 0, 10);
             stats.UpgradeLevels = new UpgradeLevels { Engine = 1, Handling = 1, Brakes = 1, Armor = 1 };
             Boosts.Boosts.Add(stats);
+            foreach (CarBoost boost in Boosts.Boosts) boost.Icon.name = boost.Name;
 
             CurrencyPacks = ScriptableObject.CreateInstance<VirtualProductDatabase>();
             CurrencyPacks.Products = new List<VirtualProduct>();

@@ -13,6 +13,7 @@ using AwesomeEngine.Gui.Menu;
 using RenviRel.Gameplay.GameModes.Derby;
 using RenviRel.Gui.Components.TouchInputModeSelector;
 using RenviRel.Gui.Menus;
+using RenviRel.Gui.Menus.BoostShop;
 using UnityEngine;
 using UnityEngine.Internal;
 
@@ -229,6 +230,8 @@ namespace DerbyStart
                 if (chosen.Length > 0) sb.Append("touch input: ").Append(chosen).Append('\n');
                 string unlocks = string.Join(" ", root.GetComponentsInChildren<CarUnlockIndicator>().Select(i => i.name + "=" + (i.SpriteUnlock.enabled ? "locked" : "unlocked")));
                 if (unlocks.Length > 0) sb.Append("unlocks: ").Append(unlocks).Append('\n');
+                string boosts = string.Join(" ", root.GetComponentsInChildren<BoostSlotDisplay>().Select(s => s.Button.name + "=" + (s.SpriteRendererIcon.sprite != null ? s.SpriteRendererIcon.sprite.name : "-")));
+                if (boosts.Length > 0) sb.Append("boosts: ").Append(boosts).Append('\n');
                 string bars = Bars(root);
                 if (bars.Length > 0) sb.Append("bars: ").Append(bars).Append('\n');
             }

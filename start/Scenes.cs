@@ -203,8 +203,8 @@ namespace DerbyStart
             Menu<MessageBox>(menus, "DefaultContent", "BuyConfirmationContent", "RewardReceivedContent");
             Menu<MissionSelectMenu>(menus);
             GarageMenus(menus);
-            Menu<BoostShopMenu>(menus, m => m.BoostDisplaySlotTitles = new[] { Sprite("Slot1"), Sprite("Slot2"), Sprite("Slot3") },
-                "BoostSlotDisplayPrefab", "BoostDisplayPrefab", "RewardedMessageBoxContent");
+            BoostShop(Menu<BoostShopMenu>(menus, m => m.BoostDisplaySlotTitles = new[] { Sprite("Slot1"), Sprite("Slot2"), Sprite("Slot3") },
+                "BoostSlotDisplayPrefab", "BoostDisplayPrefab", "RewardedMessageBoxContent"));
             ShopBoxes(Menu<ShopMenu>(menus));
             Menu<QuickGameMenu>(menus);
             MainMenuParts(main, settings);

@@ -12,6 +12,7 @@ namespace RenviRel.Gameplay.Boosts
 		{
 			CarConfigurator configurator = car.Configurator;
 			configurator.UpgradeLevels += UpgradeLevels;
+			configurator.ApplyUpgrades();
 		}
 	}
 }

@@ -20,6 +20,10 @@ namespace RenviRel.Gui.Menus.BoostShop {
 
 		public CarBoost Boost { get; private set; }
 
+		protected override void AwakeComponent() {
+			ButtonBuy.OnClicked += OnButtonBuyClicked;
+		}
+
 		public void SetCarBoost(CarBoost boost) {
 			Boost = boost;
 		}
