@@ -229,5 +229,22 @@ namespace DerbyTests
                 Assert.Contains("TextXP=\"" + level + "\"", game.Run("show"));
             }
         }
+    
+        [Fact]
+        public void TheCareersAchievementIsMetOnceEveryListedMissionWasCompleted()
+        {
+            using (TestGame game = Player("i\tMISSION_COMPLETIONS_DERBY_2\t1", "i\tMISSION_COMPLETIONS_DERBY_3\t1", "i\tMISSION_COMPLETIONS_DERBY_4\t2"))
+            {
+                game.Run("click ButtonStart");
+                Assert.Contains("CarUnlockIndicator=locked", game.Run("click ButtonStart"));
+                game.Run("click ButtonNext");
+                game.Run("click ButtonStart");
+                game.Run("wait 3");
+                game.Run("crash Player Ground 500");
+                game.Run("click ButtonNext");
+                game.Run("click ButtonNext");
+                Assert.Contains("CarUnlockIndicator=unlocked", game.Run("click ButtonStart"));
+            }
+        }
     }
 }
