@@ -41,7 +41,7 @@ namespace DerbyStart
             Upgrades = ScriptableObject.CreateInstance<CarUpgradeDatabase>();
             Upgrades.Armor = new[] { Upgrade("ARMOR_1", "Armor I", 500, 1, new UpgradeLevels { Armor = 1 }), Upgrade("ARMOR_2", "Armor II", 1500, 3, new UpgradeLevels { Armor = 2 }) };
             Upgrades.Brakes = new[] { Upgrade("BRAKES_1", "Brakes I", 400, 1, new UpgradeLevels { Brakes = 1 }), Upgrade("BRAKES_2", "Brakes II", 1200, 3, new UpgradeLevels { Brakes = 2 }) };
-            Upgrades.Engine = new[] { Upgrade("ENGINE_1", "Engine I", 600, 1, new UpgradeLevels { Engine = 1 }), Upgrade("ENGINE_2", "Engine II", 1800, 3, new UpgradeLevels { Engine = 2 }) };
+            Upgrades.Engine = new[] { Upgrade("ENGINE_001", "Engine I", 600, 1, new UpgradeLevels { Engine = 1 }), Upgrade("ENGINE_2", "Engine II", 1800, 3, new UpgradeLevels { Engine = 2 }) };
             Upgrades.Wheels = new[] { Upgrade("WHEELS_1", "Wheels I", 300, 1, new UpgradeLevels { Handling = 1 }), Upgrade("WHEELS_2", "Wheels II", 900, 3, new UpgradeLevels { Handling = 2 }) };
             Upgrades.Skins = new[]
             {

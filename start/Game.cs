@@ -107,15 +107,17 @@ namespace DerbyStart
             return s;
         }
 
-        /// <summary>The visible GUI components that take taps (no disabled collider): the menus' first (active menu on top), then the HUD's.</summary>
+        /// <summary>The visible GUI components that take taps (no disabled collider, no blockade before them): the menus'
+        /// first (active menu on top), then the HUD's.</summary>
         private static IEnumerable<GuiComponent> Visible<T>() where T : GuiComponent
         {
+            GuiManager gui = Manager<GuiManager>.Instance;
             List<T> found = new List<T>();
             if (ActiveMenu != null) found.AddRange(ActiveMenu.GetComponentsInChildren<T>());
             if (Menus != null) found.AddRange(Menus.MenuTransform.GetComponentsInChildren<T>());
             HudManager hud = Manager<HudManager>.Instance;
             if (hud != null) found.AddRange(hud.GetComponentsInChildren<T>());
-            return found.Where(c => c.enabled && (c.collider == null || c.collider.enabled)).Distinct();
+            return found.Where(c => c.enabled && (c.collider == null || c.collider.enabled) && (gui == null || !gui.IsCovered(c))).Distinct();
         }
 
         private static GuiComponent Find(string name)
@@ -246,6 +248,7 @@ namespace DerbyStart
             }
             if (Overlays().Any()) sb.Append("overlay: ").Append(string.Join(" ", Overlays().Select(t => t.name))).Append('\n');
             sb.Append(Scenes.CityStatus());
+            sb.Append(Scenes.TutorialStatus());
             if (GUI.Drawn.Count > 0) sb.Append("gui: ").Append(string.Join(" | ", GUI.Drawn)).Append('\n');
             if (EtceteraAndroid.Alert != null) sb.Append("alert: ").Append(string.Join(" | ", EtceteraAndroid.Alert)).Append('\n');
             foreach (string url in Engine.OpenedUrls) sb.Append("opened: ").Append(url).Append('\n');

@@ -130,7 +130,8 @@ namespace DerbyStart
             manager.GuiLayer = LayerMask.NameToLayer("Gui");
             Camera camera = Placeholders.NewObject("GuiCamera", gui.transform, true).AddComponent<Camera>();
             camera.orthographic = true;
-            camera.transform.localPosition = new Vector3(0f, 0f, -10f);
+            // 3 before the menus: the tutorial's blockade (1.5 before the camera) lies between the menus and its prompts (1.65 before them)
+            camera.transform.localPosition = new Vector3(0f, 0f, -3f);
             camera.cullingMask = 1 << manager.GuiLayer;
             manager.GuiCamera = camera;
         }

@@ -84,11 +84,11 @@ namespace DerbyTests
             Assert.Equal(15, game.PrefInt("sf.vc.amount"));
             Assert.Equal(1, game.PrefInt("SHOP_PURCHASEINFO_CARSLOT1:WHEELS_1_PAYWALLAVERTED"));
 
-            game.Run("click ENGINE_1");
+            game.Run("click ENGINE_001");
             game.Run("click ButtonBuy");
             Assert.DoesNotContain("TextUpgradeInstalled", game.Run("wait 59"));
             Assert.Contains("TextUpgradeInstalled=\"Upgrade installed\"", game.Run("wait 2"));
-            Assert.Equal(1, game.PrefInt("SHOP_PURCHASEINFO_CARSLOT1:ENGINE_1_PAYWALLEXPIRED"));
+            Assert.Equal(1, game.PrefInt("SHOP_PURCHASEINFO_CARSLOT1:ENGINE_001_PAYWALLEXPIRED"));
             Assert.Empty(game.Exceptions);
             game.Dispose();
         }
@@ -200,12 +200,12 @@ namespace DerbyTests
             game.Run("click ButtonNextCar");
             string screen = game.Run("click ButtonNextCar");
             Assert.Contains("TextCarName=\"Hornet\" TextPriceCoins=\"900\"", screen);
-            Assert.DoesNotContain("ENGINE_1", screen);
+            Assert.DoesNotContain("ENGINE_001", screen);
             Assert.DoesNotContain("TextName=", screen);
 
             game.Run("click ButtonBuyCoins");
             screen = game.Run("click ButtonYes");
-            Assert.Contains("ENGINE_1", screen);
+            Assert.Contains("ENGINE_001", screen);
             Assert.Contains("TextName=\"Engine I\"", screen);
             Assert.Equal(3, game.PrefInt("GARAGE_CARSLOT_ID_SELECTED"));
             Assert.Equal(1, game.PrefInt("GARAGE_CARSLOT_ID_3_UNLOCKED"));

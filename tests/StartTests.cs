@@ -9,7 +9,7 @@ namespace DerbyTests
         [Fact]
         public void BootsToTheMainMenuWithThePlayersProfile()
         {
-            using (TestGame game = new TestGame())
+            using (TestGame game = TestGame.Returning())
             {
                 string screen = game.Run("show");
                 Assert.Contains("scene: MainMenu", screen);
@@ -29,7 +29,7 @@ namespace DerbyTests
         [Fact]
         public void OnlineSettingsAreKeptAndServeWhenTheServerIsDown()
         {
-            TestGame game = new TestGame("url_multiplayer=http://multiplayer.test/");
+            TestGame game = TestGame.Returning("url_multiplayer=http://multiplayer.test/");
             Assert.Contains("ButtonMultiplayer", game.Run("show"));
             Assert.Contains("url_multiplayer", game.PrefString("sf.onlinesettings"));
 

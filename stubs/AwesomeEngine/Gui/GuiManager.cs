@@ -43,6 +43,20 @@ namespace AwesomeEngine.Gui
             held.Clear();
         }
 
+        /// <summary>Whether a collider that the GUI camera holds in front of it (a blockade) is hit before the component
+        /// by a tap on it, and so takes the tap.</summary>
+        public bool IsCovered(GuiComponent component)
+        {
+            if (GuiCamera == null) return false;
+            Ray ray = GuiCamera.ScreenPointToRay(ScreenPositionOf(component));
+            Bounds bounds = component.Bounds;
+            float distance = Vector3.Dot(bounds.center - ray.origin, ray.direction) - Mathf.Abs(Vector3.Dot(bounds.extents, ray.direction));
+            RaycastHit hit;
+            foreach (Collider c in GuiCamera.GetComponentsInChildren<Collider>())
+                if (c.enabled && c.Raycast(ray, out hit, distance)) return true;
+            return false;
+        }
+
         public Vector3 ScreenPositionOf(GuiComponent component)
         {
             Vector3 center = component.Bounds.center;
