@@ -57,9 +57,9 @@ namespace DerbyTests
         [Fact]
         public void TheCarSelectionShowsTheCareerAchievementUnlockedOnceEveryMissionIsFinished()
         {
-            using (TestGame game = CareerPlayer(3))
+            using (TestGame game = CareerPlayer(5))
                 Assert.Contains("unlocks: CarUnlockIndicator=locked", game.Run("click ButtonGarage"));
-            using (TestGame game = CareerPlayer(4))
+            using (TestGame game = CareerPlayer(6))
             {
                 Assert.Contains("unlocks: CarUnlockIndicator=unlocked", game.Run("click ButtonGarage"));
                 Assert.Equal(1, game.PrefInt("ACHIEVEMENT_CAREER"));
