@@ -43,6 +43,7 @@ namespace DerbyStart
             Add(StartupMessage, BuildStartupMessage);
             Add(MainMenu, BuildMainMenu);
             AddArenas();
+            AddEndless();
             AddCity();
             Add(Example, BuildExample);
         }
@@ -197,7 +198,7 @@ namespace DerbyStart
             OcMenuManager menus = Root("Menus").AddComponent<OcMenuManager>();
             Placeholders.Fill(menus, 2, "UpgradeInstallerNotifier");
             PlayerProfileBar bar = Child<PlayerProfileBar>(menus.MenuTransform, "PlayerProfileBar");
-            OcMainMenu main = Menu<OcMainMenu>(menus, m => m.PlayerProfileBar = bar, "EndlessMission");
+            OcMainMenu main = Menu<OcMainMenu>(menus, m => { m.PlayerProfileBar = bar; m.EndlessMission = Content.EndlessMission; });
             Child<PlayerProfileBarSmall>(main.SmallPlayerProfileBarRoot, "PlayerProfileBarSmall");
             menus.StartMenu = main;
             Menu<MessageBox>(menus, "DefaultContent", "BuyConfirmationContent", "RewardReceivedContent");

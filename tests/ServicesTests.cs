@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace DerbyTests
@@ -17,13 +18,13 @@ namespace DerbyTests
                 Assert.Contains("play games: leaderboard ENDLESS_LEVEL_1: no scores", game.Run("click ButtonGameService"));
                 Assert.Contains("sf.showLeaderboards", (List<string>)game.Type("FuseSDK").GetField("Events").GetValue(null));
 
-                // The endless game over's submission, to the mission the main menu's endless button picks.
+                // An endless game's score goes to the endless leaderboard at its game over.
                 Assert.Contains("menu: CarSelectionMenu", game.Run("click ButtonEndless"));
-                dynamic mission = game.Type("AwesomeEngine.Gameplay.Mission.MissionManager").GetProperty("Mission").GetValue(null);
-                dynamic services = game.Type("RenviRel.Social.GameServiceManager").BaseType.GetProperty("Instance").GetValue(null);
-                services.GameService.SubmitScore(1200, mission.Leaderboard);
-                game.Run("click ButtonBack");
-                Assert.Contains("play games: leaderboard ENDLESS_LEVEL_1: player 1200", game.Run("click ButtonGameService"));
+                EndlessTests.StartWave(game);
+                game.Run("crash Player OpponentCar1 5");
+                string score = Regex.Match(EndlessTests.GameOver(game), "TextHighscore=\"(\\d+)\"").Groups[1].Value;
+                Assert.Contains("scene: MainMenu", game.Run("click ButtonMainMenu"));
+                Assert.Contains("play games: leaderboard ENDLESS_LEVEL_1: player " + score + "\n", game.Run("click ButtonGameService"));
                 Assert.Empty(game.Exceptions);
             }
         }
