@@ -43,6 +43,7 @@ namespace DerbyStart
             Add(StartupMessage, BuildStartupMessage);
             Add(MainMenu, BuildMainMenu);
             AddArenas();
+            AddEndless();
             AddCity();
             Add(Example, BuildExample);
         }
@@ -197,14 +198,14 @@ namespace DerbyStart
             OcMenuManager menus = Root("Menus").AddComponent<OcMenuManager>();
             Placeholders.Fill(menus, 2, "UpgradeInstallerNotifier");
             PlayerProfileBar bar = Child<PlayerProfileBar>(menus.MenuTransform, "PlayerProfileBar");
-            OcMainMenu main = Menu<OcMainMenu>(menus, m => m.PlayerProfileBar = bar, "EndlessMission");
+            OcMainMenu main = Menu<OcMainMenu>(menus, m => { m.PlayerProfileBar = bar; m.EndlessMission = Content.EndlessMission; });
             Child<PlayerProfileBarSmall>(main.SmallPlayerProfileBarRoot, "PlayerProfileBarSmall");
             menus.StartMenu = main;
             Menu<MessageBox>(menus, "DefaultContent", "BuyConfirmationContent", "RewardReceivedContent");
             Menu<MissionSelectMenu>(menus);
             GarageMenus(menus);
-            Menu<BoostShopMenu>(menus, m => m.BoostDisplaySlotTitles = new[] { Sprite("Slot1"), Sprite("Slot2"), Sprite("Slot3") },
-                "BoostSlotDisplayPrefab", "BoostDisplayPrefab", "RewardedMessageBoxContent");
+            BoostShop(Menu<BoostShopMenu>(menus, m => m.BoostDisplaySlotTitles = new[] { Sprite("Slot1"), Sprite("Slot2"), Sprite("Slot3") },
+                "BoostSlotDisplayPrefab", "BoostDisplayPrefab", "RewardedMessageBoxContent"));
             ShopBoxes(Menu<ShopMenu>(menus));
             Menu<QuickGameMenu>(menus);
             MainMenuParts(main, settings);
