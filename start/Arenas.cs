@@ -32,6 +32,7 @@ namespace DerbyStart
             Nest(car.AccelPedalsRoot, car.ButtonPedalAccel, car.ButtonPedalReverse);
             Nest(car.AccelPedalsGyroRoot, car.ButtonPedalAccelGyro, car.ButtonPedalReverseGyro);
             Nest(car.SteeringWheelRoot, car.SteeringWheel);
+            car.SteeringWheel.gameObject.AddComponent<BoxCollider>();
             Nest(car.AccelSliderRoot, car.SliderAccel);
             Nest(car.NitroRoot, car.ButtonNitro);
             Child<CountdownHudPart>(root, "CountdownHudPart");
@@ -126,6 +127,7 @@ namespace DerbyStart
             OcMenuManager menus = Core();
             menus.StartMenu = null;
             Career(menus);
+            PauseMenu(menus);
             Menu<GameOverCauseMenu>(menus);
             EndPositionMenu end = Menu<EndPositionMenu>(menus);
             end.EndPositionSprites = new[] { Sprite("1st"), Sprite("2nd"), Sprite("3rd"), Sprite("4th"), Sprite("5th"), Sprite("6th") };

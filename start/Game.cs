@@ -78,7 +78,8 @@ namespace DerbyStart
                 {
                     case "show": break;
                     case "click": Arg(words, 1); Click(string.Join(" ", words.Skip(1))); break;
-                    case "hold": Hold(Arg(words, 1), Seconds(Arg(words, 2))); break;
+                    case "hold": Hold(Arg(words, 1), Seconds(Arg(words, 2)), words.Skip(3)); break;
+                    case "tilt": Input.acceleration = new Vector3(Number(Arg(words, 1)), 0f, -1f); Engine.Run(SettleSeconds); break;
                     case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), Arg(words, 1), true)); Engine.Run(SettleSeconds); break;
                     case "wait": Engine.Run(Seconds(Arg(words, 1))); break;
                     case "crash": Crash(Arg(words, 1), Arg(words, 2), Seconds(Arg(words, 3))); break;
@@ -101,8 +102,15 @@ namespace DerbyStart
 
         private static float Seconds(string word)
         {
+            float s = Number(word);
+            if (s < 0f) throw new ArgumentException("not a number: " + word);
+            return s;
+        }
+
+        private static float Number(string word)
+        {
             float s;
-            if (!float.TryParse(word, NumberStyles.Float, CultureInfo.InvariantCulture, out s) || s < 0f) throw new ArgumentException("not a number: " + word);
+            if (!float.TryParse(word, NumberStyles.Float, CultureInfo.InvariantCulture, out s)) throw new ArgumentException("not a number: " + word);
             return s;
         }
 
@@ -156,16 +164,35 @@ namespace DerbyStart
             return UnityEngine.Object.FindObjectsOfType<GUITexture>().Where(t => t.enabled);
         }
 
-        private void Hold(string name, float seconds)
+        /// <summary>Presses the control at its centre, or at the first point given (x,y: fractions of its width and height
+        /// from its lower left corner), the finger moving on to each further point a frame later; it stays pressed
+        /// there for the seconds.</summary>
+        private void Hold(string name, float seconds, IEnumerable<string> path)
         {
             GuiManager gui = Manager<GuiManager>.Instance;
             GuiComponent control = Find(name);
-            Guard(() => gui.Hold(control));
-            Input.Press(gui.ScreenPositionOf(control), true);
+            Vector2[] points = path.Select(p => PointOn(control, p)).DefaultIfEmpty(gui.ScreenPositionOf(control)).ToArray();
+            Guard(() => gui.Hold(control, points[0]));
+            Input.Press(points[0], true);
+            foreach (Vector2 point in points.Skip(1))
+            {
+                Engine.Frame();
+                Input.Press(point, true);
+            }
             Engine.Run(seconds);
             Guard(gui.Release);
-            Input.Press(gui.ScreenPositionOf(control), false);
+            Input.Press(points[points.Length - 1], false);
             Engine.Frame();
+        }
+
+        private static Vector2 PointOn(GuiComponent control, string point)
+        {
+            string[] xy = point.Split(',');
+            if (xy.Length != 2) throw new ArgumentException("not a point x,y: " + point);
+            Bounds b = control.Bounds;
+            Vector3 p = b.min + Vector3.Scale(b.size, new Vector3(Number(xy[0]), Number(xy[1]), 0.5f));
+            Camera camera = Manager<GuiManager>.Instance.GuiCamera;
+            return camera != null ? camera.WorldToScreenPoint(p) : p;
         }
 
         /// <summary>Input reaches the game inside Unity's loop, which logs what the game throws and goes on.</summary>
@@ -235,11 +262,12 @@ namespace DerbyStart
             HudManager hud = Manager<HudManager>.Instance;
             if (hud != null && hud.gameObject.activeInHierarchy && hud.IsHudEnabled)
             {
-                sb.Append("hud buttons: ").Append(string.Join(" ", Visible<Button>().Where(b => b.transform.IsChildOf(hud.transform)).Select(b => b.name))).Append('\n');
+                sb.Append("hud buttons: ").Append(string.Join(" ", Visible<GuiComponent>().Where(b => (b is Button || b.collider != null) && b.transform.IsChildOf(hud.transform)).Select(b => b.name))).Append('\n');
                 sb.Append("hud texts: ").Append(Texts(hud.transform)).Append('\n');
                 DerbyGameMode derby = GameModeManager.Instance != null ? GameModeManager.Instance.GameMode as DerbyGameMode : null;
                 if (derby != null && derby.SpawnedCars != null)
                     sb.Append("cars: ").Append(string.Join(" ", derby.SpawnedCars.Select(c => c.name + "=" + Mathf.RoundToInt(c.VehicleDamage.Health)))).Append('\n');
+                sb.Append(Scenes.HudStatus());
             }
             if (Overlays().Any()) sb.Append("overlay: ").Append(string.Join(" ", Overlays().Select(t => t.name))).Append('\n');
             sb.Append(Scenes.CityStatus());

@@ -81,7 +81,8 @@ namespace UnityEngine
         public float max { get; set; }
     }
 
-    /// <summary>A wheel on the ground: it always touches it, and turns with the body's speed.</summary>
+    /// <summary>A wheel on the ground: it touches it while its car stands on its wheels (the wheel's up points upward),
+    /// and turns with the body's speed.</summary>
     public partial class WheelCollider : Collider
     {
         public Vector3 center { get; set; }
@@ -90,7 +91,7 @@ namespace UnityEngine
         public float motorTorque { get; set; }
         public float brakeTorque { get; set; }
         public float steerAngle { get; set; }
-        public bool isGrounded { get { return enabled && gameObject.activeInHierarchy; } }
+        public bool isGrounded { get { return enabled && gameObject.activeInHierarchy && transform.up.y > 0f; } }
         public override Bounds bounds { get { return WorldBounds(center, Vector3.one * radius * 2f); } }
 
         public bool GetGroundHit(out WheelHit hit)

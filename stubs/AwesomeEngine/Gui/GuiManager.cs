@@ -26,10 +26,14 @@ namespace AwesomeEngine.Gui
             component.PressUp(position, true);
         }
 
-        /// <summary>Host: presses the component and keeps it pressed until Release.</summary>
+        /// <summary>Host: presses the component (at that screen position) and keeps it pressed until Release.</summary>
         public void Hold(GuiComponent component)
         {
-            Vector3 position = ScreenPositionOf(component);
+            Hold(component, ScreenPositionOf(component));
+        }
+
+        public void Hold(GuiComponent component, Vector3 position)
+        {
             component.PressDown(position);
             component.UpdatePressedDown(position);
             held.Add(component);
@@ -52,8 +56,9 @@ namespace AwesomeEngine.Gui
         protected override void UpdateManager()
         {
             held.RemoveAll(c => c == null || !c.gameObject.activeInHierarchy);
+            // A held component follows the finger
             foreach (GuiComponent component in held.ToArray())
-                component.UpdatePressedDown(ScreenPositionOf(component));
+                component.UpdatePressedDown(UnityEngine.Input.mousePosition);
         }
     }
 }
