@@ -59,7 +59,7 @@ namespace DerbyTests
         [Fact]
         public void TheHudDrivesThePlayersCarAndShowsTheDamage()
         {
-            using (TestGame game = Player("i\tGARAGE_CARBOOSTSTORAGE\t1", "s\tGARAGE_CARBOOSTSTORAGE_BOOST_0\tBOOST_NITRO"))
+            using (TestGame game = Player("i\tGARAGE_CARBOOSTSTORAGE\t1", "s\tGARAGE_CARBOOSTSTORAGE_BOOST_0\tNITRO_001"))
             {
                 string screen = StartDustBowl(game);
                 Assert.Contains("hud buttons: ButtonSwitchCamera ButtonPause ButtonPedalAccel ButtonPedalReverse ButtonArrowLeft ButtonArrowRight ButtonNitro\n", screen);
