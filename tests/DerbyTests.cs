@@ -233,7 +233,7 @@ namespace DerbyTests
         [Fact]
         public void TheCareersAchievementIsMetOnceEveryListedMissionWasCompleted()
         {
-            using (TestGame game = Player("i\tMISSION_COMPLETIONS_DERBY_2\t1", "i\tMISSION_COMPLETIONS_DERBY_3\t1", "i\tMISSION_COMPLETIONS_DERBY_4\t2"))
+            using (TestGame game = Player("i\tMISSION_COMPLETIONS_DERBY_2\t1", "i\tMISSION_COMPLETIONS_DERBY_3\t1", "i\tMISSION_COMPLETIONS_DERBY_4\t2", "i\tMISSION_COMPLETIONS_DERBY_5\t1", "i\tMISSION_COMPLETIONS_DERBY_6\t1"))
             {
                 game.Run("click ButtonStart");
                 Assert.Contains("CarUnlockIndicator=locked", game.Run("click ButtonStart"));
