@@ -52,9 +52,10 @@ namespace DerbyStart
 
             Career = new[]
             {
-                new[] { Derby(1, "Dust Bowl", "DustBowl", 3, 100, 0.2f), Derby(2, "Scrapyard", "Scrapyard", 4, 250, 0.35f) },
+                // The tutorial's next event after its first derby is the first group's third slot, the oval
+                new[] { Derby(1, "Dust Bowl", "DustBowl", 3, 100, 0.2f), Derby(2, "Scrapyard", "Scrapyard", 4, 250, 0.35f), Race(5, "Oval", "Oval", 3, 2, 300, 0.3f, 50f) },
                 new[] { Derby(3, "Night Pit", "NightPit", 4, 500, 0.5f), Derby(4, "Crusher Ring", "CrusherRing", 5, 800, 0.7f) },
-                new[] { Race(5, "Oval", "Oval", 3, 2, 300, 0.3f, 50f), Race(6, "Speedway", "Speedway", 4, 3, 600, 0.6f, 80f) },
+                new[] { Race(6, "Speedway", "Speedway", 4, 3, 600, 0.6f, 80f) },
             };
             Career[1][0].Conditions = DerbyMission.DayTime.Night;
             Arenas = new List<DerbyMission>(Career.SelectMany(group => group));

@@ -91,7 +91,7 @@ namespace DerbyTests
         [InlineData(3, true)]
         public void AGroupUnlocksWhenEveryMissionOfThePreviousOneFinishedThirdOrBetter(int secondBest, bool unlocked)
         {
-            using (TestGame game = Player("i\tMISSION_RANKING_HIGHESTPLACE_DERBY_1\t1", "i\tMISSION_RANKING_HIGHESTPLACE_DERBY_2\t" + secondBest))
+            using (TestGame game = Player("i\tMISSION_RANKING_HIGHESTPLACE_DERBY_1\t1", "i\tMISSION_RANKING_HIGHESTPLACE_DERBY_2\t" + secondBest, "i\tMISSION_RANKING_HIGHESTPLACE_DERBY_5\t2"))
             {
                 string screen = game.Run("click ButtonStart");
                 Assert.Contains("TextMissionName=\"" + (unlocked ? "Night Pit" : "Scrapyard") + "\"", screen);

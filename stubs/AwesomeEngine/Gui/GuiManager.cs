@@ -1,5 +1,5 @@
 // Stand-in for AwesomeEngine's GUI manager: the GUI camera and layer, and the input that reaches GUI components
-// (a host tap or hold on a component, by the start's commands).
+// (a host tap or hold on a component, by the start's commands), unless a blockade before it takes the tap.
 using System.Collections.Generic;
 using AwesomeEngine.Core.Managers;
 using AwesomeEngine.Gui.Components;
