@@ -59,11 +59,11 @@ namespace DerbyTests
         [Fact]
         public void TheHudDrivesThePlayersCarAndShowsTheDamage()
         {
-            using (TestGame game = Player("i\tGARAGE_CARBOOSTSTORAGE\t1", "s\tGARAGE_CARBOOSTSTORAGE_BOOST_0\tNITRO_001"))
+            using (TestGame game = Player("i\tGARAGE_CARBOOSTSTORAGE\t1", "s\tGARAGE_CARBOOSTSTORAGE_BOOST_0\tNITRO_001", "s\tGARAGE_CARBOOSTSTORAGE_BOOST_1\tBOOST_ARMOR"))
             {
                 string screen = StartDustBowl(game);
                 Assert.Contains("hud buttons: ButtonSwitchCamera ButtonPause ButtonPedalAccel ButtonPedalReverse ButtonArrowLeft ButtonArrowRight ButtonNitro\n", screen);
-                Assert.Contains("hud bars: HealthBar=100% ArmorBar=0% Nitro=100%", screen);
+                Assert.Contains("hud bars: HealthBar=100% ArmorBar=100% Nitro=100%", screen);
                 Assert.Matches(@"minimap: Viper \(0, 30\).*, Hammer \(30, 0\).*, Rookie \(0, -30\).*, Player \(-30, 0\) heading 90", screen);
 
                 screen = game.Run("hold ButtonNitro 2");
@@ -72,7 +72,7 @@ namespace DerbyTests
                 Assert.InRange(nitro, 50, 90);
                 screen = game.Run("crash Player Viper 30");
                 Assert.Contains("TextRewardMoney=\"30\"", screen);
-                Assert.Contains("HealthBar=77%", screen);
+                Assert.Contains("HealthBar=97% ArmorBar=0%", screen);
                 Assert.Contains("health indicators: Viper=25% Hammer=100% Rookie=100%", screen);
                 Assert.True(Nitro(screen) > nitro);
 
