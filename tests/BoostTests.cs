@@ -1,6 +1,5 @@
 using System.Collections.Generic;
-using System.IO;
-using System.Reflection;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -15,10 +14,8 @@ namespace DerbyTests
         /// (by ID, slot by slot), in the boost shop.</summary>
         private static TestGame InBoostShop(int diamonds, params string[] boosts)
         {
-            string dir = Directory.CreateTempSubdirectory("derby").FullName;
-            string prefs = "i\tTUTORIAL_STARTED\t1\ni\tGARAGE_CARBOOSTSTORAGE\t1\n";
-            for (int i = 0; i < boosts.Length; i++) prefs += "s\tGARAGE_CARBOOSTSTORAGE_BOOST_" + i + "\t" + boosts[i] + "\n";
-            File.WriteAllText(Path.Combine(dir, "playerprefs.txt"), prefs);
+            string[] prefs = boosts.Select((boost, i) => "s\tGARAGE_CARBOOSTSTORAGE_BOOST_" + i + "\t" + boost).ToArray();
+            string dir = TestGame.Device(prefs.Prepend("i\tGARAGE_CARBOOSTSTORAGE\t1").Prepend(TestGame.TutorialStarted).ToArray());
             TestGame game = new TestGame("sf-vc-start-amount=" + diamonds, true, dir);
             foreach (string command in ToBoostShop) game.Run(command);
             return game;
@@ -80,8 +77,7 @@ namespace DerbyTests
             {
                 game.Run("click ButtonStart");
                 game.Run("wait 3");
-                dynamic modes = game.Type("AwesomeEngine.Gameplay.GameMode.GameModeManager").GetProperty("Instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy).GetValue(null);
-                dynamic car = modes.GameMode.PlayerCar;
+                dynamic car = game.GameMode.PlayerCar;
                 Assert.True((bool)car.HasNitro);
                 Assert.Equal(10f, (float)car.NitroBoost.MaxNitroTime);
 

@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -13,15 +11,13 @@ namespace DerbyTests
         /// <summary>A returning player's run that starts on the quick game's scene.</summary>
         private static TestGame QuickGame()
         {
-            string dir = Directory.CreateTempSubdirectory("derby").FullName;
-            File.WriteAllText(Path.Combine(dir, "playerprefs.txt"), "i\tTUTORIAL_STARTED\t1\n");
-            return new TestGame("", true, dir, "QuickGame");
+            return new TestGame("", true, TestGame.Device(TestGame.TutorialStarted), "QuickGame");
         }
 
         /// <summary>Puts the player's car at (x, z) of the city, heading as given (degrees from north).</summary>
         private static void Teleport(TestGame game, float x, float z, float heading)
         {
-            dynamic world = game.Type("AwesomeEngine.Core.Managers.WorldManager").GetProperty("Instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy).GetValue(null);
+            dynamic world = game.Instance("AwesomeEngine.Core.Managers.WorldManager");
             dynamic car = world.MainPlayer.Controllable.transform;
             car.position = (dynamic)Activator.CreateInstance(game.Type("UnityEngine.Vector3"), x, 0f, z);
             car.rotation = (dynamic)game.Type("UnityEngine.Quaternion").GetMethod("Euler", new[] { typeof(float), typeof(float), typeof(float) }).Invoke(null, new object[] { 0f, heading, 0f });

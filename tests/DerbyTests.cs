@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.Reflection;
 using Xunit;
 
 namespace DerbyTests
@@ -8,30 +6,12 @@ namespace DerbyTests
     /// <summary>J19 the race behind the main menu; J15 career missions; J16 the destruction derby; J22 progression.</summary>
     public class DerbyTests
     {
-        private static dynamic Manager(TestGame game, string type)
-        {
-            return game.Type(type).GetProperty("Instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy).GetValue(null);
-        }
-
-        private static dynamic GameMode(TestGame game)
-        {
-            return Manager(game, "AwesomeEngine.Gameplay.GameMode.GameModeManager").GameMode;
-        }
-
-        /// <summary>A returning player whose PlayerPrefs also hold these lines (type, key and value by tabs).</summary>
-        private static TestGame Player(params string[] prefs)
-        {
-            string dir = Directory.CreateTempSubdirectory("derby").FullName;
-            File.WriteAllText(Path.Combine(dir, "playerprefs.txt"), "i\tTUTORIAL_STARTED\t1\n" + string.Join("\n", prefs) + "\n");
-            return new TestGame("", true, dir);
-        }
-
         [Fact]
         public void AnAIRaceRunsBehindTheMainMenuWhileMenusOpenAndClose()
         {
             using (TestGame game = TestGame.Returning())
             {
-                dynamic mode = GameMode(game);
+                dynamic mode = game.GameMode;
                 Assert.Equal("DerbyRaceMenuGameMode", mode.GetType().Name);
                 Assert.Equal(4, (int)mode.SpawnedCars.Count);
                 Assert.Null(mode.PlayerCar);
@@ -75,7 +55,7 @@ namespace DerbyTests
         [Fact]
         public void AnEntryFeeTooHighForThePlayerOffersTheShop()
         {
-            using (TestGame game = Player("i\tPROFILE_DOLLARS\t50"))
+            using (TestGame game = TestGame.Player("i\tPROFILE_DOLLARS\t50"))
             {
                 game.Run("click ButtonStart");
                 string screen = game.Run("click ButtonStart");
@@ -91,7 +71,7 @@ namespace DerbyTests
         [InlineData(3, true)]
         public void AGroupUnlocksWhenEveryMissionOfThePreviousOneFinishedThirdOrBetter(int secondBest, bool unlocked)
         {
-            using (TestGame game = Player("i\tMISSION_RANKING_HIGHESTPLACE_DERBY_1\t1", "i\tMISSION_RANKING_HIGHESTPLACE_DERBY_2\t" + secondBest, "i\tMISSION_RANKING_HIGHESTPLACE_DERBY_5\t2"))
+            using (TestGame game = TestGame.Player("i\tMISSION_RANKING_HIGHESTPLACE_DERBY_1\t1", "i\tMISSION_RANKING_HIGHESTPLACE_DERBY_2\t" + secondBest, "i\tMISSION_RANKING_HIGHESTPLACE_DERBY_5\t2"))
             {
                 string screen = game.Run("click ButtonStart");
                 Assert.Contains("TextMissionName=\"" + (unlocked ? "Night Pit" : "Scrapyard") + "\"", screen);
@@ -107,7 +87,7 @@ namespace DerbyTests
             game.Run("click ButtonStart");
             game.Run("click ButtonNext");
             Assert.Contains("scene: DustBowl", game.Run("click ButtonStart"));
-            dynamic mode = GameMode(game);
+            dynamic mode = game.GameMode;
             Assert.False((bool)mode.IsCountdownFinished);
             Assert.False((bool)mode.AICars[0].enabled);
             game.Run("wait 3");
@@ -169,7 +149,7 @@ namespace DerbyTests
         [Fact]
         public void LosingBothRearWheelsPutsThePlayerOutAndKeepsTheBestPlace()
         {
-            using (TestGame game = Player("i\tMISSION_RANKING_HIGHESTPLACE_DERBY_1\t1"))
+            using (TestGame game = TestGame.Player("i\tMISSION_RANKING_HIGHESTPLACE_DERBY_1\t1"))
             {
                 StartDustBowl(game);
                 game.Run("crash Player/WheelRL Viper 30");
@@ -185,7 +165,7 @@ namespace DerbyTests
         [Fact]
         public void ArmorTakesTheDamageFirstAndAnAttackBoostMultipliesTheDamageDealt()
         {
-            using (TestGame game = Player("i\tGARAGE_CARBOOSTSTORAGE\t1", "s\tGARAGE_CARBOOSTSTORAGE_BOOST_0\tBOOST_ARMOR", "s\tGARAGE_CARBOOSTSTORAGE_BOOST_1\tBOOST_ATTACK"))
+            using (TestGame game = TestGame.Player("i\tGARAGE_CARBOOSTSTORAGE\t1", "s\tGARAGE_CARBOOSTSTORAGE_BOOST_0\tBOOST_ARMOR", "s\tGARAGE_CARBOOSTSTORAGE_BOOST_1\tBOOST_ATTACK"))
             {
                 dynamic damage = StartDustBowl(game).PlayerCar.VehicleDamage;
                 float health = damage.Health, armor = damage.Armor;
@@ -203,7 +183,7 @@ namespace DerbyTests
         [Fact]
         public void EveryFifthLevelPaysDiamondsWithItsBoxAndTheProfileIsThereOnTheNextStart()
         {
-            TestGame game = Player("i\tPROFILE_XP\t4900");
+            TestGame game = TestGame.Player("i\tPROFILE_XP\t4900");
             Assert.Contains("TextXP=\"4\"", game.Run("show"));
             StartDustBowl(game);
             game.Run("crash Player Viper 40");
@@ -224,7 +204,7 @@ namespace DerbyTests
         [InlineData(300000, 30)]
         public void TheLevelFollowsTheXPCurveUpToItsLastLevel(int xp, int level)
         {
-            using (TestGame game = Player("i\tPROFILE_XP\t" + xp))
+            using (TestGame game = TestGame.Player("i\tPROFILE_XP\t" + xp))
             {
                 Assert.Contains("TextXP=\"" + level + "\"", game.Run("show"));
             }
@@ -233,7 +213,7 @@ namespace DerbyTests
         [Fact]
         public void TheCareersAchievementIsMetOnceEveryListedMissionWasCompleted()
         {
-            using (TestGame game = Player("i\tMISSION_COMPLETIONS_DERBY_2\t1", "i\tMISSION_COMPLETIONS_DERBY_3\t1", "i\tMISSION_COMPLETIONS_DERBY_4\t2", "i\tMISSION_COMPLETIONS_DERBY_5\t1", "i\tMISSION_COMPLETIONS_DERBY_6\t1"))
+            using (TestGame game = TestGame.Player("i\tMISSION_COMPLETIONS_DERBY_2\t1", "i\tMISSION_COMPLETIONS_DERBY_3\t1", "i\tMISSION_COMPLETIONS_DERBY_4\t2", "i\tMISSION_COMPLETIONS_DERBY_5\t1", "i\tMISSION_COMPLETIONS_DERBY_6\t1"))
             {
                 game.Run("click ButtonStart");
                 Assert.Contains("CarUnlockIndicator=locked", game.Run("click ButtonStart"));

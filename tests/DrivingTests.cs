@@ -1,4 +1,3 @@
-using System.IO;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -8,21 +7,6 @@ namespace DerbyTests
     /// <summary>J20 driving with the HUD; J21 the pause menu.</summary>
     public class DrivingTests
     {
-        /// <summary>A returning player whose PlayerPrefs also hold these lines (type, key and value by tabs).</summary>
-        private static TestGame Player(params string[] prefs)
-        {
-            string dir = Directory.CreateTempSubdirectory("derby").FullName;
-            File.WriteAllText(Path.Combine(dir, "playerprefs.txt"), "i\tTUTORIAL_STARTED\t1\n" + string.Join("\n", prefs) + "\n");
-            return new TestGame("", true, dir);
-        }
-
-        private static dynamic GameMode(TestGame game)
-        {
-            dynamic manager = game.Type("AwesomeEngine.Gameplay.GameMode.GameModeManager")
-                .GetProperty("Instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy).GetValue(null);
-            return manager.GameMode;
-        }
-
         /// <summary>Chooses the touch controls in the main menu's Settings (unless null), starts Dust Bowl and waits out
         /// the countdown.</summary>
         private static string StartDustBowl(TestGame game, string controls = null)
@@ -59,7 +43,7 @@ namespace DerbyTests
         [Fact]
         public void TheHudDrivesThePlayersCarAndShowsTheDamage()
         {
-            using (TestGame game = Player("i\tGARAGE_CARBOOSTSTORAGE\t1", "s\tGARAGE_CARBOOSTSTORAGE_BOOST_0\tNITRO_001", "s\tGARAGE_CARBOOSTSTORAGE_BOOST_1\tBOOST_ARMOR"))
+            using (TestGame game = TestGame.Player("i\tGARAGE_CARBOOSTSTORAGE\t1", "s\tGARAGE_CARBOOSTSTORAGE_BOOST_0\tNITRO_001", "s\tGARAGE_CARBOOSTSTORAGE_BOOST_1\tBOOST_ARMOR"))
             {
                 string screen = StartDustBowl(game);
                 Assert.Contains("hud buttons: ButtonSwitchCamera ButtonPause ButtonPedalAccel ButtonPedalReverse ButtonArrowLeft ButtonArrowRight ButtonNitro\n", screen);
@@ -90,7 +74,7 @@ namespace DerbyTests
         [InlineData("AccelerometerSliders", "hold ButtonPedalAccelGyro 2", "tilt 0.3", "hold ButtonPedalReverseGyro 2")]
         public void EachTouchModeDrivesWithItsOwnControls(string controls, string forward, string right, string reverse)
         {
-            using (TestGame game = Player())
+            using (TestGame game = TestGame.Player())
             {
                 int[] start = Car(StartDustBowl(game, controls));
                 Assert.DoesNotContain("ButtonPedalAccel ", game.Run("show"));
@@ -109,7 +93,7 @@ namespace DerbyTests
         [Fact]
         public void TheRespawnButtonShowsOnceTheCarStandsStillAndNotAgainForTenSeconds()
         {
-            using (TestGame game = Player())
+            using (TestGame game = TestGame.Player())
             {
                 StartDustBowl(game);
                 Assert.DoesNotContain("ButtonRespawn", game.Run("wait 3"));
@@ -133,10 +117,10 @@ namespace DerbyTests
         [Fact]
         public void ACarRolledOverIsPutBackOnItsWheelsAfterTwoSeconds()
         {
-            using (TestGame game = Player())
+            using (TestGame game = TestGame.Player())
             {
                 StartDustBowl(game);
-                dynamic car = GameMode(game).PlayerCar;
+                dynamic car = game.GameMode.PlayerCar;
                 MethodInfo euler = game.Type("UnityEngine.Quaternion").GetMethod("Euler", new[] { typeof(float), typeof(float), typeof(float) });
                 car.transform.rotation = (dynamic)euler.Invoke(null, new object[] { 0f, 90f, 180f });
                 game.Run("wait 1");
@@ -150,7 +134,7 @@ namespace DerbyTests
         [Fact]
         public void ThePauseMenuResumesSetsTheSensitivityRestartsWithoutAFeeAndQuits()
         {
-            using (TestGame game = Player())
+            using (TestGame game = TestGame.Player())
             {
                 StartDustBowl(game);
                 string screen = game.Run("click ButtonPause");
@@ -167,7 +151,7 @@ namespace DerbyTests
                 Assert.DoesNotContain(minimap, screen);
                 // At sensitivity 1 the arrow turns the wheels to half their lock in half a second
                 game.Run("hold ButtonArrowRight 0.5");
-                Assert.InRange((float)GameMode(game).PlayerCar.SteerInput, 0.4f, 0.5f);
+                Assert.InRange((float)game.GameMode.PlayerCar.SteerInput, 0.4f, 0.5f);
 
                 game.Run("click ButtonPause");
                 screen = game.Run("click buttonRestart");
@@ -186,7 +170,7 @@ namespace DerbyTests
         [InlineData("crash Player Viper 40;crash Hammer Rookie 40;click ButtonPause", "menu: OcPauseMenu", "Player=90")]
         public void RetiringBreaksThePlayersCarUnlessTheDerbyIsOver(string before, string menu, string player)
         {
-            using (TestGame game = Player())
+            using (TestGame game = TestGame.Player())
             {
                 StartDustBowl(game);
                 foreach (string command in before.Split(';', System.StringSplitOptions.RemoveEmptyEntries)) game.Run(command);

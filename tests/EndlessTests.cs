@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -12,15 +10,7 @@ namespace DerbyTests
         /// <summary>A returning player who has also seen the endless tutorial.</summary>
         private static TestGame Veteran()
         {
-            string dir = Directory.CreateTempSubdirectory("derby").FullName;
-            File.WriteAllText(Path.Combine(dir, "playerprefs.txt"), "i\tTUTORIAL_STARTED\t1\ni\tENDLESS_TUTORIAL_COMPLETED\t1\n");
-            return new TestGame("", true, dir);
-        }
-
-        private static dynamic GameMode(TestGame game)
-        {
-            Type manager = game.Type("AwesomeEngine.Gameplay.GameMode.GameModeManager");
-            return ((dynamic)manager.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy).GetValue(null)).GameMode;
+            return TestGame.Player("i\tENDLESS_TUTORIAL_COMPLETED\t1");
         }
 
         /// <summary>From the endless car selection into the arena, through the tutorial when it shows, the first wave's
@@ -66,7 +56,7 @@ namespace DerbyTests
                 Assert.Contains("cars: Player=130 OpponentCar1=10 OpponentCar2=10 OpponentCar3=10", screen);
                 Assert.Contains("HealthText=\"128\"", game.Run("crash Player OpponentCar1 5"));
                 game.Run("crash Player/WheelRL OpponentCar1 100");
-                dynamic player = GameMode(game).PlayerCar;
+                dynamic player = game.GameMode.PlayerCar;
                 Assert.True((bool)player.WheelData[2].IsBroken);
                 game.Run("crash Player OpponentCar2 100");
                 screen = game.Run("crash Player OpponentCar3 100");
@@ -124,7 +114,7 @@ namespace DerbyTests
                 string screen = game.Run("click ButtonStart");
                 Assert.Contains("menu: CutsceneControlMenu", screen);
                 Assert.DoesNotContain("hud", screen);
-                dynamic mode = GameMode(game);
+                dynamic mode = game.GameMode;
                 dynamic first = mode.SpawnedCars[1], second = mode.SpawnedCars[2];
                 Assert.Equal("OpponentCar1", (string)first.name);
                 Assert.InRange(CameraTo(game, first), 8f, 9f);

@@ -1,4 +1,3 @@
-using System.Reflection;
 using Xunit;
 
 namespace DerbyTests
@@ -86,9 +85,7 @@ namespace DerbyTests
 
         private static string Setting(TestGame game, string key)
         {
-            object settings = game.Type("RenviRel.Management.Settings.SettingsManager")
-                .GetProperty("Instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy).GetValue(null);
-            return ((dynamic)settings).GetString(key, "none");
+            return game.Instance("RenviRel.Management.Settings.SettingsManager").GetString(key, "none");
         }
     }
 }

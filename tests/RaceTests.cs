@@ -1,5 +1,4 @@
-using System.IO;
-using System.Reflection;
+using System.Linq;
 using Xunit;
 
 namespace DerbyTests
@@ -10,11 +9,7 @@ namespace DerbyTests
         /// <summary>A returning player who has finished the destruction derbies, so the races' group is open.</summary>
         private static TestGame Racer()
         {
-            string dir = Directory.CreateTempSubdirectory("derby").FullName;
-            string prefs = "i\tTUTORIAL_STARTED\t1\n";
-            for (int i = 1; i <= 4; i++) prefs += "i\tMISSION_RANKING_HIGHESTPLACE_DERBY_" + i + "\t1\n";
-            File.WriteAllText(Path.Combine(dir, "playerprefs.txt"), prefs);
-            return new TestGame("", true, dir);
+            return TestGame.Player(Enumerable.Range(1, 4).Select(i => "i\tMISSION_RANKING_HIGHESTPLACE_DERBY_" + i + "\t1").ToArray());
         }
 
         /// <summary>Starts the Oval (2 laps; Viper, Hammer and Rookie on the grid ahead of the player) and waits out the
@@ -27,8 +22,7 @@ namespace DerbyTests
             game.Run("click ButtonNext");
             Assert.Contains("scene: Oval", game.Run("click ButtonStart"));
             game.Run("wait 3");
-            dynamic manager = game.Type("AwesomeEngine.Gameplay.GameMode.GameModeManager").GetProperty("Instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy).GetValue(null);
-            return manager.GameMode;
+            return game.GameMode;
         }
 
         /// <summary>The car enters these checkpoints in turn; returns the last screen.</summary>

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -70,11 +70,7 @@ namespace DerbyTests
         /// <summary>A returning player who has finished the first missions of the career.</summary>
         private static TestGame CareerPlayer(int missionsFinished)
         {
-            string dir = Directory.CreateTempSubdirectory("derby").FullName;
-            string prefs = "i\tTUTORIAL_STARTED\t1\n";
-            for (int i = 1; i <= missionsFinished; i++) prefs += "i\tMISSION_COMPLETIONS_DERBY_" + i + "\t1\n";
-            File.WriteAllText(Path.Combine(dir, "playerprefs.txt"), prefs);
-            return new TestGame("", true, dir);
+            return TestGame.Player(Enumerable.Range(1, missionsFinished).Select(i => "i\tMISSION_COMPLETIONS_DERBY_" + i + "\t1").ToArray());
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.Loader;
 using Server;
@@ -42,12 +43,27 @@ namespace DerbyTests
             game.Boot();
         }
 
-        /// <summary>A player who has started the tutorial before, so it stays off (TUTORIAL_STARTED in the prefs file).</summary>
-        public static TestGame Returning(string settings = "")
+        /// <summary>The PlayerPrefs line of a player who has started the tutorial before, so it stays off.</summary>
+        public const string TutorialStarted = "i\tTUTORIAL_STARTED\t1";
+
+        /// <summary>A new device's folder whose PlayerPrefs file holds these lines (type, key and value by tabs).</summary>
+        public static string Device(params string[] prefs)
         {
             string dir = Directory.CreateTempSubdirectory("derby").FullName;
-            File.WriteAllText(Path.Combine(dir, "playerprefs.txt"), "i\tTUTORIAL_STARTED\t1\n");
-            return new TestGame(settings, true, dir);
+            File.WriteAllText(Path.Combine(dir, "playerprefs.txt"), string.Concat(prefs.Select(p => p + "\n")));
+            return dir;
+        }
+
+        /// <summary>A player who has started the tutorial before.</summary>
+        public static TestGame Returning(string settings = "")
+        {
+            return new TestGame(settings, true, Device(TutorialStarted));
+        }
+
+        /// <summary>A player who has started the tutorial before, whose PlayerPrefs also hold these lines.</summary>
+        public static TestGame Player(params string[] prefs)
+        {
+            return new TestGame("", true, Device(prefs.Prepend(TutorialStarted).ToArray()));
         }
 
         /// <summary>The next run on the same device, after this one is closed: the same PlayerPrefs file.</summary>
@@ -67,6 +83,15 @@ namespace DerbyTests
             }
             throw new ArgumentException(name);
         }
+
+        /// <summary>The live manager of the type of that name (its static Instance).</summary>
+        public dynamic Instance(string type)
+        {
+            return Type(type).GetProperty("Instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy).GetValue(null);
+        }
+
+        /// <summary>The game mode the GameModeManager runs.</summary>
+        public dynamic GameMode { get { return Instance("AwesomeEngine.Gameplay.GameMode.GameModeManager").GameMode; } }
 
         /// <summary>Runs a command, as typed into the start; returns the screen it prints.</summary>
         public string Run(string command) { return game.Execute(command); }

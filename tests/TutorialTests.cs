@@ -1,4 +1,3 @@
-using System.IO;
 using Xunit;
 
 namespace DerbyTests
@@ -90,9 +89,7 @@ namespace DerbyTests
         [InlineData(5, "", 15)]
         public void TheBoostStepRefundsTheBoostsHeldAndTopsUpTooFewDiamonds(int diamonds, string boosts, int after)
         {
-            string dir = Directory.CreateTempSubdirectory("derby").FullName;
-            File.WriteAllText(Path.Combine(dir, "playerprefs.txt"), "i\tGARAGE_CARBOOSTSTORAGE\t1\n" + boosts);
-            using (TestGame game = new TestGame("sf-vc-start-amount=" + diamonds, true, dir))
+            using (TestGame game = new TestGame("sf-vc-start-amount=" + diamonds, true, TestGame.Device("i\tGARAGE_CARBOOSTSTORAGE\t1", boosts)))
             {
                 foreach (string command in new[] { "click ButtonOK", "click ButtonStart", "click Mission1", "click ButtonStart" }) game.Run(command);
                 string screen = Step(game, "click ButtonNext", "BoostShopMenu", "ButtonBuyNitro");
