@@ -1,3 +1,4 @@
+using System.Linq;
 using AwesomeEngine.Camera;
 using AwesomeEngine.Core.Managers;
 using RenviRel.AI;
@@ -138,11 +139,18 @@ namespace DerbyStart
                 end.StarsBar.Slots[i].sprite = Sprite("Star");
             }
             Nest(end.StarsRoot, end.StarsBar);
-            GeneralGameOverMenu over = Menu<GeneralGameOverMenu>(menus, "PlayerProfileBar", "XPRewardMessageBoxContent", "RankingsEntryTemplate", "RewardedAdButtonPrefab");
-            over.RewardedAdButtonPrefab.name = "RewardedAdButton";
-            over.RewardedAdButtonPrefab.gameObject.AddComponent<BoxCollider>();
+            GameOver<GeneralGameOverMenu>(menus, "RankingsEntryTemplate");
             World();
             return menus;
+        }
+
+        /// <summary>A game-over menu, its profile bar, XP reward box and rewarded-ad button prefabs (the button tappable).</summary>
+        private static T GameOver<T>(OcMenuManager menus, params string[] prefabFields) where T : GameOverMenu
+        {
+            T over = Menu<T>(menus, prefabFields.Concat(new[] { "PlayerProfileBar", "XPRewardMessageBoxContent", "RewardedAdButtonPrefab" }).ToArray());
+            over.RewardedAdButtonPrefab.name = "RewardedAdButton";
+            over.RewardedAdButtonPrefab.gameObject.AddComponent<BoxCollider>();
+            return over;
         }
     }
 }

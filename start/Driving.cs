@@ -42,7 +42,7 @@ namespace DerbyStart
             Dictionary<Car, SpriteRenderer> marks = Private<Dictionary<Car, SpriteRenderer>>(derby.Minimap, "spriteRenderersByCar");
             if (marks.Count > 0)
                 text += "minimap: " + string.Join(", ", marks.Select(m => m.Key.name + (m.Value.color == derby.Minimap.BrokenColor ? " wrecked"
-                    : " (" + Mathf.RoundToInt(m.Key.transform.position.x) + ", " + Mathf.RoundToInt(m.Key.transform.position.z) + ") heading "
+                    : " " + Position(m.Key.transform) + " heading "
                       + Mathf.RoundToInt(-m.Value.transform.localRotation.eulerAngles.z + 360f) % 360))) + "\n";
             Dictionary<DerbyCarAI, SpriteRenderer> indicators = Private<Dictionary<DerbyCarAI, SpriteRenderer>>(derby.CarHealthIndicator, "spriteRenderersByCarAI");
             string shown = string.Join(" ", indicators.Where(i => i.Value.enabled).Select(i => i.Key.name + "=" + Mathf.RoundToInt(i.Value.color.g * 100f) + "%"));

@@ -58,9 +58,7 @@ namespace DerbyStart
                 page.text = pages[i];
             }
             Menu<EndlessWaveResultMenu>(menus, "MultiplierTextEntryPrefab");
-            EndlessGameOverMenu over = Menu<EndlessGameOverMenu>(menus, "PlayerProfileBar", "XPRewardMessageBoxContent", "RewardedAdButtonPrefab");
-            over.RewardedAdButtonPrefab.name = "RewardedAdButton";
-            over.RewardedAdButtonPrefab.gameObject.AddComponent<BoxCollider>();
+            GameOver<EndlessGameOverMenu>(menus);
             Menu<CutsceneControlMenu>(menus);
             Cutscene("SpawnOpponentCutscene", 1.5f);
             Cutscene("OpponentDestroyedCutscene", 1f);

@@ -252,7 +252,7 @@ namespace DerbyStart
             if (Menus != null)
             {
                 Transform root = Menus.MenuTransform;
-                sb.Append("buttons: ").Append(string.Join(" ", Visible<GuiComponent>().Where(b => (b is Button || b.collider != null) && b.transform.IsChildOf(root)).Select(b => b.name))).Append('\n');
+                sb.Append("buttons: ").Append(Tappable(root)).Append('\n');
                 sb.Append("texts: ").Append(Texts(root)).Append('\n');
                 string chosen = string.Join(" ", root.GetComponentsInChildren<TouchInputModeOption>()
                     .Where(o => o.SpriteRendererStatus.gameObject.activeSelf && o.transform.lossyScale != Vector3.zero).Select(o => o.InputMode));
@@ -267,7 +267,7 @@ namespace DerbyStart
             HudManager hud = Manager<HudManager>.Instance;
             if (hud != null && hud.gameObject.activeInHierarchy && hud.IsHudEnabled)
             {
-                sb.Append("hud buttons: ").Append(string.Join(" ", Visible<GuiComponent>().Where(b => (b is Button || b.collider != null) && b.transform.IsChildOf(hud.transform)).Select(b => b.name))).Append('\n');
+                sb.Append("hud buttons: ").Append(Tappable(hud.transform)).Append('\n');
                 sb.Append("hud texts: ").Append(Texts(hud.transform)).Append('\n');
                 DerbyGameMode derby = GameModeManager.Instance != null ? GameModeManager.Instance.GameMode as DerbyGameMode : null;
                 if (derby != null && derby.SpawnedCars != null)
@@ -285,6 +285,12 @@ namespace DerbyStart
             Engine.OpenedUrls.Clear();
             if (Engine.QuitRequested) sb.Append("quit\n");
             return sb.ToString();
+        }
+
+        /// <summary>The names of the visible buttons, and of other components that take taps (a collider), under the root.</summary>
+        private static string Tappable(Transform root)
+        {
+            return string.Join(" ", Visible<GuiComponent>().Where(b => (b is Button || b.collider != null) && b.transform.IsChildOf(root)).Select(b => b.name));
         }
 
         private static string Texts(Transform root)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Server;
 
 namespace DerbyStart
 {
@@ -27,13 +28,9 @@ namespace DerbyStart
             s.ServerSettingsFile = Path.Combine(repo, "start", "server-settings.txt");
             foreach (string dir in Directory.GetDirectories(Path.Combine(repo, "src"), "Resources", SearchOption.AllDirectories))
                 s.ResourceRoots.Add(dir);
-            if (file == null || !File.Exists(file)) return s;
-            foreach (string raw in File.ReadAllLines(file))
+            foreach (KeyValuePair<string, string> setting in MakerServer.ReadSettings(file))
             {
-                string line = raw.Trim();
-                int eq = line.IndexOf('=');
-                if (line.StartsWith("#") || eq < 0) continue;
-                string key = line.Substring(0, eq).Trim(), value = line.Substring(eq + 1).Trim();
+                string key = setting.Key, value = setting.Value;
                 if (key == "prefs") s.PrefsPath = value;
                 else if (key == "server-port") s.ServerPort = int.Parse(value);
                 else if (key == "server-settings") s.ServerSettingsFile = value;

@@ -1,4 +1,3 @@
-using System.Reflection;
 using AwesomeEngine.Core.Managers;
 using AwesomeEngine.Gui.Components;
 using RenviRel.Management.Tutorial;
@@ -13,7 +12,7 @@ namespace DerbyStart
         {
             TutorialManager tutorial = Manager<TutorialManager>.Instance;
             if (tutorial == null || !tutorial.gameObject.activeInHierarchy) return string.Empty;
-            GuiComponent target = (GuiComponent)typeof(TutorialManager).GetField("arrowTarget", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tutorial);
+            GuiComponent target = Private<GuiComponent>(tutorial, "arrowTarget");
             return target != null ? "arrow: " + target.name + "\n" : string.Empty;
         }
     }

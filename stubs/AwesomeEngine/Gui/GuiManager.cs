@@ -27,11 +27,6 @@ namespace AwesomeEngine.Gui
         }
 
         /// <summary>Host: presses the component (at that screen position) and keeps it pressed until Release.</summary>
-        public void Hold(GuiComponent component)
-        {
-            Hold(component, ScreenPositionOf(component));
-        }
-
         public void Hold(GuiComponent component, Vector3 position)
         {
             component.PressDown(position);
