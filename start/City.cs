@@ -11,7 +11,9 @@ using AwesomeEngine.World;
 using RenviRel.AI.Agents.City;
 using RenviRel.Gameplay.GameModes.ChunkDefault;
 using RenviRel.Gameplay.GameModes.Default;
+using RenviRel.Gui.Hud.Parts;
 using RenviRel.Gui.Menus;
+using RenviRel.Management;
 using RenviRel.World.Streaming;
 using RenviRel.World.Streaming.Meta;
 using RenviRel.World.Traffic;
@@ -57,10 +59,14 @@ namespace DerbyStart
             menu.BankRobberEasyMission = Content.CityEasyMission;
         }
 
-        /// <summary>The city: the core and the world, the chunk streaming of the city's layout, and its traffic.</summary>
+        /// <summary>The city: the core with the pause menu, the world, the chunk streaming of the city's layout, and its
+        /// traffic. The HUD's camera button, which switches a derby's cameras, is not shown.</summary>
         private static void BuildCity()
         {
-            Core().StartMenu = null;
+            OcMenuManager menus = Core();
+            menus.StartMenu = null;
+            PauseMenu(menus);
+            roots.Find(r => r.name == "HudManager").GetComponentInChildren<DerbyHudPart>(true).ButtonSwitchCamera.gameObject.SetActive(false);
             World();
             ChunkStreamingManager streaming = Root("ChunkStreamingManager").AddComponent<ChunkStreamingManager>();
             streaming.LevelLayout = Content.CityLayout;

@@ -4,8 +4,8 @@ using Xunit;
 
 namespace DerbyTests
 {
-    /// <summary>J25 the quick game in the streamed city; then the chunks seen from a position and heading, the
-    /// distance past which chunks are unloaded, and the distance from the player at which traffic comes.</summary>
+    /// <summary>J25 the quick game in the streamed city, paused and quit; then the chunks seen from a position and
+    /// heading, the distance past which chunks are unloaded, and the distance from the player at which traffic comes.</summary>
     public class CityTests
     {
         /// <summary>A returning player's run that starts on the quick game's scene.</summary>
@@ -35,13 +35,21 @@ namespace DerbyTests
                 Assert.DoesNotContain("car at", screen);
 
                 screen = game.Run("wait 3");
-                Assert.Contains("hud buttons: ButtonSwitchCamera ButtonPause ButtonPedalAccel", screen);
+                Assert.Contains("hud buttons: ButtonPause ButtonPedalAccel", screen);
                 Assert.Contains("city: chunk 0:0, car at (3, 0) heading 0\nchunks: 0:0 1:0 0:1 0:2\ntraffic: ", screen);
                 Assert.DoesNotContain("traffic: -", screen);
 
                 screen = game.Run("hold ButtonPedalAccel 10");
                 Assert.Contains("city: chunk 0:2", screen);
                 Assert.Contains("chunks: 0:1 0:2 1:2 0:3 0:4 asleep: 0:0 1:1\n", game.Run("wait 2"));
+
+                // The pause menu holds the city still until resumed, and quits to the main menu
+                screen = game.Run("click ButtonPause");
+                Assert.Contains("menu: OcPauseMenu\nbuttons: buttonResume", screen);
+                Assert.EndsWith(screen.Substring(screen.IndexOf("traffic: ")), game.Run("wait 1"));
+                Assert.Contains("menu: -", game.Run("click buttonResume"));
+                game.Run("click ButtonPause");
+                Assert.Contains("scene: MainMenu\nmenu: OcMainMenu\n", game.Run("click buttonQuit"));
                 Assert.Empty(game.Exceptions);
             }
         }
