@@ -11,6 +11,7 @@ using AwesomeEngine.World;
 using RenviRel.AI.Agents.City;
 using RenviRel.Gameplay.GameModes.ChunkDefault;
 using RenviRel.Gameplay.GameModes.Default;
+using RenviRel.Gameplay.Missions;
 using RenviRel.Gui.Hud.Parts;
 using RenviRel.Gui.Menus;
 using RenviRel.Management;
@@ -204,9 +205,10 @@ namespace DerbyStart
             return mode;
         }
 
+        /// <summary>A derby mission without a fee, as the pause menu's restart loads the selected one.</summary>
         private static Mission QuickMission(string id, string name, Difficulty difficulty, GameMode mode)
         {
-            Mission mission = ScriptableObject.CreateInstance<Mission>();
+            Mission mission = ScriptableObject.CreateInstance<DerbyMission>();
             mission.name = mission.ID = id;
             mission.Name = name;
             mission.LevelName = Scenes.City;

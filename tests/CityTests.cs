@@ -4,8 +4,9 @@ using Xunit;
 
 namespace DerbyTests
 {
-    /// <summary>J25 the quick game in the streamed city, paused and quit; then the chunks seen from a position and
-    /// heading, the distance past which chunks are unloaded, and the distance from the player at which traffic comes.</summary>
+    /// <summary>J25 the quick game in the streamed city, paused, restarted and quit; then the chunks seen from a position
+    /// and heading, the distance past which chunks are unloaded, and the distance from the player at which traffic
+    /// comes.</summary>
     public class CityTests
     {
         /// <summary>A returning player's run that starts on the quick game's scene.</summary>
@@ -43,11 +44,14 @@ namespace DerbyTests
                 Assert.Contains("city: chunk 0:2", screen);
                 Assert.Contains("chunks: 0:1 0:2 1:2 0:3 0:4 asleep: 0:0 1:1\n", game.Run("wait 2"));
 
-                // The pause menu holds the city still until resumed, and quits to the main menu
+                // The pause menu holds the city still until resumed, restarts the city, and quits to the main menu
                 screen = game.Run("click ButtonPause");
                 Assert.Contains("menu: OcPauseMenu\nbuttons: buttonResume", screen);
                 Assert.EndsWith(screen.Substring(screen.IndexOf("traffic: ")), game.Run("wait 1"));
                 Assert.Contains("menu: -", game.Run("click buttonResume"));
+                game.Run("click ButtonPause");
+                game.Run("click buttonRestart");
+                Assert.Contains("city: chunk 0:0, car at (3, 0) heading 0", game.Run("wait 3"));
                 game.Run("click ButtonPause");
                 Assert.Contains("scene: MainMenu\nmenu: OcMainMenu\n", game.Run("click buttonQuit"));
                 Assert.Empty(game.Exceptions);
