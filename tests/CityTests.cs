@@ -74,6 +74,11 @@ namespace DerbyTests
                 // At the north end, facing north: nothing ahead; only 0:2, two chunks back, still sleeps
                 Teleport(game, 0f, 400f, 0f);
                 Assert.Contains("chunks: 0:3 0:4 1:4 asleep: 0:2\n", game.Run("wait 3"));
+
+                // Back at the junction, facing north: 0:2 wakes, and no placeholder collider of a chunk to load is left
+                Teleport(game, 0f, 200f, 0f);
+                Assert.Contains("chunks: 0:1 0:2 1:2 0:3 0:4\n", game.Run("wait 3"));
+                Assert.Equal(0, game.Instance("RenviRel.World.Streaming.ChunkStreamingManager").transform.Find("Colliders").childCount);
                 Assert.Empty(game.Exceptions);
             }
         }

@@ -574,6 +574,7 @@ namespace RenviRel.World.Streaming
 			if ( sleepingChunks.ContainsKey( chunkPos ) )
 			{
 				AwakeSleepingChunk( chunkPos );
+				RemoveFromPendingChunks( chunkPos );
 				return;
 			}
 
