@@ -926,10 +926,10 @@ namespace RenviRel.World.Streaming
 			// Check if not already there...
 			if ( gameObjectRegistry.ContainsKey( go ) ) return;
 
-			// Disable object as to make it vanish from the current chunk
-			go.SetActive( false );
-
 			Vector2 raster = Level.GetRasterPosition( go.transform.position );
+
+			// Disable object as to make it vanish from the current chunk, unless its chunk is loaded already
+			go.SetActive( HasChunk( raster ) || sleepingChunks.ContainsKey( raster ) );
 
 			if ( gameObjectsPerChunks.ContainsKey( raster ) )
 			{
