@@ -51,7 +51,7 @@ namespace RenviRel.World.Traffic
             return FindObjectsOfType<Road>()
                 .Select(road => road.GetClosestFacingLane(trans, maxAngle))
                 .Where(lane => lane != null)
-                .OrderBy(lane => Vector3.Distance(trans.position, lane.transform.position))
+                .OrderBy(lane => Vector3.Distance(trans.position, lane.GetEntryNode().position))
                 .FirstOrDefault();
         }
     }

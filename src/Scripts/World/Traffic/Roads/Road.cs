@@ -78,7 +78,7 @@ namespace RenviRel.World.Traffic.Roads
                 var entryNode = lane.GetEntryNode();
                 var nodeToPosition = entryNode.position - trans.position;
                 float nodeAngle = Vector3.Angle(nodeToPosition, trans.forward);
-                float nodeDistance = Vector3.Distance(trans.position, lane.transform.position);
+                float nodeDistance = Vector3.Distance(trans.position, entryNode.position);
                 float facingRotation = Quaternion.Angle(entryNode.rotation, trans.rotation);
 
                 if (nodeAngle <= maxAngle && (nodeDistance < minDistance && facingRotation <= maxAngle))
