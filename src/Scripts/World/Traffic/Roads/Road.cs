@@ -76,6 +76,10 @@ namespace RenviRel.World.Traffic.Roads
             foreach (Lane lane in Lanes)
             {
                 var entryNode = lane.GetEntryNode();
+                if (entryNode == null)
+                {
+                    continue;
+                }
                 var nodeToPosition = entryNode.position - trans.position;
                 float nodeAngle = Vector3.Angle(nodeToPosition, trans.forward);
                 float nodeDistance = Vector3.Distance(trans.position, entryNode.position);
