@@ -241,7 +241,11 @@ namespace RenviRel.World.Traffic
                 var car = SpawnCar(spawnJob, carPrefab, position, rotation);
                 if (spawnJob.DriveAlongRoads)
                 {
-                    var civCarAi = car.GetComponent<CivilianCarAI>() ?? car.gameObject.AddComponent<CivilianCarAI>();
+                    var civCarAi = car.GetComponent<CivilianCarAI>();
+                    if (civCarAi == null)
+                    {
+                        civCarAi = car.gameObject.AddComponent<CivilianCarAI>();
+                    }
                     if (civCarAi != null)
                     {
                         civCarAi.Lane = lane;
