@@ -8,7 +8,7 @@ namespace RenviRel.World.Traffic
     {
         private Vector2 rasterSize = new Vector2(10f, 10f);
         public Dictionary<Vector2, Bucket<Lane>> Buckets = new Dictionary<Vector2, Bucket<Lane>>();
-        private Dictionary<Lane, Vector2> itemPositions = new Dictionary<Lane, Vector2>();
+        private Dictionary<Transform, Vector2> itemPositions = new Dictionary<Transform, Vector2>();
 
         // Neighbouring raster cells, including the center cell
         public List<Vector2> Mask = new List<Vector2>
@@ -47,16 +47,16 @@ namespace RenviRel.World.Traffic
             if (!bucket.Items.ContainsKey(transform))
             {
                 bucket.Items.Add(transform, item);
-                itemPositions[item] = rasterPosition;
+                itemPositions[transform] = rasterPosition;
             }
         }
 
         public void Remove(Lane item, Transform transform)
         {
-            var rasterPosition = itemPositions[item];
+            var rasterPosition = itemPositions[transform];
             var bucket = Buckets[rasterPosition];
             bucket.Items.Remove(transform);
-            itemPositions.Remove(item);
+            itemPositions.Remove(transform);
         }
 
         public void ClearBucket(Vector2 rasterPosition)
