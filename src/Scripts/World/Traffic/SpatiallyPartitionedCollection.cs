@@ -54,8 +54,11 @@ namespace RenviRel.World.Traffic
         public void Remove(Lane item, Transform transform)
         {
             var rasterPosition = itemPositions[transform];
-            var bucket = Buckets[rasterPosition];
-            bucket.Items.Remove(transform);
+            Bucket<Lane> bucket;
+            if (Buckets.TryGetValue(rasterPosition, out bucket))
+            {
+                bucket.Items.Remove(transform);
+            }
             itemPositions.Remove(transform);
         }
 
