@@ -20,6 +20,10 @@ namespace RenviRel.World.Traffic.Roads
             Lane closestLane = null;
             foreach (Lane connectingLane in Lanes)
             {
+                if (connectingLane.GetEntryNode() == null)
+                {
+                    continue;
+                }
                 float distance = Vector3.Distance(lane.GetExitNode().position, connectingLane.GetEntryNode().position);
                 if (distance < minDistance)
                 {
