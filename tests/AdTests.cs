@@ -45,15 +45,19 @@ namespace DerbyTests
         [Fact]
         public void TheGameOverMenuShowsItsAdAndOffersCoinsForAVideoToAPlayerWithDiamonds()
         {
-            using (TestGame game = TestGame.Returning("sf-vc-start-amount=20\nsf_ad_1=gameover:fuse"))
+            using (TestGame game = TestGame.Returning("sf-vc-start-amount=20\nsf_ad_1=gameover:fuse\nsf_fuse_zone_earn_diamonds=closed"))
             {
+                // The shop's video is closed before it ends (its zone pays nothing): no reward, now or with the next video.
+                game.Run("click ButtonShop");
+                Assert.Contains("TextGears=\"20\"", game.Run("click ButtonFreeVC"));
+                game.Run("click ButtonBack");
                 foreach (string command in new[] { "click ButtonStart", "click Mission1", "click ButtonStart", "click ButtonNext", "click ButtonStart", "wait 3" })
                     game.Run(command);
                 game.Run("crash Player Viper 30");
                 game.Run("crash Player Viper/Rear 10");
                 game.Run("crash Hammer Rookie 40");
                 Assert.Contains("RewardedAdButton(Clone)", game.Run("click ButtonNext"));
-                Assert.Equal(new List<string> { "", "" }, FuseShownAds(game));
+                Assert.Equal(new List<string> { "", "closed", "" }, FuseShownAds(game));
 
                 string screen = game.Run("click RewardedAdButton(Clone)");
                 Assert.Contains("earn_coins", FuseShownAds(game));

@@ -118,6 +118,12 @@ namespace RenviRel.Ads
             OnCachedFinished(isAvailable);
         }
 
+        private void AdWillClose()
+        {
+            FuseSDK.AdWillClose -= AdWillClose;
+            FuseSDK.RewardedAdCompletedWithObject -= AddReward;
+        }
+
         protected override void SetPlacementID(string placementID)
         {
             base.SetPlacementID(placementID);
@@ -142,6 +148,7 @@ namespace RenviRel.Ads
             if (HasReward)
             {
                 FuseSDK.RewardedAdCompletedWithObject += AddReward;
+                FuseSDK.AdWillClose += AdWillClose;
             }
             SfLibAdIntegrationFuseboxx.ShowAd(ZoneID);
         }
