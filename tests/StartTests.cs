@@ -29,13 +29,15 @@ namespace DerbyTests
         [Fact]
         public void OnlineSettingsAreKeptAndServeWhenTheServerIsDown()
         {
-            TestGame game = TestGame.Returning("url_multiplayer=http://multiplayer.test/");
+            TestGame game = TestGame.Returning("url_multiplayer=http://multiplayer.test/\nsf_gmg_link=http://gmg.test/");
             Assert.Contains("ButtonMultiplayer", game.Run("show"));
             Assert.Contains("url_multiplayer", game.PrefString("sf.onlinesettings"));
 
             game = game.Restart(serverUp: false);
             string screen = game.Run("click ButtonMultiplayer");
             Assert.Contains("opened: http://multiplayer.test/", screen);
+            // The bundled offline settings go first and leave the kept ones in place: the served link, not the bundled one.
+            Assert.Contains("opened: http://gmg.test/", game.Run("click ButtonMoreGames"));
             Assert.Equal(2, game.PrefInt("sf.bootcnt"));
             game.Dispose();
         }

@@ -706,7 +706,7 @@ public class Sparrow : MonoBehaviour
 		}
 	}
 
-	private void initSettings(string dataIfOnline) {
+	private void initSettings(string dataIfOnline, bool online) {
 
 		XDocument xdoc = null;
 
@@ -733,10 +733,13 @@ public class Sparrow : MonoBehaviour
 			
 			if (isSfOnlineSettingXml)
 			{
-				this.gotOnlineSettings = true;
-				onlineSettingsDoc = xdoc;
-				
-				PlayerPrefs.SetString("sf.onlinesettings", dataIfOnline);
+				if (online)
+				{
+					this.gotOnlineSettings = true;
+					onlineSettingsDoc = xdoc;
+					
+					PlayerPrefs.SetString("sf.onlinesettings", dataIfOnline);
+				}
 			}
 			else
 			{
@@ -848,7 +851,7 @@ public class Sparrow : MonoBehaviour
 
 
 		string offlineSettings = GetOfflineSettings();
-		this.initSettings(offlineSettings);
+		this.initSettings(offlineSettings, false);
 
 
 		string url = this.getOnlineSettingsUrl();
@@ -870,7 +873,7 @@ public class Sparrow : MonoBehaviour
 			}
 		}
 
-		initSettings(onlineData);
+		initSettings(onlineData, true);
 
 
 		SfLibUserData.SetConfig("sf-fuse-enabled", "");
