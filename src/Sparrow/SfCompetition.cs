@@ -92,7 +92,8 @@ public class SfCompetition : MonoBehaviour
 
 		if (_lbConfig != null && _lbConfig.Count > 0)
 		{
-			SfLeaderboardConfig lbcfg = _lbConfig[leaderboardID];
+			SfLeaderboardConfig lbcfg;
+			_lbConfig.TryGetValue(leaderboardID, out lbcfg);
 			if (lbcfg != null)
 			{
 			}
@@ -116,7 +117,8 @@ public class SfCompetition : MonoBehaviour
 
 		if (_lbConfig != null && _lbConfig.Count > 0)
 		{
-			SfLeaderboardConfig lbcfg = _lbConfig[leaderboardID];
+			SfLeaderboardConfig lbcfg;
+			_lbConfig.TryGetValue(leaderboardID, out lbcfg);
 			if (lbcfg != null)
 			{
 			}
@@ -140,7 +142,8 @@ public class SfCompetition : MonoBehaviour
 
 		if (_acConfig != null && _acConfig.Count > 0)
 		{
-			SfAchievementConfig acfg = _acConfig[achievementID];
+			SfAchievementConfig acfg;
+			_acConfig.TryGetValue(achievementID, out acfg);
 			if (acfg != null)
 			{
 			}

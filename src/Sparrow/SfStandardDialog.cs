@@ -106,6 +106,9 @@ public class SfStandardDialog : MonoBehaviour
 	
 	private void SelectionDone()
 	{
+		fireConfirm = false;
+		fireCancel = false;
+		processSelection = false;
 		if (destroyWhenDone)
 		{
 			Destroy(gameObject);
