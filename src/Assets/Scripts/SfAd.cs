@@ -101,6 +101,8 @@ public class SfAd : MonoBehaviour {
         {
 			if(sf.IsAdPlacementEnabled(placement) == false) {
 				this.invalid = true;
+				this._cacheAd = false;
+				this._showAd = false;
 				Debug.LogWarning("Ad Placement disabled or Empty.");
 				return;
 			}
@@ -133,6 +135,8 @@ public class SfAd : MonoBehaviour {
                                 this.quantityVG = 0;
                                 if(this.customRewards == CustomRewards.Required) {
 
+                                    this._cacheAd = false;
+                                    this._showAd = false;
                                     this.invalid = true;
                                     return;
                                 }
@@ -210,11 +214,13 @@ public class SfAd : MonoBehaviour {
                     if(this.adShowMode == AdShowMode.Start)
                     {
                         this._showAfterCache = true;
+                        this._cacheAd = false;
                         ChangeState(enSTATES.STATE_CACHING);
                     }
                     else if(this.cacheOnStart)
                     {
                         this._showAfterCache = false;
+                        this._cacheAd = false;
                         ChangeState(enSTATES.STATE_CACHING);
                     }
                     else

@@ -63,6 +63,10 @@ namespace RenviRel.Social.Services
             {
                 SafeShowLeaderboard(leaderboard, wasSuccessful);
             }
+            else if (wasSuccessful != null)
+            {
+                wasSuccessful(false);
+            }
         }
 
         public void SafeShowLeaderboard(Leaderboard leaderboard, Action<bool> wasSuccessful)

@@ -176,6 +176,7 @@ namespace RenviRel.Ads
                 return;
             }
 
+            ad.OnInit -= WaitForAdInitialization;
             ad.OnInit += WaitForAdInitialization;
         }
 

@@ -239,7 +239,7 @@ public class Sparrow : MonoBehaviour
 	private List<SfVirtualGood> virtualGoods = new List<SfVirtualGood>();
 
 
-	private string adPlacesDisabled = "";
+	private string adPlacesDisabled = ";";
 	private bool skipFirst = true; 
 
 
@@ -275,6 +275,7 @@ public class Sparrow : MonoBehaviour
 			   load = false;
 			ix += 1;
 		}
+		SfLibAdPlacementManager.onRequestPromo -= RequestPromo;
 		SfLibAdPlacementManager.onRequestPromo += RequestPromo;
 	}
 
@@ -283,7 +284,7 @@ public class Sparrow : MonoBehaviour
 		if(placement == null || placement.Length == 0)
 			return false;
 		
-		placement = placement.ToLower() + ";";
+		placement = ";" + placement.ToLower() + ";";
 		return adPlacesDisabled.IndexOf(placement) <= -1;
 	}
 
@@ -291,7 +292,7 @@ public class Sparrow : MonoBehaviour
 	{
 		if(enabled) {
 			if(!IsAdPlacementEnabled(placement))
-			   this.adPlacesDisabled = this.adPlacesDisabled.Replace(placement.ToLower() + ";", "");
+			   this.adPlacesDisabled = this.adPlacesDisabled.Replace(";" + placement.ToLower() + ";", ";");
 		}
 		else {
 			if(IsAdPlacementEnabled(placement))

@@ -151,7 +151,7 @@ public class SfLibAdPlacement
 		for( int i = 0; i < _adProviders.Count; i++ )
 		{
 			a += _adProviders[ i ]._alloc_percentage;
-			if( p <= a )
+			if( p < a )
 				return i;
 		}
 

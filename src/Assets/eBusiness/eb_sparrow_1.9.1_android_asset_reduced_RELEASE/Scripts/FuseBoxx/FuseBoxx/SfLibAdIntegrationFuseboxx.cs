@@ -12,6 +12,7 @@ public class SfLibAdIntegrationFuseboxx : SfLibAdIntegration
 	
 	// for multiple bookmark
 	private string plc = string.Empty;
+	private string showPlc = string.Empty;
 	
 	private string _noZone = "no_zone";
 	
@@ -61,6 +62,7 @@ public class SfLibAdIntegrationFuseboxx : SfLibAdIntegration
 		string confirmVCTitle, confirmVCDescription;
 		string zn = SfLibUserData.GetString("sf_fuse_zone_"+placement , _noZone);
 		_hasBeenRewarded = false;
+		showPlc = placement;
 		
 		Sparrow session = Sparrow.GetInstance();
 		
@@ -179,7 +181,7 @@ public class SfLibAdIntegrationFuseboxx : SfLibAdIntegration
 	void OnConfirm()
 	{
 		Debug.Log("Show Fuse Advert");
-		string zn = SfLibUserData.GetString("sf_fuse_zone_"+plc , _noZone);
+		string zn = SfLibUserData.GetString("sf_fuse_zone_"+showPlc , _noZone);
 		if(zn.Equals(_noZone)) ShowAd(string.Empty); else ShowAd(zn);
 	}
 	

@@ -43,6 +43,7 @@ public class SfAdIntegrationTeldanexAds : SfLibAdIntegration
 	public override void showAd(string placement, SfAd.AdType tp, SfAd.Rewards rw, SfAd.CustomRewards customRw, string vgUid, int vgAmount)
 	{
 		_config.ShowAd(placement);
+		hasAd = false;
 		fireShowDone(placement);
 	}
 	
