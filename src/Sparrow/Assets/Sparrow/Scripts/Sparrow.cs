@@ -239,7 +239,7 @@ public class Sparrow : MonoBehaviour
 	private List<SfVirtualGood> virtualGoods = new List<SfVirtualGood>();
 
 
-	private string adPlacesDisabled = "";
+	private string adPlacesDisabled = ";";
 	private bool skipFirst = true; 
 
 
@@ -275,6 +275,7 @@ public class Sparrow : MonoBehaviour
 			   load = false;
 			ix += 1;
 		}
+		SfLibAdPlacementManager.onRequestPromo -= RequestPromo;
 		SfLibAdPlacementManager.onRequestPromo += RequestPromo;
 	}
 
@@ -283,7 +284,7 @@ public class Sparrow : MonoBehaviour
 		if(placement == null || placement.Length == 0)
 			return false;
 		
-		placement = placement.ToLower() + ";";
+		placement = ";" + placement.ToLower() + ";";
 		return adPlacesDisabled.IndexOf(placement) <= -1;
 	}
 
@@ -291,7 +292,7 @@ public class Sparrow : MonoBehaviour
 	{
 		if(enabled) {
 			if(!IsAdPlacementEnabled(placement))
-			   this.adPlacesDisabled = this.adPlacesDisabled.Replace(placement.ToLower() + ";", "");
+			   this.adPlacesDisabled = this.adPlacesDisabled.Replace(";" + placement.ToLower() + ";", ";");
 		}
 		else {
 			if(IsAdPlacementEnabled(placement))
@@ -706,7 +707,7 @@ public class Sparrow : MonoBehaviour
 		}
 	}
 
-	private void initSettings(string dataIfOnline) {
+	private void initSettings(string dataIfOnline, bool online) {
 
 		XDocument xdoc = null;
 
@@ -733,10 +734,13 @@ public class Sparrow : MonoBehaviour
 			
 			if (isSfOnlineSettingXml)
 			{
-				this.gotOnlineSettings = true;
-				onlineSettingsDoc = xdoc;
-				
-				PlayerPrefs.SetString("sf.onlinesettings", dataIfOnline);
+				if (online)
+				{
+					this.gotOnlineSettings = true;
+					onlineSettingsDoc = xdoc;
+					
+					PlayerPrefs.SetString("sf.onlinesettings", dataIfOnline);
+				}
 			}
 			else
 			{
@@ -848,7 +852,7 @@ public class Sparrow : MonoBehaviour
 
 
 		string offlineSettings = GetOfflineSettings();
-		this.initSettings(offlineSettings);
+		this.initSettings(offlineSettings, false);
 
 
 		string url = this.getOnlineSettingsUrl();
@@ -870,7 +874,7 @@ public class Sparrow : MonoBehaviour
 			}
 		}
 
-		initSettings(onlineData);
+		initSettings(onlineData, true);
 
 
 		SfLibUserData.SetConfig("sf-fuse-enabled", "");
