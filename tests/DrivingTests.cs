@@ -165,6 +165,25 @@ namespace DerbyTests
             }
         }
 
+        [Fact]
+        public void TheHudsArrowPointsAtTheCitysWaypointsInTurn()
+        {
+            using (TestGame game = new TestGame("", true, TestGame.Device(TestGame.TutorialStarted), "QuickGame"))
+            {
+                game.Run("click ButtonBankRobberClassic");
+                game.Run("wait 3");
+                dynamic pointer = ((dynamic)game.Type("AwesomeEngine.Gui.Hud.HudManager").GetMethod("GetHudPart")
+                    .MakeGenericMethod(game.Type("RenviRel.Gui.Hud.Parts.ArrowHudPart")).Invoke(null, null)).Pointer;
+                Assert.Equal("0", (string)pointer.target.name);
+                // Within 70 m of the junction it points on at the next waypoint; within 30 m that one is current
+                game.Run("hold ButtonPedalAccel 10");
+                Assert.Equal("1", (string)pointer.target.name);
+                game.Run("wait 1");
+                Assert.True((bool)game.GameMode.HasReachedLastWaypoint);
+                Assert.Empty(game.Exceptions);
+            }
+        }
+
         [Theory]
         [InlineData("click ButtonPause", "menu: EndPositionMenu", "Player=0")]
         [InlineData("crash Player Viper 40;crash Hammer Rookie 40;click ButtonPause", "menu: OcPauseMenu", "Player=90")]

@@ -141,6 +141,7 @@ namespace RenviRel.Gameplay.GameModes
 		protected override void UpdateGameMode()
 		{
 			this.UpdateCleanupProps();
+			this.UpdateWaypoint();
 		}
 
 		private void UpdateCleanupProps()
