@@ -10,7 +10,7 @@ namespace RenviRel.Gameplay.Boosts
 		public override void ApplyToCar (DerbyCar car)
 		{
 			float maxHealth = car.VehicleDamage.MaxHealth;
-			float armorAmount = maxHealth * 0.2f;
+			float armorAmount = maxHealth * (ArmorMultiplier - 1);
 			
 			car.VehicleDamage.Armor = armorAmount;
 			car.VehicleDamage.MaxArmor = armorAmount;

@@ -57,7 +57,7 @@ namespace RenviRel.Cars.DerbyCar
         protected override void FixedUpdate()
         {
             base.FixedUpdate();
-            if (UnityEngine.Input.GetKey(KeyCode.B))
+            if (Application.isEditor && UnityEngine.Input.GetKey(KeyCode.B))
             {
                 NitroTime = 0;
             }

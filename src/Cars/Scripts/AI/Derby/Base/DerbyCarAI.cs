@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using AwesomeEngine.Props.Vehicles.BaseVehicle;
 using AwesomeEngine.Props.Vehicles.BaseVehicle.Components;
 using AwesomeEngine.Props.Vehicles.Cars.AdvancedCar;
@@ -131,7 +132,7 @@ namespace RenviRel.AI.Agents.Derby.Base {
 
             for (int i = -sideRays; i <= sideRays; i++) {
                 Vector3 origin = transform.position + Vector3.up * 0.5f + transform.right * (i * avoidanceCapsuleRadius);
-                foreach (RaycastHit rayHit in Physics.RaycastAll(origin, transform.forward, avoidanceDistance)) {
+                foreach (RaycastHit rayHit in Physics.RaycastAll(origin, transform.forward, avoidanceDistance).OrderBy(h => h.distance)) {
                     if (rayHit.transform.IsChildOf(transform) || (Target != null && rayHit.transform.IsChildOf(Target))) {
                         continue;
                     }

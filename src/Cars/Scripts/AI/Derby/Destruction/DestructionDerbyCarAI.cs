@@ -98,7 +98,7 @@ namespace RenviRel.AI.Agents.Derby.Destruction {
             base.SetDifficulty(normalizedDifficulty);
 
             // change max health
-            advancedCar.VehicleDamage.MaxHealth = Mathf.Lerp(0, 200, normalizedDifficulty);
+            advancedCar.VehicleDamage.MaxHealth = Mathf.Max(1, Mathf.Lerp(0, 200, normalizedDifficulty));
         }
 
         protected virtual void UpdateAggro(Car otherCar, DestructionDerbyGameMode gameMode) {

@@ -421,7 +421,8 @@ namespace RenviRel.Gameplay.GameModes.Derby
                 return;
             }
             remainingCars.Remove(car);
-            UnbindCarEvents(car);
+            if (unbindEvents)
+                UnbindCarEvents(car);
         }
 
         /// <summary>
@@ -601,6 +602,7 @@ namespace RenviRel.Gameplay.GameModes.Derby
             else
             {
                 Debug.LogWarning("Spawned an AI car that does not have an AI script. Please make sure SpawnAI is overridden in gamemode \"" + name + "\".");
+                return ai;
             }
 
             DerbyMission currentMission = MissionManager.Mission as DerbyMission;
