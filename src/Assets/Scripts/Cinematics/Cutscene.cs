@@ -92,16 +92,16 @@ namespace RenviRel.Cinematics
 		#region Playback
 		[ContextMenu("Play")]
 		public void Play() {
+			if (StepsRoot == null) {
+				Debug.LogWarning("Can't play cutscene \"" + name + "\" because the steps root is not set.");
+				return;
+			}
+			
 			SetHardwareButtonsEnabled(false);
 			
 			Screen.sleepTimeout = SleepTimeout.NeverSleep;
 			if (Steps == null) {
 				CacheSteps();
-			}
-			
-			if (StepsRoot == null) {
-				Debug.LogWarning("Can't play cutscene \"" + name + "\" because the steps root is not set.");
-				return;
 			}
 			
 			ClearObjectFinderCaches();

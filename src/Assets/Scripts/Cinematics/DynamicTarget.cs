@@ -46,7 +46,7 @@ namespace RenviRel.Cinematics
 	        if (dynamicObject == null)
 	            return false;
 	        else
-	            return this == obj;
+	            return this == dynamicObject;
 		}
 		
 		public bool Equals(DynamicTarget p) {
@@ -54,7 +54,7 @@ namespace RenviRel.Cinematics
 	    }
 
 	    public override int GetHashCode() {
-	        return (int)base.GetHashCode();
+	        return GameObject != null ? GameObject.GetHashCode() : 0;
 	    }
 		
 		public T GetComponent<T>() where T : Component {

@@ -67,6 +67,7 @@ namespace RenviRel.Cinematics
 				SetCurrentAction(Actions[i]);
 				CurrentAction.Skip();
 			}
+			CurrentAction = null;
 			
 			IsSkipping = false;
 		}

@@ -185,10 +185,10 @@ namespace RenviRel.Gameplay
 		{
 			var text = string.Empty;
 
-			if (ScoreBuffer > 0)
+			if (ScoreBuffer != 0)
 			{
 				var sign = ScoreBuffer > 0 ? "+" : "-";
-				text += sign + ScoreBuffer;
+				text += sign + Mathf.Abs(ScoreBuffer);
 
 				if (ScoreMultiplier > 1)
 					text += " x" + ScoreMultiplier;

@@ -73,7 +73,7 @@ namespace RenviRel.Gameplay.GameModes.Derby.MainMenu
         {
             this.target = target;
 
-            if (CameraType == CinematicCameraType.LookAt && Camera != null)
+            if (CameraType == CinematicCameraType.LookAt && Camera != null && target != null)
                 Camera.transform.LookAt(target.transform.position);
         }
 
