@@ -33,6 +33,8 @@ namespace DerbyTests
                 Assert.Contains("boosts: ButtonSlot1=Stats ButtonSlot2=Wheels ButtonSlot3=-", screen);
                 Assert.DoesNotContain("ButtonBuyStats", screen);
                 Assert.Equal("BOOST_WHEELS", game.PrefString("GARAGE_CARBOOSTSTORAGE_BOOST_1"));
+                foreach (dynamic display in game.Instance("AwesomeEngine.Gui.Menu.MenuManager").ActiveMenu.BoostDisplays)
+                    Assert.Equal(1f, (float)display.SpriteRendererIcon.color.a);
 
                 game.Run("click ButtonStart");
                 Assert.Contains("cars: Viper=40 Hammer=40 Rookie=40 Player=140", game.Run("wait 3"));

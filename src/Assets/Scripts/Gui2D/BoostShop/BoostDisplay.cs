@@ -13,8 +13,8 @@ namespace RenviRel.Gui.Menus.BoostShop {
 
 		public AwesomeEngine.Gui.Components.Button ButtonBuy;
 
-		private Color availableColor;
-		private Color unavailableColor;
+		private Color availableColor = Color.white;
+		private Color unavailableColor = Color.gray;
 
 		public event ClickedEventHandler OnClicked;
 
