@@ -12,6 +12,7 @@ using RenviRel.Tools;
 namespace RenviRel.Gui.Menus.BoostShop {
 	public class BoostShopMenu : AwesomeEngine.Gui.Menu.Menu {
 		public const int BoostPrice = 10;
+		private const string ppKeyFreeBoostPrefix = "BOOSTSHOP_FREEBOOST_";
 		public float SlotSpacing = 0.1f;
 
 		public Transform BoostsRoot;
@@ -135,7 +136,7 @@ namespace RenviRel.Gui.Menus.BoostShop {
 
 			for (var i = 0; i < comps.Length; i++) {
 				AwesomeEngine.Gui.Components.GuiComponent comp = comps[i];
-				float x = Mathf.Lerp(-halfTotalWidth, halfTotalWidth, (float)i / (float)(numComps - 1));
+				float x = Mathf.Lerp(-halfTotalWidth, halfTotalWidth, numComps > 1 ? (float)i / (float)(numComps - 1) : 0.5f);
 				Vector3 pos = comp.transform.position;
 				pos.x += x;
 
@@ -167,6 +168,7 @@ namespace RenviRel.Gui.Menus.BoostShop {
 			}
 
 			playerProfile.VCAmount -= BoostPrice;
+			PlayerPrefs.DeleteKey(ppKeyFreeBoostPrefix + boost.ID);
 			playerProfile.Save();
 			
 			AddBoost(boost);
@@ -181,8 +183,10 @@ namespace RenviRel.Gui.Menus.BoostShop {
 			boostStorage.DeleteBoost(display.CarBoost);
 			boostStorage.SaveToPlayerPrefs();
 			
+			string ppKeyFreeBoost = ppKeyFreeBoostPrefix + display.CarBoost.ID;
 			PlayerProfile playerProfile = PlayerProfile.Instance;
-			playerProfile.VCAmount += display.CarBoost.PriceVC;
+			playerProfile.VCAmount += PlayerPrefs.HasKey(ppKeyFreeBoost) ? 0 : BoostPrice;
+			PlayerPrefs.DeleteKey(ppKeyFreeBoost);
 			playerProfile.Save();
 
 			Refresh();
@@ -219,6 +223,7 @@ namespace RenviRel.Gui.Menus.BoostShop {
 			
 			int random = Random.Range(0, possibleBoosts.Count);
 			CarBoost activateBoost = possibleBoosts[random];
+			PlayerPrefs.SetInt(ppKeyFreeBoostPrefix + activateBoost.ID, 1);
 			AddBoost(activateBoost);
 
 			BoostRewardedMessageBoxContent content = Gui.MessageBox.MessageBox
