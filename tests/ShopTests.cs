@@ -64,6 +64,9 @@ namespace DerbyTests
             using (TestGame game = TestGame.Returning())
             {
                 game.Run("click ButtonShop");
+                game.Run("click ButtonBack");
+                game.Run("click ButtonShop");
+                Assert.Equal(0.9f, (float)game.Instance("AwesomeEngine.Gui.Menu.MenuManager").ActiveMenu.ButtonFreeVC.transform.localScale.x, 2);
                 StorePays(game);
                 string screen = game.Run("click ButtonBuyCoins5000");
                 Assert.Contains("Added 5000", screen);

@@ -27,6 +27,7 @@ namespace RenviRel.Gui.Menus.Shop
         #region Non-inspector fields
 
         private ShopProductBox[] productBoxes;
+        private Vector3 freeVCButtonScale;
 
         #endregion
 
@@ -38,6 +39,7 @@ namespace RenviRel.Gui.Menus.Shop
         {
             ButtonBack.OnClicked += new GuiComponent.OnClickedHandler(OnButtonBackClicked);
             ButtonFreeVC.OnClicked += new GuiComponent.OnClickedHandler(OnButtonFreeVCClicked);
+            freeVCButtonScale = ButtonFreeVC.transform.localScale;
 
             CacheBoxes();
             foreach (var box in productBoxes)
@@ -57,7 +59,7 @@ namespace RenviRel.Gui.Menus.Shop
             RefreshFreeVCButton();
             UpdateBoxes();
 
-            Vector3 startingScale = ButtonFreeVC.transform.localScale;
+            Vector3 startingScale = freeVCButtonScale;
             Vector3 endScale = startingScale * 0.9f;
             StartCoroutine(MotionTools.Pulsate(duration: 1.2f, count: Mathf.Infinity, callback: t =>
                 {
