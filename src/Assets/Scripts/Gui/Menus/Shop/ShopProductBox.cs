@@ -44,6 +44,7 @@ namespace RenviRel.Gui.Menus.Shop
 
         [SerializeField]
         private VirtualProduct virtualProduct;
+        private VirtualProduct productInstance;
 
         #endregion
 
@@ -99,7 +100,12 @@ namespace RenviRel.Gui.Menus.Shop
 
         public void SetVirtualProduct(VirtualProduct virtualProduct)
         {
+            if (productInstance != null)
+            {
+                Destroy(productInstance.gameObject);
+            }
             VirtualProduct instance = Instantiate(virtualProduct) as VirtualProduct;
+            productInstance = instance;
             Transform productTransform = instance.transform;
             productTransform.parent = ContentRoot;
             productTransform.localPosition = virtualProduct.transform.localPosition;
