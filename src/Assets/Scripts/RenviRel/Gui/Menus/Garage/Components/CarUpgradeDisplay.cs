@@ -108,6 +108,11 @@ namespace RenviRel.Gui.Menus.Garage.Components
             SetScrollButtonsPulsateEnabled(true);
         }
 
+        void OnDisable()
+        {
+            SetScrollButtonsPulsateEnabled(false);
+        }
+
         void Update()
         {
         }
@@ -180,9 +185,10 @@ namespace RenviRel.Gui.Menus.Garage.Components
             {
                 Destroy(UpgradeSlots[i].gameObject);
             }
-            upgrades.Clear();
+            upgrades = new List<CarUpgrade>();
             upgradesById.Clear();
             UpgradeSlots.Clear();
+            ScrollStartIndex = 0;
         }
 
         private void AddUpgradeSlot(CarUpgrade upgrade)
