@@ -126,7 +126,7 @@ namespace RenviRel.Gui
                 string temp = TextMesh.text;
                 TextMesh.text = TextMesh.text + wordWithSpace;
 
-                if (TextMesh.renderer.bounds.size.x > MaxWidth)
+                if (TextMesh.renderer.bounds.size.x > MaxWidth && temp.Length > 0)
                 {
                     wrappedTextBuilder.AppendLine(temp);
                     TextMesh.text = wordWithSpace;
