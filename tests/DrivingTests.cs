@@ -167,14 +167,14 @@ namespace DerbyTests
 
         [Theory]
         [InlineData("click ButtonPause", "menu: EndPositionMenu", "Player=0")]
-        [InlineData("crash Player Viper 40;crash Hammer Rookie 40;click ButtonPause", "menu: OcPauseMenu", "Player=90")]
+        [InlineData("crash Player Viper 40;crash Hammer Rookie 40;click ButtonPause", "no visible button buttonRetire\nscene: DustBowl\nmenu: OcPauseMenu", "Player=90")]
         public void RetiringBreaksThePlayersCarUnlessTheDerbyIsOver(string before, string menu, string player)
         {
             using (TestGame game = TestGame.Player())
             {
                 StartDustBowl(game);
                 foreach (string command in before.Split(';', System.StringSplitOptions.RemoveEmptyEntries)) game.Run(command);
-                string screen = game.Run("click buttonRetire");
+                string screen = game.Run("click buttonRetire") + game.Run("show");
                 Assert.Contains(menu + "\n", screen);
                 Assert.Contains(player, screen);
             }

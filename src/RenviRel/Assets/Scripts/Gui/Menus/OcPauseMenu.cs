@@ -109,7 +109,7 @@ namespace RenviRel.Gui.Menus
 			var game = Manager<GameModeManager>.Instance.GameMode as DerbyGameMode;
 			if(game != null)
 			{
-				buttonRetire.gameObject.SetActive(!game.HasFinished && game.UseCountdown ? game.IsCountdownFinished : true);
+				buttonRetire.gameObject.SetActive(!game.HasFinished && (game.UseCountdown ? game.IsCountdownFinished : true));
 			}
 		}
 
