@@ -202,7 +202,7 @@ namespace RenviRel.Gui.Hud.Components {
 
 		public void RegisterCar(Car car) {
 			cars.Add(car);
-			spriteRenderersByCar[car] = CreateIndicator(GetColor(cars.Count));
+			spriteRenderersByCar[car] = CreateIndicator(GetColor(cars.Count - 1));
 		}
 
 		public void UnregisterCar(Car car) {

@@ -47,7 +47,7 @@ namespace RenviRel.Gui.Hud.Components {
             var sign1 = Mathf.Sign(angle);
             var sign2 = Mathf.Sign(prevAngle);
 
-            if (angle > maxWheelRotation || sign1 != sign2) {
+            if (Mathf.Abs(angle) > maxWheelRotation || sign1 != sign2) {
                 if (Mathf.Abs(SteeringAngle) > 0.9f) {
                     // rotate a little bit in the touched direction
                     var rotationStep = sign2 * maxWheelRotation;

@@ -259,7 +259,7 @@ namespace RenviRel.Gui.Hud.Parts {
 			GameMode gm = GameModeManager.Instance.GameMode;
 
 			if(scoreRollRoutine != null) {
-				StopCoroutine(scoreRollRoutine);
+				gm.StopCoroutine(scoreRollRoutine);
 			}
 
 			scoreRollRoutine = UpdateScoreRoll(score);
@@ -282,9 +282,7 @@ namespace RenviRel.Gui.Hud.Parts {
 
 
 		IEnumerator UpdateScoreRoll(int score) {
-			GameMode gm = GameModeManager.Instance.GameMode;
-
-			yield return gm.StartCoroutine(TextMeshTools.RollCounter(TextScore, score, 0.5f));
+			return TextMeshTools.RollCounter(TextScore, score, 0.5f);
 		}
 	}
 }

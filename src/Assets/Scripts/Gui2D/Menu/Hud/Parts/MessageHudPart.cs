@@ -35,8 +35,8 @@ namespace RenviRel.Gui.Hud.Parts {
 			if (routinesByTextMesh.ContainsKey(tm)) {
 				IEnumerator oldRoutine = routinesByTextMesh[tm];
 				StopCoroutine(oldRoutine);
-				SetAlpha(tm, 0f);
 			}
+			SetAlpha(tm, 0f);
 
 			IEnumerator routine = UpdateAlpha(tm, fadeInTime, stayTime, fadeOutTime);
 			StartCoroutine(routine);
