@@ -54,6 +54,10 @@ namespace RenviRel.Gui.Menus
             {
                 TextEarnings.text = mission.RewardMoneyPerRank[0].ToString();
             }
+            else
+            {
+                TextEarnings.text = "0";
+            }
             TextConditions.text = mission.Conditions.ToString();
             TextEntryFee.text = mission.EntryFee.ToString();
         }
