@@ -53,6 +53,7 @@ namespace RenviRel.Gui.Components
         private void OnDisable()
         {
             this.UnbindEvents();
+            this.displayCoroutine = null;
         }
 
         private void OnApplicationQuit()
