@@ -34,6 +34,7 @@ namespace RenviRel.Input.Generic.Devices
                         Phase = InputPhase.Moved;
                         break;
                     case TouchPhase.Ended:
+                    case TouchPhase.Canceled:
                         Phase = InputPhase.Ended;
                         break;
                 }
