@@ -192,6 +192,19 @@ namespace DerbyTests
         }
 
         [Fact]
+        public void ASlotSavedWithoutSelectedSkinsKeepsTheUpgradesBoughtForIt()
+        {
+            TestGame game = TestGame.Player("i\tGARAGE_CARSLOT_TOTALUNLOCKED\t1", "i\tGARAGE_CARSLOT_ID_1\t1",
+                "i\tGARAGE_CARSLOT_ID_1_UNLOCKED\t1", "s\tGARAGE_CARSLOT_ID_1_CARID\tCAR_RUSTY");
+            game.Run("click ButtonGarage");
+            game.Run("click ButtonUpgrade");
+            game.Run("click WHEELS_1");
+            game.Run("click ButtonBuy");
+            Assert.Equal("WHEELS_1", game.PrefString("GARAGE_CARSLOT_ID_1_UPGRADE_0"));
+            game.Dispose();
+        }
+
+        [Fact]
         public void ALockedCarsUpgradesWaitUntilItIsBoughtInTheUpgradeMenu()
         {
             TestGame game = TestGame.Returning();

@@ -195,7 +195,11 @@ namespace RenviRel.Management
                 bool carSlotExists = PlayerPrefs.HasKey(keyCarSlotID);
                 if (!carSlotExists)
                 {
-                    carSlot = this.CreateCarSlot();
+                    carSlot = new CarSlot(i, keyCarSlotID);
+                    if (i <= this.CarDatabase.Cars.Count)
+                        carSlot.Car = this.CarDatabase.Cars[i - 1];
+                    carSlot.IsUnlocked = i == 1;
+                    carSlot.SaveToPlayerPrefs();
                     Debug.LogWarning("Creating missing car slot. This should never happen.");
                 }
                 else
@@ -265,7 +269,9 @@ namespace RenviRel.Management
             ShopProduct shopProduct = this.GetCarShopProduct(carSlot);
             if (shopProduct == null)
             {
-                Debug.LogWarning("Can't purchase CarSlot \"" + carSlot + "\" because the ShopProduct for its car with ID \"" + carSlot.Car.ID + "\" could not be found.");
+                Debug.LogWarning("Can't purchase CarSlot \"" + carSlot + "\" because the ShopProduct for its car with ID \"" + (carSlot != null && carSlot.Car != null ? carSlot.Car.ID : "null") + "\" could not be found.");
+                if (wasSuccessful != null)
+                    wasSuccessful(false);
                 return;
             }
 

@@ -133,6 +133,7 @@ namespace RenviRel.Management.CarManagement
         {
             int upgradeCount = PlayerPrefs.GetInt(GetPPKeyUpgradeCount());
             Upgrades = new List<CarUpgrade>(upgradeCount);
+            hashedUpgrades.Clear();
             GarageManager manager = Manager<GarageManager>.Instance;
             ShopManager shopManager = Manager<ShopManager>.Instance;
 
@@ -154,6 +155,7 @@ namespace RenviRel.Management.CarManagement
             hashedUpgrades.Clear();
             car = null;
             selectedBodySkin = null;
+            selectedWheelsSkin = null;
         }
 
         public bool HasUpgrade(CarUpgrade upgrade)
@@ -181,7 +183,7 @@ namespace RenviRel.Management.CarManagement
 
         private void EnsureHasUpgrade(CarUpgrade upgrade)
         {
-            if (!HasUpgrade(upgrade))
+            if (upgrade != null && !HasUpgrade(upgrade))
                 AddUpgrade(upgrade);
         }
 
