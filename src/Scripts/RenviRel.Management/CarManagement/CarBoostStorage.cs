@@ -118,6 +118,13 @@ namespace RenviRel.Management.CarManagement
             if (IsFull)
                 return;
 
+            if (Boosts.Length < MaxSlots)
+            {
+                CarBoost[] boosts = Boosts;
+                Array.Resize(ref boosts, MaxSlots);
+                Boosts = boosts;
+            }
+
             InsertBoost(boost);
             BoostCount++;
             
