@@ -403,7 +403,10 @@ namespace RenviRel.Management.Tutorial
         /// </summary>
         public void SetBlockadeEnabled(bool enabled)
         {
-            guiBlockade.enabled = enabled;
+            if(guiBlockade != null)
+            {
+                guiBlockade.enabled = enabled;
+            }
         }
         
         public void SetStep(TutorialStep step)
@@ -434,6 +437,7 @@ namespace RenviRel.Management.Tutorial
 
         public void Finish()
         {
+            RestoreComponents();
             SetBlockadeEnabled(false);
             gameObject.SetActive(false);
 

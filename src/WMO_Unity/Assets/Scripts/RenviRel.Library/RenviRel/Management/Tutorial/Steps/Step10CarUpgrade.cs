@@ -67,6 +67,7 @@ namespace RenviRel.Management.Tutorial.Steps
             CarUpgradeMenu menu = GetMenu<CarUpgradeMenu>();
 
             CarUpgradeSelector selector = menu.CarUpgradeSelector;
+            selector.OnUpgradePurchased -= OnEngineUpgradePurchased;
             CarUpgradeSlot slot = selector.GetUpgradeSlot(upgrade);
 
             PaywallTimer timer = slot.Display.PaywallTimer;
@@ -93,6 +94,7 @@ namespace RenviRel.Management.Tutorial.Steps
 		{
 			ShopManager shopManager = ShopManager.Instance;
 			shopManager.OnPaywallRemoved -= OnPaywallExpired;
+			paywallTimerButton.OnClicked -= OnPaywallButtonClicked;
 
             EndPaywallLesson();
         }
@@ -106,6 +108,7 @@ namespace RenviRel.Management.Tutorial.Steps
         private void OnPaywallButtonClicked(GuiComponent sender)
         {
             paywallTimerButton.OnClicked -= OnPaywallButtonClicked;
+            ShopManager.Instance.OnPaywallRemoved -= OnPaywallExpired;
 
             EndPaywallLesson();
         }
