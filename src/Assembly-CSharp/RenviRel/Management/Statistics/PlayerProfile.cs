@@ -233,9 +233,7 @@ namespace RenviRel.Management.Statistics
         {
             get
             {
-                {
-                    return AwesomeEngine.Core.Managers.Manager<PlayerProfileManager>.Instance.PlayerProfile;
-                }
+                return AwesomeEngine.Core.Managers.Manager<PlayerProfileManager>.Instance.PlayerProfile;
             }
         }
 
@@ -268,19 +266,19 @@ namespace RenviRel.Management.Statistics
             }
 
             // clamp xp value 
-            int foundXP = Mathf.Clamp(Mathf.Max(this.xp, xp), 0, XPConfiguration.MaxLevelXP);
+            int newXP = Mathf.Clamp(Mathf.Max(this.xp, xp), 0, XPConfiguration.MaxLevelXP);
 
 			// if new xp is not higher, do nothing
-            if (foundXP == this.xp)
+            if (newXP == this.xp)
 			{
 				return;
 			}
 
 			// check how many levels were gained
-            if (foundXP >= XPConfiguration.GetXP(level + 1))
+            if (newXP >= XPConfiguration.GetXP(level + 1))
 			{
 				int oldLevel = level;
-                while (XPConfiguration.GetXP(level + 1) <= foundXP && level < XPConfiguration.MaxLevel)
+                while (XPConfiguration.GetXP(level + 1) <= newXP && level < XPConfiguration.MaxLevel)
 				{
 					level++;
 				}
@@ -292,7 +290,7 @@ namespace RenviRel.Management.Statistics
 			}
 
 			// set new xp
-            this.xp = foundXP;
+            this.xp = newXP;
 
 			// trigger xp changed event
 			if (OnXpChanged != null)
@@ -306,7 +304,7 @@ namespace RenviRel.Management.Statistics
             float xpMin = XPConfiguration.GetXP(Level);
             float xpMax = XPConfiguration.GetXP(Level + 1);
             float xpLevel = xpMax - xpMin;
-            return (float)(XP - xpMin) / xpLevel;
+            return (XP - xpMin) / xpLevel;
         }
 
         /// <summary>
@@ -482,16 +480,16 @@ namespace RenviRel.Management.Statistics
             // load settings
             string touchInputModeKey = GetPlayerPrefsKey(ppSuffixTouchInputMode);
             string steerSensitivityKey = GetPlayerPrefsKey(ppSuffixSteerSensitivity);
-            bool isNewPlayer = false;
+            bool isReturningPlayer = false;
 
             if (PlayerPrefs.HasKey(touchInputModeKey) && !PlayerPrefs.HasKey(steerSensitivityKey))
             {
                 Debug.Log("Steer sensitivity setting not found but this is not a new player. Defaulting to maximum steer sensitivity which was the default sensitivity in the previous version.");
-                isNewPlayer = true;
+                isReturningPlayer = true;
             }
 
             var inputManager = AwesomeEngine.Core.Managers.Manager<AwesomeEngine.Input.InputManager>.Instance as OcInputManager;
-            steerSensitivity = PlayerPrefs.GetFloat(steerSensitivityKey, isNewPlayer ? 10f : inputManager.DefaultSteerSensitivity);
+            steerSensitivity = PlayerPrefs.GetFloat(steerSensitivityKey, isReturningPlayer ? OcInputManager.MaxSteerSensitivity : inputManager.DefaultSteerSensitivity);
 
             LoadInputTouchMode();
 
