@@ -23,9 +23,9 @@ namespace RenviRel.Management
 		public override Menu ActivateMenu (Menu menu, bool hideCurrentMenu)
 		{
 			// Message box is visible. Close:
-			MessageBox mgr = MessageBox.Instance;
-			if (mgr != null && mgr.IsActive)
-				mgr.Close();
+			MessageBox messageBox = MessageBox.Instance;
+			if (messageBox != null && messageBox.IsActive)
+				messageBox.Close();
 			
 			return base.ActivateMenu (menu, hideCurrentMenu);
 		}

@@ -192,9 +192,9 @@ namespace RenviRel.Management.CarManagement
             Clear();
 
             this.car = car;
-            DerbyCarVisuals dryCarVisuals = car.GetComponent<DerbyCarVisuals>();
-            CarUpgrade bodySkinUpgrade = dryCarVisuals.DefaultBodyUpgrade;
-            CarUpgrade wheelSkinUpgrade = dryCarVisuals.DefaultWheelsUpgrade;
+            DerbyCarVisuals derbyCarVisuals = car.GetComponent<DerbyCarVisuals>();
+            CarUpgrade bodySkinUpgrade = derbyCarVisuals.DefaultBodyUpgrade;
+            CarUpgrade wheelSkinUpgrade = derbyCarVisuals.DefaultWheelsUpgrade;
 
             Manager<ShopManager>.Instance.PurchaseNoCharge(bodySkinUpgrade, ShopID, true);
             Manager<ShopManager>.Instance.PurchaseNoCharge(wheelSkinUpgrade, ShopID, true);
