@@ -522,8 +522,8 @@ namespace RenviRel.Management.Tutorial
             
             Camera guiCam = GuiManager.Instance.GuiCamera;
 
-            GameObject cube = new GameObject("TutorialGuiBlockade");
-            guiBlockade = cube.AddComponent<BoxCollider>();
+            GameObject blockadeObject = new GameObject("TutorialGuiBlockade");
+            guiBlockade = blockadeObject.AddComponent<BoxCollider>();
             guiBlockade.transform.parent = guiCam.transform;
             guiBlockade.transform.localPosition = new Vector3(0, 0, 1.5f);
             guiBlockade.size = new Vector3(20.0f, 20.0f, 0.1f);

@@ -39,7 +39,7 @@ namespace RenviRel.Management.Tutorial.Steps
             {
                 // Clear boost storage
                 ShopManager shopManager = Manager<ShopManager>.Instance;
-                int refund = boostStorage.BoostCount * 10;
+                int refund = boostStorage.BoostCount * BoostShopMenu.BoostPrice;
                 Debug.Log("Refunding " + refund + " " + shopManager.VCNamePlural + " for clearing boosts.");
                 boostStorage.Clear();
                 boostStorage.SaveToPlayerPrefs(); // save after clear
@@ -54,9 +54,9 @@ namespace RenviRel.Management.Tutorial.Steps
             }
 
             // Give the player some free starting VC
-            if (profile.VCAmount < 10)
+            if (profile.VCAmount < BoostShopMenu.BoostPrice)
             {
-                profile.VCAmount += 10;
+                profile.VCAmount += BoostShopMenu.BoostPrice;
                 profile.Save();
             }
 
