@@ -43,11 +43,11 @@ namespace RenviRel.Management.Settings
 
         public int GetInt(string key)
         {
-            string tempValue;
-            int intValue;
+            string defaultText;
+            int defaultValue;
 
-            if (this.defaultSettings.TryGetValue(key, out tempValue) && int.TryParse(tempValue, out intValue))
-                return this.GetInt(key, intValue);
+            if (this.defaultSettings.TryGetValue(key, out defaultText) && int.TryParse(defaultText, out defaultValue))
+                return this.GetInt(key, defaultValue);
 
             return this.GetInt(key, 0);
         }
@@ -99,16 +99,7 @@ namespace RenviRel.Management.Settings
                 return false;
             }
             value = FuseSDK.GetGameConfigurationValue(key);
-            bool result;
-            if (value != null && value.Length > 0)
-            {
-                result = true;
-            }
-            else
-            {
-                result = false;
-            }
-            return result;
+            return value != null && value.Length > 0;
         }
 
         public void AddSetting(string key, string value)
