@@ -97,7 +97,7 @@ namespace RenviRel.Cars.DerbyCar.Components
                 else
                 {
                     var joint = door.gameObject.AddComponent<HingeJoint>();
-                    var lock1 = door.gameObject.AddComponent<FixedJoint>();
+                    var doorLock = door.gameObject.AddComponent<FixedJoint>();
 
                     var hingePlaceholder = door.GetComponent<HingePlaceholder>();
 
@@ -106,14 +106,14 @@ namespace RenviRel.Cars.DerbyCar.Components
                     joint.anchor      = hingePlaceholder.Anchor;
                     joint.axis        = hingePlaceholder.Axis;
 
-                    lock1.breakForce = DoorLockBreakForce;
-                    lock1.breakTorque = float.PositiveInfinity;
+                    doorLock.breakForce = DoorLockBreakForce;
+                    doorLock.breakTorque = float.PositiveInfinity;
 
                     joint.limits      = hingePlaceholder.Limits.ToJointLimits();
                     joint.useLimits   = hingePlaceholder.UseLimits;
                     
                     joint.connectedBody = rigidbody;
-                    lock1.connectedBody = rigidbody;
+                    doorLock.connectedBody = rigidbody;
                     
                     AddPart(door, true, true);
                 }
@@ -135,12 +135,12 @@ namespace RenviRel.Cars.DerbyCar.Components
 
             if (damageReceived > 0)
             {
-                var health2 = Armor-damageReceived;
+                var armorLeft = Armor-damageReceived;
                 Armor = Mathf.Clamp(Armor-damageReceived, 0, Armor);
 
-                if (health2 < 0)
+                if (armorLeft < 0)
                 {
-                    base.SetHealth(Health - Mathf.Abs(health2));
+                    base.SetHealth(Health - Mathf.Abs(armorLeft));
                 }
             }
             else
