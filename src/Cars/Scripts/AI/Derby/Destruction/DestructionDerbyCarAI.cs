@@ -126,21 +126,21 @@ namespace RenviRel.AI.Agents.Derby.Destruction {
 
         protected override void OnDamagedByVehicle(DamageInformation damageInformation) {
             // get the racing car that caused it
-            Car methBackpackDamager = damageInformation.Inflicter as Car;
+            Car inflicter = damageInformation.Inflicter as Car;
 
-            if (methBackpackDamager == null) {
+            if (inflicter == null) {
                 return;
             }
 
-            if (!relationshipsByVehicle.ContainsKey(methBackpackDamager)) {
-                AddCarRelationship(methBackpackDamager, 0);
+            if (!relationshipsByVehicle.ContainsKey(inflicter)) {
+                AddCarRelationship(inflicter, 0);
             }
 
-            Relationship relationship = relationshipsByVehicle[methBackpackDamager];
+            Relationship relationship = relationshipsByVehicle[inflicter];
 
             // percentage of max health damage received
             float percentageReceived = damageInformation.Damage / Car.VehicleDamage.MaxHealth;
-            bool isTargetting = TargetRelationship != null && TargetRelationship.Target == methBackpackDamager;
+            bool isTargetting = TargetRelationship != null && TargetRelationship.Target == inflicter;
 
             // increase their aggro if target if not already targetting, decrease otherwise
             if (isTargetting) {
