@@ -111,11 +111,11 @@ namespace RenviRel.World.Traffic
                 return;
             }
 
-            foreach (var carPrefabCar in spawnJob.CarPrefabs)
+            foreach (var carPrefab in spawnJob.CarPrefabs)
             {
-                if (!poolingManager.ContainsPrefab(carPrefabCar.gameObject))
+                if (!poolingManager.ContainsPrefab(carPrefab.gameObject))
                 {
-                    poolingManager.RegisterPrefab(carPrefabCar.gameObject, (uint)spawnJob.MaxCars, log: false);
+                    poolingManager.RegisterPrefab(carPrefab.gameObject, (uint)spawnJob.MaxCars, log: false);
                 }
             }
         }
