@@ -316,7 +316,7 @@ namespace RenviRel.Gameplay.GameModes.Derby
 
             lastRespawnTime = Time.time;
 
-            RespawnCar((AdvancedCar)PlayerCar);
+            RespawnCar(PlayerCar);
         }
 
         private bool IsCarFlipped(AdvancedCar car)
@@ -703,7 +703,7 @@ namespace RenviRel.Gameplay.GameModes.Derby
                 return;
             }
 
-            DerbyCarDamage dcd = (DerbyCarDamage) PlayerCar.VehicleDamage;
+            DerbyCarDamage dcd = PlayerCar.VehicleDamage;
 
             float healthBarWidth = dcd.Health / dcd.MaxHealth;
             float armorBarWidth = dcd.MaxArmor > 0f ? dcd.Armor / dcd.MaxArmor : 0f;

@@ -269,7 +269,7 @@ namespace RenviRel.Gameplay.GameModes.Derby.Endless
             spawnedAI.Clear();
 
             // Restore Player health for next wave
-            var playerDamage = PlayerCar.VehicleDamage as DerbyCarDamage;
+            var playerDamage = PlayerCar.VehicleDamage;
 
             var maxHealth = playerDamage.MaxHealth;
 
@@ -393,7 +393,7 @@ namespace RenviRel.Gameplay.GameModes.Derby.Endless
         [ContextMenu("Show wave result")]
         void ShowWaveResult()
         {
-            var playerDamage = PlayerCar.VehicleDamage as DerbyCarDamage;
+            var playerDamage = PlayerCar.VehicleDamage;
             WaveResult.WaveReached = currentWave;
             WaveResult.HealthLeftNormalized = Mathf.Clamp(playerDamage.Health / playerDamage.MaxHealth, 0f, 1f);
 
@@ -479,7 +479,7 @@ namespace RenviRel.Gameplay.GameModes.Derby.Endless
 
                     if(gameService != null && gameService.IsSignedIn)
                     {
-                        var score = (int)scoreTracker.Score;
+                        var score = scoreTracker.Score;
 
                         Debug.Log("Submitting " + score + " score to leaderboard " + leaderboard.ToString());
 
@@ -492,7 +492,7 @@ namespace RenviRel.Gameplay.GameModes.Derby.Endless
         void OnWaveResultMenuClosedFinish()
         {
             var gameoverMenu = MenuManager.Instance.ActivateMenu<EndlessGameOverMenu>(true);
-            gameoverMenu.Fill(Rewards, CurrentWave, (int)scoreTracker.Score);
+            gameoverMenu.Fill(Rewards, CurrentWave, scoreTracker.Score);
         }
 
         void OnWaveCompleted()

@@ -76,7 +76,7 @@ namespace RenviRel.Gameplay.GameModes.Derby.Racing
 
             if (showingPlayerLapTime)
             {
-                var playerRaceInfo = raceInfosByCar[PlayerCar as AdvancedCar];
+                var playerRaceInfo = raceInfosByCar[PlayerCar];
                 hudDerby.SetLapTime(playerRaceInfo.CurrentLapTime);
             }
         }
@@ -127,7 +127,7 @@ namespace RenviRel.Gameplay.GameModes.Derby.Racing
             // Determine positions
             if (PlayerCar != null)
             {
-                var playerRaceInfo = raceInfosByCar[PlayerCar as AdvancedCar];
+                var playerRaceInfo = raceInfosByCar[PlayerCar];
                 var playerRaceInfoIndex =
                     this.raceInfos.FindIndex(ri => ri == playerRaceInfo) + 1;
                 
@@ -320,7 +320,7 @@ namespace RenviRel.Gameplay.GameModes.Derby.Racing
         [ContextMenu("Force finish player")]
         void DeveloperForcePlayerFinish()
         {
-            OnCarFinished(PlayerCar as AdvancedCar);
+            OnCarFinished(PlayerCar);
         }
     }
 }
