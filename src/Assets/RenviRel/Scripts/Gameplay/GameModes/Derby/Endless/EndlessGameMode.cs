@@ -288,15 +288,15 @@ namespace RenviRel.Gameplay.GameModes.Derby.Endless
 
         private DerbyEndlessCarAI SpawnOpponent(Transform spawnPoint)
         {
-            var ai = AIManager.Instance;
-            var database = ai.DriverDatabase;
+            var aiManager = AIManager.Instance;
+            var database = aiManager.DriverDatabase;
 
             var driverProfiles = new List<DriverProfile>(database.DriverProfiles);
 
             for(var i=0; i<spawnedAI.Count; i++)
             {
-                var ai2 = spawnedAI[i];
-                driverProfiles.Remove(ai2.DriverProfile);
+                var opponent = spawnedAI[i];
+                driverProfiles.Remove(opponent.DriverProfile);
             }
 
             var randomIndex = Random.Range(0, driverProfiles.Count);
@@ -324,9 +324,9 @@ namespace RenviRel.Gameplay.GameModes.Derby.Endless
             aiVisuals.SetRoofNumberPlateEnabled(true);
             aiVisuals.SetRoofNumberPlateText(CurrentWave.ToString());
 
-            var levels = aiInstance.VehicleDamage;
+            var aiDamage = aiInstance.VehicleDamage;
             var damageMultiplier = 0.3f + ((CurrentWave - 1) * 0.05f);
-            levels.AttackDamageMultiplier = damageMultiplier;
+            aiDamage.AttackDamageMultiplier = damageMultiplier;
 
             spawnedAI.Add(aiCar);
 
@@ -533,7 +533,7 @@ namespace RenviRel.Gameplay.GameModes.Derby.Endless
 
         protected override void AttachAI(AdvancedCarClass car)
         {
-            var ai = car.gameObject.AddComponent<DerbyEndlessCarAI>();
+            car.gameObject.AddComponent<DerbyEndlessCarAI>();
         }
 
         void SetPlayerCameraEnabled(bool enabled)
