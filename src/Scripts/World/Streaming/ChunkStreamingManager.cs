@@ -227,7 +227,7 @@ namespace RenviRel.World.Streaming
 
 			// Calculate visiblity map
 			byte forwardVisibilityMask = visibilityDirections[ new Vector2( 0f, 1f ) ];
-			float forwardVisibilityDistance = ChunkMetadataDB.ChunkSize.z * (float) forwardVisibilityMask;
+			float forwardVisibilityDistance = ChunkMetadataDB.ChunkSize.z * forwardVisibilityMask;
 			if ( circularCameraRange > forwardVisibilityDistance )
 			{
 				Debug.LogWarning( "Camera range (" + circularCameraRange + "m) is larger than the forward visibility range (" + forwardVisibilityDistance + "m). Consider lowering the far clipping distance of the main camera to reduce pop-in." );
@@ -386,7 +386,7 @@ namespace RenviRel.World.Streaming
 				for ( byte i = 1; i <= depth && i <= maxVisibility; i++ )
 				{
 					// Calculate visibility in that direction
-					Vector2 result = translated * (float) i;
+					Vector2 result = translated * i;
 
 					// Tranlsate result into raster space and register the position as visible
 					Vector2 visibilityRaster = rasterPos + result;
