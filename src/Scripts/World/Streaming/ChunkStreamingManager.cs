@@ -403,9 +403,7 @@ namespace RenviRel.World.Streaming
 
 			// Translate mask into visibility space
 			Vector3 worldMask = rotation * new Vector3( mask.x, 0f, mask.y );
-			Vector2 l = new Vector2( Mathf.RoundToInt( worldMask.x ), Mathf.RoundToInt( worldMask.z ) );
-
-			return l;
+			return new Vector2( Mathf.RoundToInt( worldMask.x ), Mathf.RoundToInt( worldMask.z ) );
 		}
 		
 
