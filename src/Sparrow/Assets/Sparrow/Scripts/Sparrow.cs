@@ -338,13 +338,10 @@ public class Sparrow : MonoBehaviour
 
 	public void TrackVcAdd(int current, int added)
 	{		
-		int pCurrency = current;
-		int pAddedCurrency = added;
-		
-		TrackEvent("sf-vc-add", "total", "" + (pCurrency + pAddedCurrency), "added", pAddedCurrency);
+		TrackEvent("sf-vc-add", "total", "" + (current + added), "added", added);
 
 		if(this.isFuseEnabled) {
-			FuseSDK.RegisterCurrency(1, pCurrency + pAddedCurrency);
+			FuseSDK.RegisterCurrency(1, current + added);
 		}
 	}
 
@@ -402,14 +399,13 @@ public class Sparrow : MonoBehaviour
 		TrackEvent("sf-vc-reward", "source", source != null ? source : "<unknown>", "reward", amount);
 
 		if(this.isFuseEnabled) {
-			int pRewardedSoFar = amount;
-			int key = PlayerPrefs.GetInt("_fuse.total.rewareded", 0);
-			key += pRewardedSoFar;
+			int totalRewarded = PlayerPrefs.GetInt("_fuse.total.rewareded", 0);
+			totalRewarded += amount;
 			
-			PlayerPrefs.SetInt("_fuse.total.rewareded", key);
+			PlayerPrefs.SetInt("_fuse.total.rewareded", totalRewarded);
 			PlayerPrefs.Save();
 			
-			FuseSDK.RegisterCurrency(4, key);
+			FuseSDK.RegisterCurrency(4, totalRewarded);
 		}
 	}
 
@@ -562,14 +558,13 @@ public class Sparrow : MonoBehaviour
 		if( totalVcValue > 0 ) {
 			
 			if(this.isFuseEnabled) {
-				int pRewardedSoFar = totalVcValue;
-				int key = PlayerPrefs.GetInt("_fuse.total.rewareded", 0);
-				key += pRewardedSoFar;
+				int totalRewarded = PlayerPrefs.GetInt("_fuse.total.rewareded", 0);
+				totalRewarded += totalVcValue;
 
-				PlayerPrefs.SetInt("_fuse.total.rewareded", key);
+				PlayerPrefs.SetInt("_fuse.total.rewareded", totalRewarded);
 				PlayerPrefs.Save();
 
-				FuseSDK.RegisterCurrency(4, key);
+				FuseSDK.RegisterCurrency(4, totalRewarded);
 			}
 
 		}
