@@ -20,23 +20,23 @@ public class SfLibLevelUserState
     private SfLevelGroupConfig config;
     #endregion
 
-    public SfLibLevelUserState (SfLevelGroupConfig c, int level)
+    public SfLibLevelUserState (SfLevelGroupConfig groupConfig, int level)
     {
-        groupId = c.gameObject.name;
+        groupId = groupConfig.gameObject.name;
         levelNr = level;
-        config = c;
+        config = groupConfig;
 
 		if(SfLibUserData.GetInt("sf.score.locked." + this.groupId + "." + this.levelNr, -1) == -1) {
-			bool l = false;
+			bool locked = false;
 			if(config.lockLevels) {
 				if(config.firstLevelIsUnlocked && levelNr == 0) {
-					l = false;
+					locked = false;
 				}
 				else {
-					l = true;
+					locked = true;
 				}
 			}
-	        SfLibUserData.SetInt ("sf.score.locked." + groupId + "." + levelNr, l ? 0 : 1);
+	        SfLibUserData.SetInt ("sf.score.locked." + groupId + "." + levelNr, locked ? 0 : 1);
 		}
     }
 
@@ -440,19 +440,19 @@ public class SfLibLevelUserState
     {
         if (HasValidLevel()) 
         {
-            int lastLevel = GetLevelStars();
-            int lastLevelStars = GetLevelMaxStars();
+            int oldStars = GetLevelStars();
+            int maxStars = GetLevelMaxStars();
 
             // Make sure we don't get more stars than we can.
-            if(stars > lastLevelStars) {
-                stars = lastLevelStars;
+            if(stars > maxStars) {
+                stars = maxStars;
             }
 
             // Always update the last stars
             SfLibUserData.SetInt("sf.stars.last." + groupId + "." + levelNr,
                                  stars);
 
-            int diff = (stars - lastLevel);
+            int diff = (stars - oldStars);
             if (diff > 0) 
             {
                 SfLibUserData.SetInt ("sf.stars." + groupId + "." + levelNr, stars);
