@@ -145,13 +145,13 @@ public class SfLibAdPlacement
 	//--
 	private int getFirstProviderBasedOnAllocation()
 	{
-		int p = UnityEngine.Random.Range(0, 100);
+		int roll = UnityEngine.Random.Range(0, 100);
 
-		int a = 0;
+		int allocated = 0;
 		for( int i = 0; i < _adProviders.Count; i++ )
 		{
-			a += _adProviders[ i ]._alloc_percentage;
-			if( p < a )
+			allocated += _adProviders[ i ]._alloc_percentage;
+			if( roll < allocated )
 				return i;
 		}
 

@@ -116,14 +116,14 @@ public class SfTeldanexAdsConfig : MonoBehaviour
 		
 	}
 	
-	private void TrackAdError(string plc, WWW w, int intercalCode)
+	private void TrackAdError(string plc, WWW w, int internalCode)
 	{
 		Sparrow session = Sparrow.GetInstance();
 		if(session != null)
 		{
-			Debug.Log("ls ad error: WWW: "+(w != null ? w.error : string.Empty)+" / IC: "+intercalCode);
+			Debug.Log("ls ad error: WWW: "+(w != null ? w.error : string.Empty)+" / IC: "+internalCode);
 			
-			session.TrackEvent("sf-lsad-error", "WWW.error", w != null ? w.error : string.Empty, "code", intercalCode);
+			session.TrackEvent("sf-lsad-error", "WWW.error", w != null ? w.error : string.Empty, "code", internalCode);
 		}
 	}
 	

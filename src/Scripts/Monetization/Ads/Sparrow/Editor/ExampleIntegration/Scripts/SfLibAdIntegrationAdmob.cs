@@ -128,11 +128,9 @@ public class SfLibAdIntegrationAdmob : SfLibAdIntegration
     public override bool canShowAd(string placement, SfAd.AdType tp, SfAd.Rewards rw,
                                    SfAd.CustomRewards customRw, String vgUid, int vgAmount)
     {
-        bool cs = false;
-
-        cs = AdMob.isInterstitalReady();
-        Debug.Log("@@@@ADMOB - canShow: " + cs);
-        return cs;
+        bool canShow = AdMob.isInterstitalReady();
+        Debug.Log("@@@@ADMOB - canShow: " + canShow);
+        return canShow;
     }
 
 
