@@ -145,7 +145,7 @@ namespace RenviRel.Ads
 
         private SfAd InstantiateAd(SfAd ad)
         {
-            var instance = Instantiate(ad) as SfAd;
+            var instance = Instantiate(ad);
             instance.transform.parent = AdsRoot;
             adInstances.Add(instance);
             return instance;

@@ -40,6 +40,6 @@ public class SfLibAdPlacementProviderData
 			return 0f;
 
 		float elapsed = Time.realtimeSinceStartup - _last_impression_time;
-		return Mathf.Clamp( _min_time_interval - elapsed, 0f, (float)_min_time_interval );
+		return Mathf.Clamp( _min_time_interval - elapsed, 0f, _min_time_interval );
 	}
 }

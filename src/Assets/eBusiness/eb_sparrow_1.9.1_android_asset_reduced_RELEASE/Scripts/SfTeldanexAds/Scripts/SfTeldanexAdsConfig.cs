@@ -313,7 +313,7 @@ public class SfTeldanexAdsConfig : MonoBehaviour
 	
 	public void ShowAd(string placement)
 	{
-		LSADCACHE ac = new LSADCACHE();
+		LSADCACHE ac;
 		if(adCache.TryGetValue(placement, out ac) && ac != null)
 		{
 			Texture2D t = ac.texture;
