@@ -172,9 +172,9 @@ public class SfCompetition : MonoBehaviour
 			_acConfig = new Dictionary<string, SfAchievementConfig>();
 			SfAchievementConfig[] obj = FindObjectsOfType(typeof(SfAchievementConfig)) as SfAchievementConfig[];
 
-			foreach (SfAchievementConfig lbc in obj)
+			foreach (SfAchievementConfig acfg in obj)
 			{
-				_acConfig.Add(lbc.gameObject.name, lbc);
+				_acConfig.Add(acfg.gameObject.name, acfg);
 			}
 		}
 		return _acConfig;

@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class SfDebugState : MonoBehaviour
 {
-	private Sparrow _lc;
+	private Sparrow _sf;
 	private SfVirtualGood _vg;
 	
 	public bool debugClearSavedData;
