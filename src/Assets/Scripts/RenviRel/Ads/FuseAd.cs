@@ -87,7 +87,7 @@ namespace RenviRel.Ads
                     break;
             }
 
-            FireVCRewarded(rewardCurrency, rewardValue);
+            FireRewarded(rewardCurrency, rewardValue);
 
             if (showRewardReceivedDialog)
             {

@@ -93,7 +93,7 @@ namespace RenviRel.Ads
             this.placementID = placementID;
         }
 
-        protected void FireVCRewarded(CurrencyType currencyType, int rewardedAmount)
+        protected void FireRewarded(CurrencyType currencyType, int rewardedAmount)
         {
             if(OnRewarded!=null)
                 OnRewarded(currencyType, rewardedAmount);
