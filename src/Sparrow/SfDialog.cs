@@ -32,8 +32,8 @@ public class SfDialog : MonoBehaviour
 
 	void BroadcastMessage( string msg )
 	{
-		GameObject[] s = (GameObject[]) FindObjectsOfType(typeof(GameObject));
-		foreach (GameObject g in s)
+		GameObject[] allGameObjects = (GameObject[]) FindObjectsOfType(typeof(GameObject));
+		foreach (GameObject g in allGameObjects)
 		{
 			if ( g && g.transform.parent == null)
 			{
