@@ -145,7 +145,7 @@ namespace RenviRel.Ads
 
         private SfAd InstantiateAd(SfAd ad)
         {
-            var instance = Instantiate(ad);
+            var instance = Instantiate(ad) as SfAd;
             instance.transform.parent = AdsRoot;
             adInstances.Add(instance);
             return instance;

@@ -72,7 +72,7 @@ public class SfLibAdIntegrationEditor : SfLibAdIntegration
 
 		if ( tp == SfAd.AdType.Fullscreen )
 		{
-			Transform t = GameObject.Instantiate(_ed.prefabTestAd);
+			Transform t = GameObject.Instantiate(_ed.prefabTestAd) as Transform;
 			TestAdUnit tu = t.gameObject.GetComponent<TestAdUnit>();	
 
             tu.integrator = this;
