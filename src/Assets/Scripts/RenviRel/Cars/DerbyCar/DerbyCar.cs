@@ -43,8 +43,8 @@ namespace RenviRel.Cars.DerbyCar
                 return;
 
             var damage = damageInformation.Damage;
-            var nitroTimeRedundance = -damage*nitroBoost.DamageToNitroRatio;
-            NitroTime = Mathf.Clamp(NitroTime + nitroTimeRedundance, 0, nitroBoost.MaxNitroTime);
+            var nitroTimeChange = -damage*nitroBoost.DamageToNitroRatio;
+            NitroTime = Mathf.Clamp(NitroTime + nitroTimeChange, 0, nitroBoost.MaxNitroTime);
         }
 
         protected override void AssignVehicleComponents()
