@@ -3,7 +3,7 @@ using Xunit;
 
 namespace DerbyTests
 {
-    /// <summary>J12 rewarded videos, J13 interstitials and More games, J14 house ads.</summary>
+    /// <summary>Rewarded videos, interstitials and More games, house ads.</summary>
     public class AdTests
     {
         private static List<string> FuseShownAds(TestGame game)

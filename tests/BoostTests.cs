@@ -5,7 +5,7 @@ using Xunit;
 
 namespace DerbyTests
 {
-    /// <summary>J9 boosts: bought into the slots, removed, a free one after a video, applied to the player's car in the derby.</summary>
+    /// <summary>Boosts: bought into the slots, removed, a free one after a video, applied to the player's car in the derby.</summary>
     public class BoostTests
     {
         private static readonly string[] ToBoostShop = { "click ButtonStart", "click Mission1", "click ButtonStart", "click ButtonNext" };

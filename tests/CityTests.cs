@@ -4,7 +4,7 @@ using Xunit;
 
 namespace DerbyTests
 {
-    /// <summary>J25 the quick game in the streamed city, paused, restarted and quit; then the chunks seen from a position
+    /// <summary>The quick game in the streamed city, paused, restarted and quit; then the chunks seen from a position
     /// and heading, the distance past which chunks are unloaded, and the distance from the player at which traffic
     /// comes.</summary>
     public class CityTests

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace DerbyTests
 {
-    /// <summary>J19 the race behind the main menu; J15 career missions; J16 the destruction derby; J22 progression.</summary>
+    /// <summary>The race behind the main menu; career missions; the destruction derby; progression.</summary>
     public class DerbyTests
     {
         [Fact]

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace DerbyTests
 {
-    /// <summary>J20 driving with the HUD; J21 the pause menu.</summary>
+    /// <summary>Driving with the HUD; the pause menu.</summary>
     public class DrivingTests
     {
         /// <summary>Chooses the touch controls in the main menu's Settings (unless null), starts Dust Bowl and waits out

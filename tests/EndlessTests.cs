@@ -4,7 +4,7 @@ using Xunit;
 
 namespace DerbyTests
 {
-    /// <summary>J17 endless waves; J26 the cutscenes that bring each wave in.</summary>
+    /// <summary>Endless waves; the cutscenes that bring each wave in.</summary>
     public class EndlessTests
     {
         /// <summary>A returning player who has also seen the endless tutorial.</summary>

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace DerbyTests
 {
-    /// <summary>J5 select a car, J6 buy a car, J7 buy an upgrade, J8 equip a skin; then affordability, the install
+    /// <summary>Select a car, buy a car, buy an upgrade, equip a skin; then affordability, the install
     /// timer and slot unlocking.</summary>
     public class GarageTests
     {

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace DerbyTests
 {
-    /// <summary>J3 main menu, J4 touch controls and settings.</summary>
+    /// <summary>Main menu, touch controls and settings.</summary>
     public class MenuTests
     {
         [Fact]

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace DerbyTests
 {
-    /// <summary>J18 the race: checkpoints and laps, positions, the AI on its path, finish, rankings and rewards, respawn.</summary>
+    /// <summary>The race: checkpoints and laps, positions, the AI on its path, finish, rankings and rewards, respawn.</summary>
     public class RaceTests
     {
         /// <summary>A returning player who has finished the destruction derbies, so the races' group is open.</summary>

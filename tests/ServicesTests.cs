@@ -5,7 +5,7 @@ using Xunit;
 
 namespace DerbyTests
 {
-    /// <summary>J24 game services: sign-in, leaderboards, the login-failed paths.</summary>
+    /// <summary>Game services: sign-in, leaderboards, the login-failed paths.</summary>
     public class ServicesTests
     {
         private const string LoginFailed = "TextMessage=\"There was a problem\\nsigning in to Google Play Games.\\n\\n";

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace DerbyTests
 {
-    /// <summary>J10 currency packs, J11 remove ads: purchases through Sparrow's biller and the store stand-in.</summary>
+    /// <summary>Currency packs, remove ads: purchases through Sparrow's biller and the store stand-in.</summary>
     public class ShopTests
     {
         /// <summary>The test's own call: the store stand-in answers the next purchases paid.</summary>

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace DerbyTests
 {
-    /// <summary>J27 Sparrow's API (the README's example and Sparrow's parts in the game's scenes), J28 debug GUI and input.</summary>
+    /// <summary>Sparrow's API (the README's example and Sparrow's parts in the game's scenes), debug GUI and input.</summary>
     public class SparrowTests
     {
         private static TestGame Example() { return new TestGame(firstScene: "SparrowExample"); }

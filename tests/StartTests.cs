@@ -3,7 +3,7 @@ using Xunit;
 
 namespace DerbyTests
 {
-    /// <summary>J1 boot, J2 startup message, J3 main menu.</summary>
+    /// <summary>Boot, startup message, main menu.</summary>
     public class StartTests
     {
         [Fact]

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace DerbyTests
 {
-    /// <summary>J23 the first run's tutorial: its steps in order, what ends it, shown once.</summary>
+    /// <summary>The first run's tutorial: its steps in order, what ends it, shown once.</summary>
     public class TutorialTests
     {
         /// <summary>Runs the command; the step's menu shows, the arrow points at the one component in reach.</summary>
