@@ -3,7 +3,9 @@ using RenviRel.Gui.Menus.MessageBox.Contents;
 using RenviRel.Gui.Menus.Shop;
 using RenviRel.Management;
 using RenviRel.Management.CarManagement;
+using RenviRel.Shop;
 using AwesomeEngine.Core;
+using AwesomeEngine.Core.Managers;
 using AwesomeEngine.Gui;
 using AwesomeEngine.Gui.Components;
 using AwesomeEngine.Gui.Menu;
@@ -16,55 +18,53 @@ using UnityEngine;
 
 namespace RenviRel.Gui.Menus.Garage
 {
-  public class CarUpgradeMenu : global::AwesomeEngine.Gui.Menu.Menu
+  public class CarUpgradeMenu : Menu
   {
-    public global::RenviRel.Gui.Menus.Garage.Components.CarSelector CarSelector;
-    public global::RenviRel.Gui.Menus.Garage.Components.CarUpgradeSelector CarUpgradeSelector;
-    public global::RenviRel.Gui.Menus.Garage.Components.CarStatsDisplay CarStatsDisplay;
-    public global::RenviRel.Gui.Menus.Garage.Components.BuyBox BuyBox;
-    public global::AwesomeEngine.Gui.Components.Button ButtonBack;
-    public global::AwesomeEngine.Gui.Components.Button ButtonNext;
-    public global::AwesomeEngine.Gui.Components.Button ButtonShop;
-    public global::UnityEngine.Sprite PlayerProfileBarSprite;
-    public global::UnityEngine.Transform BuyCarOverlay;
-    public global::RenviRel.Gui.Menus.Garage.Components.PriceBox BuyCarPriceBox;
+    public CarSelector CarSelector;
+    public CarUpgradeSelector CarUpgradeSelector;
+    public CarStatsDisplay CarStatsDisplay;
+    public BuyBox BuyBox;
+    public Button ButtonBack;
+    public Button ButtonNext;
+    public Button ButtonShop;
+    public Sprite PlayerProfileBarSprite;
+    public Transform BuyCarOverlay;
+    public PriceBox BuyCarPriceBox;
     private int carSlotIndex;
 
-    public global::RenviRel.Management.CarManagement.CarSlot CarSlot
+    public CarSlot CarSlot
     {
       get
       {
-        return AwesomeEngine.Core.Managers.Manager<global::RenviRel.Management.GarageManager>.Instance.CarSlots[this.carSlotIndex];
+        return Manager<GarageManager>.Instance.CarSlots[this.carSlotIndex];
       }
     }
 
-    private System.Collections.Generic.List<global::RenviRel.Management.CarManagement.CarSlot> carSlots
+    private System.Collections.Generic.List<CarSlot> carSlots
     {
       get
       {
-        return AwesomeEngine.Core.Managers.Manager<global::RenviRel.Management.GarageManager>.Instance.CarSlots;
+        return Manager<GarageManager>.Instance.CarSlots;
       }
     }
 
     private void Awake()
     {
-      this.ButtonBack.OnClicked += new global::AwesomeEngine.Gui.Components.GuiComponent.OnClickedHandler(this.OnButtonBackClicked);
-      this.ButtonShop.OnClicked += new global::AwesomeEngine.Gui.Components.GuiComponent.OnClickedHandler(this.OnButtonShopClicked);
-      this.ButtonNext.OnClicked += new global::AwesomeEngine.Gui.Components.GuiComponent.OnClickedHandler(this.OnButtonNextClicked);
+      this.ButtonBack.OnClicked += this.OnButtonBackClicked;
+      this.ButtonShop.OnClicked += this.OnButtonShopClicked;
+      this.ButtonNext.OnClicked += this.OnButtonNextClicked;
       this.ButtonNext.gameObject.SetActive(false);
-      this.CarSelector.ButtonPrevious.OnClicked += new global::AwesomeEngine.Gui.Components.GuiComponent.OnClickedHandler(this.OnButtonPreviousSlotClicked);
-      this.CarSelector.ButtonNext.OnClicked += new global::AwesomeEngine.Gui.Components.GuiComponent.OnClickedHandler(this.OnButtonNextSlotClicked);
-      global::RenviRel.Gui.Menus.Garage.Components.PriceBox buyCarPriceBox = this.BuyCarPriceBox;
-      buyCarPriceBox.BoxCoins.Button.OnClicked += (global::AwesomeEngine.Gui.Components.GuiComponent.OnClickedHandler) (GuiComponent => this.BuyCarSlot(global::RenviRel.Shop.CurrencyType.Dollars));
-      global::RenviRel.Gui.Menus.Garage.Components.PriceBox buyCarPriceBox2 = this.BuyCarPriceBox;
-      buyCarPriceBox2.BoxVC.Button.OnClicked += (global::AwesomeEngine.Gui.Components.GuiComponent.OnClickedHandler) (GuiComponent => this.BuyCarSlot(global::RenviRel.Shop.CurrencyType.VC));
+      this.CarSelector.ButtonPrevious.OnClicked += this.OnButtonPreviousSlotClicked;
+      this.CarSelector.ButtonNext.OnClicked += this.OnButtonNextSlotClicked;
+      this.BuyCarPriceBox.BoxCoins.Button.OnClicked += (GuiComponent) => this.BuyCarSlot(CurrencyType.Dollars);
+      this.BuyCarPriceBox.BoxVC.Button.OnClicked += (GuiComponent) => this.BuyCarSlot(CurrencyType.VC);
     }
 
     private void OnEnable()
     {
-      PlayerProfileBar instance = PlayerProfileBar.Instance;
-      if ((UnityEngine.Object) instance != (UnityEngine.Object) null)
-        instance.SetTitleSprite(this.PlayerProfileBarSprite);
+      PlayerProfileBar profileBar = PlayerProfileBar.Instance;
+      if (profileBar != null)
+        profileBar.SetTitleSprite(this.PlayerProfileBarSprite);
     }
 
     public override void OnUnstacked()
@@ -77,7 +77,7 @@ namespace RenviRel.Gui.Menus.Garage
       this.SetCarSlot(0);
     }
 
-    public void SetCarSlot(global::RenviRel.Management.CarManagement.CarSlot carSlot)
+    public void SetCarSlot(CarSlot carSlot)
     {
       this.SetCarSlot(carSlot.SlotNumber - 1);
     }
@@ -92,54 +92,54 @@ namespace RenviRel.Gui.Menus.Garage
       this.CarSelector.SetCarSlot(this.CarSlot);
       this.BuyCarOverlay.gameObject.SetActive(!this.CarSlot.IsUnlocked);
       this.BuyBox.gameObject.SetActive(this.CarSlot.IsUnlocked);
-      global::RenviRel.Management.GarageManager instance = AwesomeEngine.Core.Managers.Manager<global::RenviRel.Management.GarageManager>.Instance;
-      global::RenviRel.Shop.ShopProduct carShopProduct = instance.GetCarShopProduct(this.CarSlot);
+      GarageManager garageManager = Manager<GarageManager>.Instance;
+      ShopProduct carShopProduct = garageManager.GetCarShopProduct(this.CarSlot);
       this.BuyCarPriceBox.SetProduct(carShopProduct);
     }
 
-    private void OnButtonPreviousSlotClicked(global::AwesomeEngine.Gui.Components.GuiComponent sender)
+    private void OnButtonPreviousSlotClicked(GuiComponent sender)
     {
       this.SetCarSlot(this.carSlotIndex - 1);
     }
 
-    private void OnButtonNextSlotClicked(global::AwesomeEngine.Gui.Components.GuiComponent sender)
+    private void OnButtonNextSlotClicked(GuiComponent sender)
     {
       this.SetCarSlot(this.carSlotIndex + 1);
     }
 
-    private void OnButtonNextClicked(global::AwesomeEngine.Gui.Components.GuiComponent sender)
+    private void OnButtonNextClicked(GuiComponent sender)
     {
-      AwesomeEngine.Core.Managers.Manager<global::AwesomeEngine.Gui.Menu.MenuManager>.Instance.ActivateMenu<MissionSelectMenu>(true);
+      Manager<MenuManager>.Instance.ActivateMenu<MissionSelectMenu>(true);
     }
 
-    private void BuyCarSlot(global::RenviRel.Shop.CurrencyType currencyType)
+    private void BuyCarSlot(CurrencyType currencyType)
     {
       if (this.CarSlot == null)
         return;
-      global::RenviRel.Management.GarageManager gm = AwesomeEngine.Core.Managers.Manager<global::RenviRel.Management.GarageManager>.Instance;
-      gm.BuyCarSlot(this.CarSlot, currencyType, (System.Action<bool>) (wasSuccessful =>
+      GarageManager garageManager = Manager<GarageManager>.Instance;
+      garageManager.BuyCarSlot(this.CarSlot, currencyType, wasSuccessful =>
       {
         if (!wasSuccessful)
           return;
-        gm.SetSelectedCarSlot(this.CarSlot);
+        garageManager.SetSelectedCarSlot(this.CarSlot);
         this.SetCarSlot(this.CarSlot);
-      }));
+      });
     }
 
-    [UnityEngine.ContextMenu("Set first CarSlot")]
+    [ContextMenu("Set first CarSlot")]
     private void DeveloperTestCarSlot()
     {
-      this.SetCarSlot(AwesomeEngine.Core.Managers.Manager<global::RenviRel.Management.GarageManager>.Instance.SelectedCarSlot);
+      this.SetCarSlot(Manager<GarageManager>.Instance.SelectedCarSlot);
     }
 
-    private void OnButtonBackClicked(global::AwesomeEngine.Gui.Components.GuiComponent sender)
+    private void OnButtonBackClicked(GuiComponent sender)
     {
-      AwesomeEngine.Core.Managers.Manager<global::AwesomeEngine.Gui.Menu.MenuManager>.Instance.DeactivateMenu();
+      Manager<MenuManager>.Instance.DeactivateMenu();
     }
 
-    private void OnButtonShopClicked(global::AwesomeEngine.Gui.Components.GuiComponent sender)
+    private void OnButtonShopClicked(GuiComponent sender)
     {
-      AwesomeEngine.Core.Managers.Manager<global::AwesomeEngine.Gui.Menu.MenuManager>.Instance.ActivateMenu<ShopMenu>(true);
+      Manager<MenuManager>.Instance.ActivateMenu<ShopMenu>(true);
     }
 
     public void ShowNextButton()

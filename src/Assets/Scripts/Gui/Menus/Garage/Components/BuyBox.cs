@@ -9,18 +9,18 @@ namespace RenviRel.Gui.Menus.Garage.Components
   {
     private const float pulsateFullWaveTime = 2f;
 
-    public System.Collections.Generic.List<BuyBox.BuyBoxDisplay> Displays;
-    private System.Collections.Generic.Dictionary<BuyBox.DisplayMode, BuyBox.BuyBoxDisplay> displaysByMode;
+    public System.Collections.Generic.List<BuyBoxDisplay> Displays;
+    private System.Collections.Generic.Dictionary<DisplayMode, BuyBoxDisplay> displaysByMode;
     public PriceBox PriceBox;
     public float PulsateTime = 1f;
-    public UnityEngine.Vector3 PulsateMinimumScale = new UnityEngine.Vector3(0.8f, 0.8f, 0.8f);
-    public UnityEngine.SpriteRenderer SpritePriceLarge;
-    public global::AwesomeEngine.Gui.Components.Button ButtonBuy;
+    public Vector3 PulsateMinimumScale = new Vector3(0.8f, 0.8f, 0.8f);
+    public SpriteRenderer SpritePriceLarge;
+    public Button ButtonBuy;
     private bool initialized;
-    public UnityEngine.Sprite SpriteBuy;
-    private UnityEngine.Vector3 startScale;
+    public Sprite SpriteBuy;
+    private Vector3 startScale;
     private float currentPulsateTime;
-    private event BuyBox.BuyClickedHandler OnBuyClicked;
+    private event BuyClickedHandler OnBuyClicked;
 
     private void Awake()
     {
@@ -31,23 +31,23 @@ namespace RenviRel.Gui.Menus.Garage.Components
     {
       if (this.initialized)
         return;
-      this.ButtonBuy.OnClicked += new GuiComponent.OnClickedHandler(this.OnButtonBuyClicked);
+      this.ButtonBuy.OnClicked += this.OnButtonBuyClicked;
       this.startScale = this.transform.localScale;
-      this.currentPulsateTime = 2f;
-      this.displaysByMode = new System.Collections.Generic.Dictionary<BuyBox.DisplayMode, BuyBox.BuyBoxDisplay>();
-      foreach (BuyBox.BuyBoxDisplay current in this.Displays)
+      this.currentPulsateTime = pulsateFullWaveTime;
+      this.displaysByMode = new System.Collections.Generic.Dictionary<DisplayMode, BuyBoxDisplay>();
+      foreach (BuyBoxDisplay current in this.Displays)
         this.displaysByMode[current.DisplayMode] = current;
       this.initialized = true;
     }
 
-    private void OnButtonBuyClicked(global::AwesomeEngine.Gui.Components.GuiComponent sender)
+    private void OnButtonBuyClicked(GuiComponent sender)
     {
       if (this.OnBuyClicked == null)
         return;
       this.OnBuyClicked();
     }
 
-    public void BindBuyEvent(BuyBox.BuyClickedHandler handler)
+    public void BindBuyEvent(BuyClickedHandler handler)
     {
       this.OnBuyClicked = null;
       this.OnBuyClicked += handler;
@@ -59,20 +59,17 @@ namespace RenviRel.Gui.Menus.Garage.Components
       this.currentPulsateTime = 0.0f;
     }
 
-    public void SetButtonSprite(UnityEngine.Sprite sprite)
+    public void SetButtonSprite(Sprite sprite)
     {
-      this.ButtonBuy.GetComponent<UnityEngine.SpriteRenderer>().sprite = sprite;
+      this.ButtonBuy.GetComponent<SpriteRenderer>().sprite = sprite;
     }
 
-    public void SetProductInformation(global::RenviRel.Management.CarManagement.Upgrading.CarUpgrade carUpgrade)
+    public void SetProductInformation(CarUpgrade carUpgrade)
     {
-      string name = carUpgrade.Name;
-      int priceDollars = carUpgrade.PriceDollars;
-      string priceString = this.GetPriceString(priceDollars);
-      this.SetDisplayMode(BuyBox.DisplayMode.Small);
-      BuyBox.BuyBoxDisplay display = this.GetDisplay(BuyBox.DisplayMode.Small);
-      display.TextName.text = name;
-      display.TextPrice.text = priceString;
+      this.SetDisplayMode(DisplayMode.Small);
+      BuyBoxDisplay display = this.GetDisplay(DisplayMode.Small);
+      display.TextName.text = carUpgrade.Name;
+      display.TextPrice.text = this.GetPriceString(carUpgrade.PriceDollars);
       display.TextPaywall.text = PaywallTimer.GetTimeString(carUpgrade);
     }
 
@@ -88,13 +85,13 @@ namespace RenviRel.Gui.Menus.Garage.Components
 
     private void UpdatePulsate()
     {
-      float waveSpeed = 2f / this.PulsateTime;
-      this.currentPulsateTime += UnityEngine.Time.deltaTime;
+      float waveSpeed = pulsateFullWaveTime / this.PulsateTime;
+      this.currentPulsateTime += Time.deltaTime;
       float waveTime = this.currentPulsateTime * waveSpeed;
-      if (waveTime <= 2f)
+      if (waveTime <= pulsateFullWaveTime)
       {
         float pulsateValue = this.GetPulsateValue(waveTime);
-        this.transform.localScale = global::UnityEngine.Vector3.Lerp(this.startScale, this.PulsateMinimumScale, pulsateValue);
+        this.transform.localScale = Vector3.Lerp(this.startScale, this.PulsateMinimumScale, pulsateValue);
       }
       else
         this.transform.localScale = this.startScale;
@@ -102,16 +99,16 @@ namespace RenviRel.Gui.Menus.Garage.Components
 
     private float GetPulsateValue(float time)
     {
-      time = -UnityEngine.Mathf.PI / 2f + time * UnityEngine.Mathf.PI;
-      return (UnityEngine.Mathf.Sin(time) + 1f) / 2f;
+      time = -Mathf.PI / 2f + time * Mathf.PI;
+      return (Mathf.Sin(time) + 1f) / 2f;
     }
 
-    public void SetDisplayMode(BuyBox.DisplayMode displayMode)
+    public void SetDisplayMode(DisplayMode displayMode)
     {
       if (!this.initialized)
         this.Initialize();
       this.Reset();
-      foreach (BuyBox.BuyBoxDisplay current in this.displaysByMode.Values)
+      foreach (BuyBoxDisplay current in this.displaysByMode.Values)
         current.Root.gameObject.SetActive(displayMode == current.DisplayMode);
       this.Pulsate();
     }
@@ -119,16 +116,16 @@ namespace RenviRel.Gui.Menus.Garage.Components
     public void Reset()
     {
       this.ButtonBuy.gameObject.SetActive(true);
-      foreach (BuyBox.BuyBoxDisplay current in this.displaysByMode.Values)
+      foreach (BuyBoxDisplay current in this.displaysByMode.Values)
         current.Reset();
     }
 
     public void Clear()
     {
-      this.SetDisplayMode(BuyBox.DisplayMode.None);
+      this.SetDisplayMode(DisplayMode.None);
     }
 
-    public BuyBox.BuyBoxDisplay GetDisplay(BuyBox.DisplayMode displayMode)
+    public BuyBoxDisplay GetDisplay(DisplayMode displayMode)
     {
       if (!this.displaysByMode.ContainsKey(displayMode))
         return null;
@@ -148,11 +145,11 @@ namespace RenviRel.Gui.Menus.Garage.Components
     [System.Serializable]
     public class BuyBoxDisplay
     {
-      public BuyBox.DisplayMode DisplayMode;
-      public UnityEngine.Transform Root;
-      public UnityEngine.TextMesh TextName;
-      public UnityEngine.TextMesh TextPrice;
-      public UnityEngine.TextMesh TextPaywall;
+      public DisplayMode DisplayMode;
+      public Transform Root;
+      public TextMesh TextName;
+      public TextMesh TextPrice;
+      public TextMesh TextPaywall;
 
       public void Reset()
       {

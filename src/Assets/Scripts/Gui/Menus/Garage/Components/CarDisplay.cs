@@ -11,16 +11,16 @@ namespace RenviRel.Gui.Menus.Garage.Components
 {
   public class CarDisplay : MonoBehaviour
   {
-    public global::UnityEngine.Rect Rectangle;
-    public global::UnityEngine.Camera GuiCamera;
-    public global::UnityEngine.Camera Camera;
-    public global::UnityEngine.Transform Stage;
-    public global::UnityEngine.Transform SpawnPoint;
-    public global::UnityEngine.Light Light;
+    public Rect Rectangle;
+    public Camera GuiCamera;
+    public Camera Camera;
+    public Transform Stage;
+    public Transform SpawnPoint;
+    public Light Light;
     public float CarRotationSpeed = -15f;
-    private UnityEngine.Vector3 carRotEuler;
+    private Vector3 carRotEuler;
 
-    public global::AwesomeEngine.Props.Vehicles.Cars.AdvancedCar.AdvancedCar SpawnedCar { get; private set; }
+    public AdvancedCar SpawnedCar { get; private set; }
 
     private void OnEnable()
     {
@@ -32,51 +32,48 @@ namespace RenviRel.Gui.Menus.Garage.Components
       this.UpdateCarRotation();
     }
 
-    public global::AwesomeEngine.Props.Vehicles.Cars.AdvancedCar.AdvancedCar SpawnCar(global::RenviRel.Management.CarManagement.CarSlot carSlot)
+    public AdvancedCar SpawnCar(CarSlot carSlot)
     {
-      global::AwesomeEngine.Props.Vehicles.Cars.AdvancedCar.AdvancedCar carPrefab = carSlot.Car;
-      global::AwesomeEngine.Props.Vehicles.Cars.AdvancedCar.Components.AdvancedCarVisuals component = this.SpawnCar(carPrefab).VehicleVisuals;
-      Material material1 = carSlot.SelectedBodySkin.Skin;
-      component.SetBodySkin(material1);
-      Material material2 = carSlot.SelectedWheelsSkin.Skin;
-      component.SetWheelSkin(material2);
+      AdvancedCarVisuals visuals = this.SpawnCar(carSlot.Car).VehicleVisuals;
+      visuals.SetBodySkin(carSlot.SelectedBodySkin.Skin);
+      visuals.SetWheelSkin(carSlot.SelectedWheelsSkin.Skin);
       return this.SpawnedCar;
     }
 
-    public global::AwesomeEngine.Props.Vehicles.Cars.AdvancedCar.AdvancedCar SpawnCar(global::AwesomeEngine.Props.Vehicles.Cars.AdvancedCar.AdvancedCar carPrefab)
+    public AdvancedCar SpawnCar(AdvancedCar carPrefab)
     {
-      if ((UnityEngine.Object) this.SpawnedCar != (UnityEngine.Object) null)
+      if (this.SpawnedCar != null)
         this.DestroyCar();
       Quaternion rotation = Quaternion.Euler(this.carRotEuler);
-      this.SpawnedCar = UnityEngine.Object.Instantiate((UnityEngine.Object) carPrefab, this.SpawnPoint.position, rotation) as global::AwesomeEngine.Props.Vehicles.Cars.AdvancedCar.AdvancedCar;
+      this.SpawnedCar = Instantiate(carPrefab, this.SpawnPoint.position, rotation) as AdvancedCar;
       this.SpawnedCar.transform.parent = this.SpawnPoint;
       this.SpawnedCar.rigidbody.useGravity = false;
       this.SpawnedCar.rigidbody.isKinematic = true;
       this.SpawnedCar.name = carPrefab.name;
-      global::AwesomeEngine.Props.Vehicles.Cars.AdvancedCar.Components.AdvancedCarVisuals vehicleVisuals = this.SpawnedCar.VehicleVisuals;
+      AdvancedCarVisuals vehicleVisuals = this.SpawnedCar.VehicleVisuals;
       vehicleVisuals.SetDriverEnabled(false);
       vehicleVisuals.AnimateWheelRoll = false;
       vehicleVisuals.AnimateSuspension = false;
       vehicleVisuals.UseShadowBlob = false;
-      foreach (global::AwesomeEngine.Props.Vehicles.Cars.WheelData wheelDatum in this.SpawnedCar.WheelData)
+      foreach (AwesomeEngine.Props.Vehicles.Cars.WheelData wheel in this.SpawnedCar.WheelData)
       {
-        wheelDatum.Collider.gameObject.SetActive(false);
+        wheel.Collider.gameObject.SetActive(false);
       }
       return this.SpawnedCar;
     }
 
     public void DestroyCar()
     {
-      if ((UnityEngine.Object) this.SpawnedCar == (UnityEngine.Object) null)
+      if (this.SpawnedCar == null)
         return;
-      UnityEngine.Object.Destroy((UnityEngine.Object) this.SpawnedCar.gameObject);
+      Destroy(this.SpawnedCar.gameObject);
       this.SpawnedCar = null;
     }
 
     public void ResetRotation()
     {
-      this.carRotEuler = global::UnityEngine.Vector3.zero;
-      if (!((UnityEngine.Object) this.SpawnedCar != (UnityEngine.Object) null))
+      this.carRotEuler = Vector3.zero;
+      if (this.SpawnedCar == null)
         return;
       this.SpawnedCar.transform.rotation = Quaternion.Euler(this.carRotEuler);
     }
@@ -89,20 +86,18 @@ namespace RenviRel.Gui.Menus.Garage.Components
       this.SpawnedCar.rigidbody.rotation = Quaternion.Euler(this.carRotEuler);
     }
 
-    [UnityEngine.ContextMenu("Configure camera")]
+    [ContextMenu("Configure camera")]
     public void ConfigureCamera()
     {
-      if (UnityEngine.Application.isPlaying)
-        this.GuiCamera = AwesomeEngine.Core.Managers.Manager<global::AwesomeEngine.Gui.GuiManager>.Instance.GuiCamera;
-      global::UnityEngine.Bounds bounds = this.GetBounds();
-      global::UnityEngine.Rect rect = this.Camera.rect;
-      global::UnityEngine.Vector3 boundsMin = bounds.min;
-      global::UnityEngine.Vector3 viewportMin = this.GuiCamera.WorldToViewportPoint(boundsMin);
+      if (Application.isPlaying)
+        this.GuiCamera = Manager<GuiManager>.Instance.GuiCamera;
+      Bounds bounds = this.GetBounds();
+      Rect rect = this.Camera.rect;
+      Vector3 viewportMin = this.GuiCamera.WorldToViewportPoint(bounds.min);
       rect.x = viewportMin.x;
       rect.y = viewportMin.y;
-      global::UnityEngine.Vector3 boundsMax = bounds.max;
-      global::UnityEngine.Vector3 viewportMax = this.GuiCamera.WorldToViewportPoint(boundsMax);
-      global::UnityEngine.Vector3 viewportSize = viewportMax - viewportMin;
+      Vector3 viewportMax = this.GuiCamera.WorldToViewportPoint(bounds.max);
+      Vector3 viewportSize = viewportMax - viewportMin;
       rect.width = viewportSize.x;
       rect.height = viewportSize.y;
       this.Camera.rect = rect;
@@ -110,24 +105,24 @@ namespace RenviRel.Gui.Menus.Garage.Components
 
     public void SetBodySkin(Material material)
     {
-      if ((UnityEngine.Object) this.SpawnedCar == (UnityEngine.Object) null)
+      if (this.SpawnedCar == null)
         return;
       this.SpawnedCar.VehicleVisuals.SetBodySkin(material);
     }
 
-    public global::UnityEngine.Bounds GetBounds()
+    public Bounds GetBounds()
     {
-      return new global::UnityEngine.Bounds(this.GetCenter(), this.GetSize());
+      return new Bounds(this.GetCenter(), this.GetSize());
     }
 
-    public global::UnityEngine.Vector3 GetCenter()
+    public Vector3 GetCenter()
     {
       return this.transform.position;
     }
 
-    public global::UnityEngine.Vector3 GetSize()
+    public Vector3 GetSize()
     {
-      return global::UnityEngine.Vector3.Scale((global::UnityEngine.Vector3) this.Rectangle.size, this.transform.lossyScale);
+      return Vector3.Scale(this.Rectangle.size, this.transform.lossyScale);
     }
   }
 }

@@ -14,15 +14,15 @@ namespace RenviRel.Gui.Menus.Garage.Components
 {
   public class CarSelector : MonoBehaviour
   {
-    public global::RenviRel.Gui.Menus.Garage.Components.CarDisplay CarDisplay;
-    public global::RenviRel.Gui.Menus.Garage.Components.CarStatsDisplay CarStatsDisplay;
-    public global::RenviRel.Gui.Menus.Garage.Components.CarUpgradeSelector CarUpgradeSelector;
-    public global::UnityEngine.TextMesh TextCarName;
-    public global::AwesomeEngine.Gui.Components.Button ButtonPrevious;
-    public global::AwesomeEngine.Gui.Components.Button ButtonNext;
-    private global::RenviRel.Management.CarManagement.CarSlot carSlot;
+    public CarDisplay CarDisplay;
+    public CarStatsDisplay CarStatsDisplay;
+    public CarUpgradeSelector CarUpgradeSelector;
+    public TextMesh TextCarName;
+    public Button ButtonPrevious;
+    public Button ButtonNext;
+    private CarSlot carSlot;
 
-    public global::AwesomeEngine.Props.Vehicles.Cars.AdvancedCar.AdvancedCar SpawnedCar
+    public AdvancedCar SpawnedCar
     {
       get
       {
@@ -30,7 +30,7 @@ namespace RenviRel.Gui.Menus.Garage.Components
       }
     }
 
-    public global::RenviRel.Management.CarManagement.CarSlot CarSlot
+    public CarSlot CarSlot
     {
       get
       {
@@ -48,45 +48,45 @@ namespace RenviRel.Gui.Menus.Garage.Components
       this.ButtonNext.RapidFireWhenHeld = true;
     }
 
-    public void SetCarSlot(global::RenviRel.Management.CarManagement.CarSlot carSlot)
+    public void SetCarSlot(CarSlot carSlot)
     {
       this.carSlot = carSlot;
       int slotIndex = carSlot.SlotNumber - 1;
       this.ButtonPrevious.gameObject.SetActive(slotIndex > 0);
-      this.ButtonNext.gameObject.SetActive(slotIndex < AwesomeEngine.Core.Managers.Manager<global::RenviRel.Management.GarageManager>.Instance.CarSlots.Count - 1);
-      AwesomeEngine.Props.Vehicles.Cars.AdvancedCar.AdvancedCar car = this.CarSlot.Car;
+      this.ButtonNext.gameObject.SetActive(slotIndex < Manager<GarageManager>.Instance.CarSlots.Count - 1);
+      AdvancedCar car = this.CarSlot.Car;
       this.CarDisplay.SpawnCar(car);
       this.ResetBodySkin();
       this.TextCarName.text = this.SpawnedCar.name;
     }
 
-    private void UnlockCarSlot(global::RenviRel.Management.CarManagement.CarSlot carSlot)
+    private void UnlockCarSlot(CarSlot carSlot)
     {
-      global::RenviRel.Shop.ShopManager shopManager = AwesomeEngine.Core.Managers.Manager<global::RenviRel.Shop.ShopManager>.Instance;
-      global::RenviRel.Shop.ShopProduct productById = shopManager.GetProductByID(carSlot.Car.ID);
-      if ((Object) productById == (Object) null)
+      ShopManager shopManager = Manager<ShopManager>.Instance;
+      ShopProduct product = shopManager.GetProductByID(carSlot.Car.ID);
+      if (product == null)
         return;
-      if (!shopManager.CanPlayerAfford(productById, global::RenviRel.Shop.CurrencyType.Dollars))
+      if (!shopManager.CanPlayerAfford(product, CurrencyType.Dollars))
       {
-        global::RenviRel.Gui.MessageBox.MessageBox.ShowInsufficientCurrency(global::RenviRel.Shop.CurrencyType.Dollars);
+        Gui.MessageBox.MessageBox.ShowInsufficientCurrency(CurrencyType.Dollars);
       }
       else
       {
-        global::RenviRel.Gui.Menus.MessageBox.Contents.BuyConfirmationMessageBoxContent confirmationMessageBoxContent = global::RenviRel.Gui.MessageBox.MessageBox.ShowPurchaseConfirmation(global::RenviRel.Shop.CurrencyType.Dollars, productById.PriceDollars);
-        confirmationMessageBoxContent.OnYesClicked += (global::RenviRel.Gui.Menus.MessageBox.Contents.MessageBoxContent.ButtonClickedHandler) (() =>
+        MessageBox.Contents.BuyConfirmationMessageBoxContent confirmationMessageBoxContent = Gui.MessageBox.MessageBox.ShowPurchaseConfirmation(CurrencyType.Dollars, product.PriceDollars);
+        confirmationMessageBoxContent.OnYesClicked += () =>
         {
           carSlot.IsUnlocked = true;
           carSlot.SaveToPlayerPrefs();
-        });
+        };
       }
     }
 
-    private void SetCarEnabled(global::AwesomeEngine.Props.Vehicles.Cars.AdvancedCar.AdvancedCar car, bool enabled)
+    private void SetCarEnabled(AdvancedCar car, bool enabled)
     {
       car.gameObject.SetActive(enabled);
     }
 
-    public global::AwesomeEngine.Props.Vehicles.Cars.AdvancedCar.Components.AdvancedCarVisuals GetCarVisuals()
+    public AdvancedCarVisuals GetCarVisuals()
     {
       if (!this.SpawnedCar)
         return null;
@@ -95,13 +95,13 @@ namespace RenviRel.Gui.Menus.Garage.Components
 
     public void ResetBodySkin()
     {
-      if (!((Object) this.SpawnedCar != (Object) null))
+      if (this.SpawnedCar == null)
         return;
-      global::RenviRel.Management.CarManagement.Upgrading.CarUpgrade selectedBodySkin = this.CarSlot.SelectedBodySkin;
-      if ((Object) selectedBodySkin != (Object) null)
+      CarUpgrade selectedBodySkin = this.CarSlot.SelectedBodySkin;
+      if (selectedBodySkin != null)
         this.SpawnedCar.VehicleVisuals.SetBodySkin(selectedBodySkin.Skin);
-      global::RenviRel.Management.CarManagement.Upgrading.CarUpgrade selectedWheelsSkin = this.CarSlot.SelectedWheelsSkin;
-      if (!((Object) selectedWheelsSkin != (Object) null))
+      CarUpgrade selectedWheelsSkin = this.CarSlot.SelectedWheelsSkin;
+      if (selectedWheelsSkin == null)
         return;
       this.SpawnedCar.VehicleVisuals.SetWheelSkin(selectedWheelsSkin.Skin);
     }

@@ -15,12 +15,12 @@ namespace RenviRel.Gui.Menus.Garage.Components
   {
     private int carSlotNumber;
     public TextMesh TextHeader;
-    public global::RenviRel.Gui.Menus.Garage.Components.CarDisplay CarDisplay;
-    public global::RenviRel.Gui.Menus.Garage.Components.CarStatsDisplay CarStatsDisplay;
-    public global::AwesomeEngine.Gui.Components.Button ButtonBuy;
-    public global::AwesomeEngine.Gui.Components.Button ButtonSelect;
-    public global::UnityEngine.SpriteRenderer SpriteRendererBackground;
-    public global::UnityEngine.SpriteRenderer SpriteRendererPrice;
+    public CarDisplay CarDisplay;
+    public CarStatsDisplay CarStatsDisplay;
+    public Button ButtonBuy;
+    public Button ButtonSelect;
+    public SpriteRenderer SpriteRendererBackground;
+    public SpriteRenderer SpriteRendererPrice;
 
     public event CarSlotBox.ButtonClickedHandler OnUpgradeClicked;
 
@@ -28,19 +28,19 @@ namespace RenviRel.Gui.Menus.Garage.Components
 
     public event CarSlotBox.ButtonClickedHandler OnBuyClicked;
 
-    public global::RenviRel.Management.CarManagement.CarSlot CarSlot
+    public CarSlot CarSlot
     {
       get
       {
-        global::RenviRel.Management.GarageManager instance = AwesomeEngine.Core.Managers.Manager<global::RenviRel.Management.GarageManager>.Instance;
+        GarageManager garageManager = Manager<GarageManager>.Instance;
         int index = this.carSlotNumber - 1;
-        if (index < 0 || index > instance.CarSlots.Count - 1)
+        if (index < 0 || index > garageManager.CarSlots.Count - 1)
           return null;
-        return instance.CarSlots[index];
+        return garageManager.CarSlots[index];
       }
     }
 
-    public global::UnityEngine.Bounds Bounds
+    public Bounds Bounds
     {
       get
       {
@@ -50,25 +50,25 @@ namespace RenviRel.Gui.Menus.Garage.Components
 
     private void Awake()
     {
-      this.ButtonSelect.OnClicked += new GuiComponent.OnClickedHandler(this.OnButtonSelectClicked);
-      this.ButtonBuy.OnClicked += new GuiComponent.OnClickedHandler(this.OnButtonBuyClicked);
+      this.ButtonSelect.OnClicked += this.OnButtonSelectClicked;
+      this.ButtonBuy.OnClicked += this.OnButtonBuyClicked;
     }
 
-    private void OnButtonSelectClicked(global::AwesomeEngine.Gui.Components.GuiComponent sender)
+    private void OnButtonSelectClicked(GuiComponent sender)
     {
       if (this.OnSelectClicked == null)
         return;
       this.OnSelectClicked(this.carSlotNumber);
     }
 
-    private void OnButtonUpgradeClicked(global::AwesomeEngine.Gui.Components.GuiComponent sender)
+    private void OnButtonUpgradeClicked(GuiComponent sender)
     {
       if (this.OnUpgradeClicked == null)
         return;
       this.OnUpgradeClicked(this.carSlotNumber);
     }
 
-    private void OnButtonBuyClicked(global::AwesomeEngine.Gui.Components.GuiComponent sender)
+    private void OnButtonBuyClicked(GuiComponent sender)
     {
       if (this.OnBuyClicked == null)
         return;
@@ -81,7 +81,7 @@ namespace RenviRel.Gui.Menus.Garage.Components
       this.SpriteRendererPrice.gameObject.SetActive(this.CarSlot == null || !this.CarSlot.IsUnlocked);
       if (this.CarSlot != null)
       {
-        if ((Object) this.CarSlot.Car != (Object) null)
+        if (this.CarSlot.Car != null)
         {
           this.TextHeader.text = this.CarSlot.Car.name;
           this.CarDisplay.SpawnCar(this.CarSlot);
@@ -93,12 +93,12 @@ namespace RenviRel.Gui.Menus.Garage.Components
       }
       else
       {
-        global::RenviRel.Management.GarageManager instance = AwesomeEngine.Core.Managers.Manager<global::RenviRel.Management.GarageManager>.Instance;
-        global::AwesomeEngine.Props.Vehicles.Cars.AdvancedCar.AdvancedCar spawnedCar = instance.CarDatabase.Cars[this.carSlotNumber - 1];
-        this.CarDisplay.SpawnCar(spawnedCar);
+        GarageManager garageManager = Manager<GarageManager>.Instance;
+        AdvancedCar car = garageManager.CarDatabase.Cars[this.carSlotNumber - 1];
+        this.CarDisplay.SpawnCar(car);
         this.CarDisplay.ConfigureCamera();
-        this.CarStatsDisplay.SetCar(spawnedCar);
-        this.TextHeader.text = spawnedCar.name;
+        this.CarStatsDisplay.SetCar(car);
+        this.TextHeader.text = car.name;
       }
     }
 
@@ -110,9 +110,9 @@ namespace RenviRel.Gui.Menus.Garage.Components
 
     public void UpdateButtons()
     {
-      bool flag = this.CarSlot != null;
-      this.ButtonBuy.gameObject.SetActive(!flag || !this.CarSlot.IsUnlocked);
-      this.ButtonSelect.gameObject.SetActive(flag && this.CarSlot.IsUnlocked && this.OnSelectClicked != null);
+      bool hasCarSlot = this.CarSlot != null;
+      this.ButtonBuy.gameObject.SetActive(!hasCarSlot || !this.CarSlot.IsUnlocked);
+      this.ButtonSelect.gameObject.SetActive(hasCarSlot && this.CarSlot.IsUnlocked && this.OnSelectClicked != null);
     }
 
     public delegate void ButtonClickedHandler(int carSlotNumber);

@@ -11,25 +11,25 @@ namespace RenviRel.Gui.Menus.Garage.Components
 {
   public class CarStatsDisplay : MonoBehaviour
   {
-    public global::AwesomeEngine.Gui.Components.SegmentedBar BarHealth;
-    public global::AwesomeEngine.Gui.Components.SegmentedBar BarSpeed;
-    public global::AwesomeEngine.Gui.Components.SegmentedBar BarControl;
-    public global::AwesomeEngine.Gui.Components.SegmentedBar BarBrakes;
-    public global::UnityEngine.Sprite SpriteBarGreen;
-    public global::UnityEngine.Sprite SpriteBarYellow;
-    public global::UnityEngine.Sprite SpriteBarRed;
-    private global::AwesomeEngine.Props.Vehicles.Cars.AdvancedCar.Configurating.UpgradeLevels upgradeLevels;
+    public SegmentedBar BarHealth;
+    public SegmentedBar BarSpeed;
+    public SegmentedBar BarControl;
+    public SegmentedBar BarBrakes;
+    public Sprite SpriteBarGreen;
+    public Sprite SpriteBarYellow;
+    public Sprite SpriteBarRed;
+    private UpgradeLevels upgradeLevels;
 
-    private global::RenviRel.Management.CarManagement.CarSlot SelectedCarSlot { get; set; }
+    private CarSlot SelectedCarSlot { get; set; }
 
-    private global::AwesomeEngine.Props.Vehicles.Cars.AdvancedCar.AdvancedCar Car { get; set; }
+    private AdvancedCar Car { get; set; }
 
     private void Awake()
     {
       this.SetBarsSprite(this.SpriteBarGreen);
     }
 
-    private void OnCarSlotSelectionChanged(global::RenviRel.Management.CarManagement.CarSlot newCarSlot)
+    private void OnCarSlotSelectionChanged(CarSlot newCarSlot)
     {
       this.Reset();
     }
@@ -57,36 +57,36 @@ namespace RenviRel.Gui.Menus.Garage.Components
       this.BarBrakes.Segments = this.upgradeLevels.Brakes - 1;
     }
 
-    public void SetCarSlot(global::RenviRel.Management.CarManagement.CarSlot carSlot)
+    public void SetCarSlot(CarSlot carSlot)
     {
       this.SelectedCarSlot = carSlot;
-      if ((Object) carSlot.Car != (Object) null)
+      if (carSlot.Car != null)
         this.Car = carSlot.Car;
       this.Reset();
     }
 
-    public void SetCar(global::AwesomeEngine.Props.Vehicles.Cars.AdvancedCar.AdvancedCar car)
+    public void SetCar(AdvancedCar car)
     {
       this.Car = car;
       this.Reset();
     }
 
-    public void ShowUpgradeEffects(global::RenviRel.Management.CarManagement.Upgrading.CarUpgrade carUpgrade)
+    public void ShowUpgradeEffects(CarUpgrade carUpgrade)
     {
-      global::AwesomeEngine.Props.Vehicles.Cars.AdvancedCar.Configurating.UpgradeLevels levels = this.upgradeLevels;
-      if ((Object) carUpgrade.Skin != (Object) null)
+      UpgradeLevels levels = this.upgradeLevels;
+      if (carUpgrade.Skin != null)
       {
-        global::RenviRel.Management.CarManagement.Upgrading.CarUpgrade currentSkin = null;
+        CarUpgrade currentSkin = null;
         switch (carUpgrade.SkinTarget)
         {
-          case global::RenviRel.Management.CarManagement.CarSkinTarget.Body:
+          case CarSkinTarget.Body:
             currentSkin = this.SelectedCarSlot.SelectedBodySkin;
             break;
-          case global::RenviRel.Management.CarManagement.CarSkinTarget.Wheels:
+          case CarSkinTarget.Wheels:
             currentSkin = this.SelectedCarSlot.SelectedWheelsSkin;
             break;
         }
-        if ((Object) currentSkin != (Object) null && (Object) carUpgrade != (Object) currentSkin)
+        if (currentSkin != null && carUpgrade != currentSkin)
         {
           levels -= currentSkin.Levels;
           levels += carUpgrade.Levels;
@@ -103,18 +103,18 @@ namespace RenviRel.Gui.Menus.Garage.Components
 
     private void RecalculateUpgradeLevels()
     {
-      if ((Object) this.Car != (Object) null)
+      if (this.Car != null)
       {
-        global::AwesomeEngine.Props.Vehicles.Cars.AdvancedCar.Configurating.CarConfigurator component = this.Car.GetComponent<global::AwesomeEngine.Props.Vehicles.Cars.AdvancedCar.Configurating.CarConfigurator>();
-        this.upgradeLevels = component.UpgradeLevels;
-        if (this.SelectedCarSlot != null && (Object) this.Car == (Object) this.SelectedCarSlot.Car)
+        CarConfigurator configurator = this.Car.GetComponent<CarConfigurator>();
+        this.upgradeLevels = configurator.UpgradeLevels;
+        if (this.SelectedCarSlot != null && this.Car == this.SelectedCarSlot.Car)
           this.upgradeLevels += this.SelectedCarSlot.CalculateCombinedUpgradeLevels();
       }
       else
-        this.upgradeLevels = new global::AwesomeEngine.Props.Vehicles.Cars.AdvancedCar.Configurating.UpgradeLevels();
+        this.upgradeLevels = new UpgradeLevels();
     }
 
-    private void ShowUpgradeEffects(global::AwesomeEngine.Gui.Components.SegmentedBar bar, int newLength)
+    private void ShowUpgradeEffects(SegmentedBar bar, int newLength)
     {
       newLength = Mathf.Clamp(newLength, 0, 15);
       int segments = bar.Segments;
