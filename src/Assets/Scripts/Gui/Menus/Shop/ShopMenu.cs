@@ -37,14 +37,14 @@ namespace RenviRel.Gui.Menus.Shop
 
         private void Awake()
         {
-            ButtonBack.OnClicked += new GuiComponent.OnClickedHandler(OnButtonBackClicked);
-            ButtonFreeVC.OnClicked += new GuiComponent.OnClickedHandler(OnButtonFreeVCClicked);
+            ButtonBack.OnClicked += OnButtonBackClicked;
+            ButtonFreeVC.OnClicked += OnButtonFreeVCClicked;
             freeVCButtonScale = ButtonFreeVC.transform.localScale;
 
             CacheBoxes();
             foreach (var box in productBoxes)
             {
-                box.OnBuyClicked += new ShopProductBox.BuyEventHandler(OnButtonBuyClicked);
+                box.OnBuyClicked += OnButtonBuyClicked;
             }
         }
 
@@ -67,7 +67,7 @@ namespace RenviRel.Gui.Menus.Shop
                 }));
 
             ShopManager shopManager = ShopManager.Instance;
-            shopManager.OnInAppPurchaseCompleted += new ShopManager.InAppPurchaseEventHandler(OnInAppPurchaseCompleted);
+            shopManager.OnInAppPurchaseCompleted += OnInAppPurchaseCompleted;
 
             AdManager adManager = AdManager.Instance;
             adManager.FreeVCAd.OnRewarded += OnFreeVCRewarded;
@@ -82,7 +82,7 @@ namespace RenviRel.Gui.Menus.Shop
         private void OnDisable()
         {
             ShopManager shopManager = ShopManager.Instance;
-            shopManager.OnInAppPurchaseCompleted -= new ShopManager.InAppPurchaseEventHandler(OnInAppPurchaseCompleted);
+            shopManager.OnInAppPurchaseCompleted -= OnInAppPurchaseCompleted;
 
             AdManager adManager = AdManager.Instance;
             adManager.FreeVCAd.OnRewarded -= OnFreeVCRewarded;
@@ -151,9 +151,9 @@ namespace RenviRel.Gui.Menus.Shop
             MenuManager.Instance.DeactivateMenu();
         }
 
-        private void OnButtonBuyClicked(ShopProductBox ShopProductBox)
+        private void OnButtonBuyClicked(ShopProductBox productBox)
         {
-            ShopProductBox.VirtualProduct.Buy();
+            productBox.VirtualProduct.Buy();
         }
 
         #endregion

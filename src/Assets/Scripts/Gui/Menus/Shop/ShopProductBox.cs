@@ -52,7 +52,7 @@ namespace RenviRel.Gui.Menus.Shop
 
         #region Events
 
-        public delegate void BuyEventHandler(ShopProductBox ShopProductBox);
+        public delegate void BuyEventHandler(ShopProductBox productBox);
         public event BuyEventHandler OnBuyClicked;
 
         #endregion

@@ -21,8 +21,8 @@ namespace RenviRel.Gui.Menus.StartupMessage
         private void Awake()
         {
             var msgMenu = MenuManager.Instance.GetMenu<StartupMessageMenu>();
-            msgMenu.ButtonMoreInfo.OnClicked += new GuiComponent.OnClickedHandler(OnButtonMoreInfoClicked);
-            msgMenu.ButtonOK.OnClicked += new GuiComponent.OnClickedHandler(OnButtonOKClicked);
+            msgMenu.ButtonMoreInfo.OnClicked += OnButtonMoreInfoClicked;
+            msgMenu.ButtonOK.OnClicked += OnButtonOKClicked;
 
             msgMenu.gameObject.SetActive(false);
         }
@@ -89,7 +89,7 @@ namespace RenviRel.Gui.Menus.StartupMessage
             Application.LoadLevel(NextSceneName);
         }
         
-        private void OnButtonMoreInfoClicked(AwesomeEngine.Gui.Components.GuiComponent sender)
+        private void OnButtonMoreInfoClicked(GuiComponent sender)
         {
             var moreUrl = GetSetting(settingNameUrl, "http://www.gamestudio.example");
             if (!string.IsNullOrEmpty(moreUrl))
@@ -98,7 +98,7 @@ namespace RenviRel.Gui.Menus.StartupMessage
             }
         }
 
-        private void OnButtonOKClicked(AwesomeEngine.Gui.Components.GuiComponent sender)
+        private void OnButtonOKClicked(GuiComponent sender)
         {
             Sparrow sparrow = Sparrow.GetInstance();
             if (sparrow != null)
