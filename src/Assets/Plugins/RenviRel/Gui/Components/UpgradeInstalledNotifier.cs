@@ -33,8 +33,8 @@ namespace RenviRel.Gui.Components
             var gui = Manager<GuiManager>.Instance;
             var guiCamera = gui.GuiCamera;
 
-            var viewportPosition = guiCamera.ViewportToWorldPoint(new Vector3(ViewportPosition.x, 0, ViewportPosition.z));
-            this.transform.position = viewportPosition;
+            var worldPosition = guiCamera.ViewportToWorldPoint(new Vector3(ViewportPosition.x, 0, ViewportPosition.z));
+            this.transform.position = worldPosition;
             float capsuleTopPos = this.Bounds.max.y;
             float diff = capsuleTopPos - this.transform.position.y;
 

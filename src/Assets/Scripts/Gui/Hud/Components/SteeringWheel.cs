@@ -44,16 +44,15 @@ namespace RenviRel.Gui.Hud.Components {
 
         public override void UpdatePressedDown(Vector3 position) {
             UpdateAngle(position);
-            var sign1 = Mathf.Sign(angle);
-            var sign2 = Mathf.Sign(prevAngle);
+            var angleSign = Mathf.Sign(angle);
+            var prevAngleSign = Mathf.Sign(prevAngle);
 
-            if (Mathf.Abs(angle) > maxWheelRotation || sign1 != sign2) {
+            if (Mathf.Abs(angle) > maxWheelRotation || angleSign != prevAngleSign) {
                 if (Mathf.Abs(SteeringAngle) > 0.9f) {
                     // rotate a little bit in the touched direction
-                    var rotationStep = sign2 * maxWheelRotation;
-                    var quaterIonStep = Quaternion.Euler(new Vector3(0, 0, rotationStep));
-                    var tmp = quaterIonStep * centerToCurrent;
-                    inputPositionStart = centerPosition + tmp;
+                    var rotationStep = prevAngleSign * maxWheelRotation;
+                    var quaternionStep = Quaternion.Euler(new Vector3(0, 0, rotationStep));
+                    inputPositionStart = centerPosition + quaternionStep * centerToCurrent;
 
                     UpdateAngle(position);
                 }

@@ -70,12 +70,12 @@ namespace RenviRel.Gui.Hud.Components
                 indicator.enabled = true;
                 viewportPos.z = 1;
 
-                Camera worldCamera = Manager<GuiManager>.Instance.GuiCamera;
+                Camera guiCamera = Manager<GuiManager>.Instance.GuiCamera;
 
-                float r = carDamage.Health / carDamage.MaxHealth;
-                indicator.color = new Color(Mathf.Lerp(1, 0, r), Mathf.Lerp(0, 1, r), 0);
+                float healthRatio = carDamage.Health / carDamage.MaxHealth;
+                indicator.color = new Color(Mathf.Lerp(1, 0, healthRatio), Mathf.Lerp(0, 1, healthRatio), 0);
                 indicator.transform.localScale = HealthIndicatorScale;
-                indicator.transform.position = worldCamera.ViewportToWorldPoint(viewportPos);
+                indicator.transform.position = guiCamera.ViewportToWorldPoint(viewportPos);
             }
         }
 

@@ -70,8 +70,8 @@ namespace RenviRel.Gui.Hud.Components
             var gui = Manager<GuiManager>.Instance;
             var guiCamera = gui.GuiCamera;
 
-            var viewportPosition = guiCamera.ViewportToWorldPoint(new Vector3(ViewportPosition.x, 1, ViewportPosition.z));
-            this.transform.position = viewportPosition;
+            var worldPosition = guiCamera.ViewportToWorldPoint(new Vector3(ViewportPosition.x, 1, ViewportPosition.z));
+            this.transform.position = worldPosition;
             float capsuleBottomPos = this.Bounds.min.y;
             float diff = this.transform.position.y - capsuleBottomPos;
             

@@ -175,16 +175,16 @@ namespace RenviRel.Gui.Hud.Components
 
         protected virtual float GetUpperInput()
         {
-            float d = this.pointerPosition - this.restingPosition;
-            float out_ = d / (1 - this.restingPosition);
-            return out_ < this.deadZone ? 0 : out_;
+            float offset = this.pointerPosition - this.restingPosition;
+            float input = offset / (1 - this.restingPosition);
+            return input < this.deadZone ? 0 : input;
         }
         
         protected virtual float GetLowerInput()
         {
-            float d = this.restingPosition - this.pointerPosition;
-            float out_ = d / this.restingPosition;
-            return out_ < this.deadZone ? 0: out_;
+            float offset = this.restingPosition - this.pointerPosition;
+            float input = offset / this.restingPosition;
+            return input < this.deadZone ? 0: input;
         }
     }
 }

@@ -34,8 +34,8 @@ namespace RenviRel.Gui.Hud.Components
 
         protected override float GetLowerInput()
         {
-            float out_ = 1 - base.GetLowerInput();
-            return out_ < this.deadZone ? 0 : out_;
+            float input = 1 - base.GetLowerInput();
+            return input < this.deadZone ? 0 : input;
         }
     }
 }
