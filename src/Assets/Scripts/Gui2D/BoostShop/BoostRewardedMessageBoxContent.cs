@@ -9,7 +9,7 @@ namespace RenviRel.Gui.Menus.BoostShop {
 		public SpriteRenderer BoostSpriteRenderer;
 
 		public AwesomeEngine.Gui.Components.Button ButtonOK;
-		public new ButtonClickedHandler OnOKClicked;
+		public ButtonClickedHandler OnOKClicked;
 
 
 		private void Awake() {

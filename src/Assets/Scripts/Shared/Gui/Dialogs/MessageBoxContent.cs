@@ -13,11 +13,11 @@ namespace RenviRel.Gui.Menus.MessageBox.Contents
 
 		public RenviRel.Gui.MessageBox.MessageBox MessageBox { get; set; }
 
-		protected void FireButtonEvent(ButtonClickedHandler eventHander)
+		protected void FireButtonEvent(ButtonClickedHandler eventHandler)
 		{
-		    if (eventHander != null)
+		    if (eventHandler != null)
 		    {
-		        eventHander();
+		        eventHandler();
 		    }
 
 		    var activeMessageBox = RenviRel.Gui.MessageBox.MessageBox.Instance;
