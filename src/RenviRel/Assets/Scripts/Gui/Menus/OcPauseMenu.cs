@@ -9,6 +9,7 @@ using RenviRel.Management.Tutorial;
 using RenviRel.Cars.DerbyCar.Components;
 using RenviRel.Gameplay.GameModes.Derby;
 using RenviRel.Gui.Components;
+using RenviRel.Input;
 
 using GuiComponent = AwesomeEngine.Gui.Components.GuiComponent;
 
@@ -75,8 +76,7 @@ namespace RenviRel.Gui.Menus
 
 		private void OnResumeClicked(GuiComponent sender)
 		{
-		    var ac = AwesomeCore.Instance;
-		    ac.IsPaused = false;
+		    AwesomeCore.Instance.IsPaused = false;
 			Manager<MenuManager>.Instance.DeactivateMenu();
 		}
 
@@ -119,11 +119,11 @@ namespace RenviRel.Gui.Menus
 
 	        AwesomeCore.Instance.IsPaused = true;
 
-	        float sensitity = PlayerProfile.Instance.SteerSensitivity;
+	        float sensitivity = PlayerProfile.Instance.SteerSensitivity;
 
-	        SensitivitySlider.MinValue = 1.0f;
-	        SensitivitySlider.MaxValue = 10.0f;
-	        SensitivitySlider.Value = sensitity;
+	        SensitivitySlider.MinValue = OcInputManager.MinSteerSensitivity;
+	        SensitivitySlider.MaxValue = OcInputManager.MaxSteerSensitivity;
+	        SensitivitySlider.Value = sensitivity;
 	    }
 
 	    public override void OnUnstacked()
