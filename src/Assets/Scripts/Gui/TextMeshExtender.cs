@@ -95,8 +95,8 @@ namespace RenviRel.Gui
                 string line = lines[i];
                 string wrappedLine = WrapLine(line);
                 
-                bool lastWord = i == lines.Length - 1;
-                if (lastWord)
+                bool lastLine = i == lines.Length - 1;
+                if (lastLine)
                 {
                     wrappedTextBuilder.Append(wrappedLine);
                 }
@@ -123,12 +123,12 @@ namespace RenviRel.Gui
                 bool lastWord = i == words.Length - 1;
                 string wordWithSpace = word + (lastWord ? string.Empty : " ");
 
-                string temp = TextMesh.text;
+                string previousText = TextMesh.text;
                 TextMesh.text = TextMesh.text + wordWithSpace;
 
-                if (TextMesh.renderer.bounds.size.x > MaxWidth && temp.Length > 0)
+                if (TextMesh.renderer.bounds.size.x > MaxWidth && previousText.Length > 0)
                 {
-                    wrappedTextBuilder.AppendLine(temp);
+                    wrappedTextBuilder.AppendLine(previousText);
                     TextMesh.text = wordWithSpace;
                 }
 

@@ -71,12 +71,12 @@ namespace RenviRel.Gui.Menus {
 
             if (rewards.ReceivedLevelUpReward)
             {
-                int requiredVC = Manager<PlayerProfileManager>.Instance.GetNextLevelForReward();
+                int nextRewardLevel = Manager<PlayerProfileManager>.Instance.GetNextLevelForReward();
                 xpRewardMessageBoxContentInst = Gui.MessageBox.MessageBox.Show<XPRewardMessageBoxContent>(XPRewardMessageBoxContent);
                 
                 if (rewards.RewardLevel < 100)
                 {
-                    xpRewardMessageBoxContentInst.Show(rewards.RewardLevel, requiredVC, rewards.VCGained);
+                    xpRewardMessageBoxContentInst.Show(rewards.RewardLevel, nextRewardLevel, rewards.VCGained);
                 }
                 else
                 {

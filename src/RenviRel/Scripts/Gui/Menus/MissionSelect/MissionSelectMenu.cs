@@ -96,8 +96,8 @@ namespace RenviRel.Gui.Menus
             currentDetailsPulsateTime += Time.deltaTime;
             float time = currentDetailsPulsateTime * pulsateSpeed;
 
-            const float fullWaveLenght = 2;
-            if (time <= fullWaveLenght)
+            const float fullWaveLength = 2;
+            if (time <= fullWaveLength)
             {
                 float pulsateValue = GetPulsateValue(time);
                 MissionDetailsPopupBox.transform.localScale = Vector3.Lerp(Vector3.one, DetailsPulsateMinimumScale, pulsateValue);
@@ -234,18 +234,18 @@ namespace RenviRel.Gui.Menus
 
             GuiManager guiManager = GuiManager.Instance;
             Camera guiCamera = guiManager.GuiCamera;
-            Vector3 worldPoint = guiCamera.WorldToViewportPoint(missionSlot.transform.position);
+            Vector3 viewportPoint = guiCamera.WorldToViewportPoint(missionSlot.transform.position);
             Vector3 popupBoxExtents = MissionDetailsPopupBox.Bounds.extents;
 
             Vector3 boxRelativePos;
 
-            if (worldPoint.x < 0.5f)
+            if (viewportPoint.x < 0.5f)
             {
                 boxRelativePos = guiCamera.ViewportToWorldPoint(new Vector3(1, 0.5f, 1));
                 boxRelativePos.x -= popupBoxExtents.x;
 
             }
-            else if (worldPoint.x >= 0.5f)
+            else if (viewportPoint.x >= 0.5f)
             {
                 boxRelativePos = guiCamera.ViewportToWorldPoint(new Vector3(0, 0.5f, 1));
                 boxRelativePos.x += popupBoxExtents.x;

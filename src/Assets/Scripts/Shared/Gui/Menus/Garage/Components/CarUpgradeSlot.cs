@@ -194,10 +194,10 @@ namespace RenviRel.Gui.Menus.Garage.Components
 
 			if (isSelected && upgrade.IsSkin)
 			{
-				var damageAnimation = IsPurchased && IsAvailable && changedByPlayerInput;
+				var saveToCarSlot = IsPurchased && IsAvailable && changedByPlayerInput;
 
 				// Updates the render scene
-				UpgradeSelector.SetCarSkin (upgrade, damageAnimation );
+				UpgradeSelector.SetCarSkin (upgrade, saveToCarSlot );
 
 				// Updates UI scene
 				Display.UpdateUi ();
