@@ -136,7 +136,7 @@ namespace RenviRel.Gui.Menus.BoostShop {
 
 			for (var i = 0; i < comps.Length; i++) {
 				AwesomeEngine.Gui.Components.GuiComponent comp = comps[i];
-				float x = Mathf.Lerp(-halfTotalWidth, halfTotalWidth, numComps > 1 ? (float)i / (float)(numComps - 1) : 0.5f);
+				float x = Mathf.Lerp(-halfTotalWidth, halfTotalWidth, numComps > 1 ? (float)i / (numComps - 1) : 0.5f);
 				Vector3 pos = comp.transform.position;
 				pos.x += x;
 
