@@ -43,7 +43,7 @@ namespace RenviRel.Gui.Menus
 		{
 			base.OnStacked();
 
-			RenviRel.Gameplay.GameModes.Derby.DerbyGameMode.PlayerRewards rewards = gameMode.Rewards;
+			DerbyGameMode.PlayerRewards rewards = gameMode.Rewards;
 
 			TextPosition.text = gameMode.FindPositionInRankings(gameMode.PlayerCar).ToString();
 			TextRankMoney.text = rewards.CompletionMoney.ToString();
